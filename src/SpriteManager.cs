@@ -1,0 +1,9 @@
+using UI;
+using UnityEngine;
+
+/// <summary>
+/// Sprite manager.
+/// </summary>
+public class SpriteManager : BaseSpriteManager
+{
+}

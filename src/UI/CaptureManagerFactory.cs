@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace UI
+{
+    public static class CaptureManagerFactory
+    {
+        public static ICaptureManager CreateCaptureManager()
+        {
+            return new CaptureManagerWindows();
+        }
+    }
+}
