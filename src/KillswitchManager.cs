@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using UI.Consts;
+using static UI.Consts;
 using Managers;
 using System.IO;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using Managers;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using LobbyUIScripts.HoverText;
 
 public class ProjectPanel : MonoBehaviour, IPointerDownHandler 
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EU;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

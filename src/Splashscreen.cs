@@ -1,4 +1,3 @@
-using Managers.WorkspaceManagement;
 using UnityEngine;
 
 public class Splashscreen : MonoBehaviour

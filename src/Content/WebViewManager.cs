@@ -142,7 +142,7 @@ namespace Content
             this.messageHandler = new WebViewMessageHandler(this);
         }
 
-        public void EvaluatingJavaScript(string javaScript, bool requiresCallback)
+        public void EvaluatingJavaScript(string javaScript, bool requiresCallback = false)
         {
             this.messageQueue.Enqueue(new WebViewManager.JavascriptMessage(javaScript, requiresCallback));
         }

@@ -6,7 +6,7 @@ using ZenvaRio;
 using Managers;
 using Messaging;
 using Utils;
-using DoOnMainThread;
+using static DoOnMainThread;
 using UnityEngine;
 
 namespace Execution

@@ -76,7 +76,7 @@ namespace Managers
         {
             get
             {
-                return (CurrentProjectID != System.Guid.Empty) ? Model.Project.PersisterUtilities.GetProjectDataDirectoryPath(CurrentProjectID, isRelative: false) : Model.Project.PersisterUtilities.GetProjectDataDirectoryPath(System.Guid.NewGuid(), isRelative: false);
+                return (CurrentProjectID != System.Guid.Empty) ? Model.Project.PersisterUtilities.GetProjectDataDirectoryPath(CurrentProjectID, relative: false) : Model.Project.PersisterUtilities.GetProjectDataDirectoryPath(System.Guid.NewGuid(), relative: false);
             }
         }
 
@@ -84,7 +84,7 @@ namespace Managers
         {
             get
             {
-                return (CurrentProjectID != System.Guid.Empty) ? Model.Project.PersisterUtilities.GetProjectDataDirectoryPath(CurrentProjectID, isRelative: true) : Model.Project.PersisterUtilities.GetProjectDataDirectoryPath(System.Guid.NewGuid(), isRelative: true);
+                return (CurrentProjectID != System.Guid.Empty) ? Model.Project.PersisterUtilities.GetProjectDataDirectoryPath(CurrentProjectID, relative: true) : Model.Project.PersisterUtilities.GetProjectDataDirectoryPath(System.Guid.NewGuid(), relative: true);
             }
         }
 
@@ -147,7 +147,7 @@ namespace Managers
             return (movie != null || display != null || lastPlaybackEnd + 2.0f > Time.realtimeSinceStartup);
         }
 
-        public void MovieFinished(AVProWindowsMediaMovie Unused)
+        public void MovieFinished(AVProWindowsMediaMovie Unused = null)
         {
             AVProWindowsMediaMovie movie = GetComponent<AVProWindowsMediaMovie>();
             if (movie != null)

@@ -111,7 +111,7 @@ namespace Managers
 		public void CreateBottomGhost (BlockView viewToValidate)
 		{
 			CreateOrReuseGhost (viewToValidate);
-			viewToValidate.Snap.Ghost.transform.position = (viewToValidate.Snap.CurrentlyValidatedCandidate.View as BlockView).BottomAttachPoint.position;
+			viewToValidate.Snap.Ghost.transform.position = (viewToValidate.Snap.CurrentlyValidatedCandidate.View as InstructionBlockView).BottomAttachPoint.position;
 			viewToValidate.Snap.LeftInstruction = null;
 			viewToValidate.Snap.RightInstruction = null;
 			viewToValidate.Snap.TopInstruction = viewToValidate.Snap.CurrentlyValidatedCandidate;

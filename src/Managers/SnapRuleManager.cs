@@ -124,7 +124,7 @@ namespace Managers
 
 			foreach (var candidate in draggedView.Snap.RightSnapCandidates)
 			{
-				if (!candidate.Candidate.GetLeftMostInstructionInStrip().View.DragAndDrop.IsDragging && candidate.Candidate.CanInstructionSnapTo((draggedView as InstructionBlockView).Instruction.GetRightMostInstructionInStrip(),InstructionSide.LeftSide))
+				if (!candidate.Candidate.GetLeftMostInstructionInStrip().View.DragAndDrop.IsDragging && candidate.Candidate.CanInstructionSnapTo((Instruction)(draggedView as InstructionBlockView).Instruction.GetRightMostInstructionInStrip(),InstructionSide.LeftSide))
 				{
 					GhostRuleDebugMessager("Create Ghost on left side of candidate");
 					draggedView.Snap.CurrentlyValidatedSnapRule = SnapRule.Left;

@@ -5,7 +5,6 @@ using Managers;
 using System;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using AppUI;
 
 namespace UI
 {

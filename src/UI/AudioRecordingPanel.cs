@@ -138,7 +138,7 @@ namespace UI
             Record.image.color = pressedColor;
             Playback.image.color = disabledColor;
             Stop.image.color = activeColor;
-            MicrophoneController.Instance.RecordForSeconds (ResetButtonStates);   
+            MicrophoneController.Instance.RecordForSeconds (ResetButtonStates, false);   
         }
 
         public void OnPlayback()

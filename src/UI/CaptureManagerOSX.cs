@@ -1,7 +1,5 @@
 using UnityEngine;
 using AOT;
-using Application.Manager;
-using EU.Utilities;
 using Managers;
 using Model.Project;
 

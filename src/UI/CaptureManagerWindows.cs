@@ -262,7 +262,7 @@ namespace UI
 			{
 				//move the media to the Page media location
 				string newPath = projectDirectory+System.Guid.NewGuid()+System.IO.Path.GetExtension(path);
-                if (UI.PrefixManager.IsNetworkPath(newPath))
+                if (PrefixManager.IsNetworkPath(newPath))
                 {
                     if (IOUtil.File.Exists(path))
                     {
@@ -302,7 +302,7 @@ namespace UI
 
         public void PresentImageToExternalApp(string pathToStoredImage)
         {
-            OpenInFileBrowser.Open(UI.PrefixManager.GetCurrentFilePrefix() + pathToStoredImage);
+            OpenInFileBrowser.Open(PrefixManager.GetCurrentFilePrefix() + pathToStoredImage);
         }
         
         /// <summary>

@@ -5,8 +5,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using UI.Content;
-using UI.Managers;
+using Content;
+using Managers;
 
 namespace UI {
 	public class CaptureToolPreviewDialog : MonoBehaviour, IPointerDownHandler {

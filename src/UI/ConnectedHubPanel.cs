@@ -172,7 +172,7 @@ namespace UI
 
             if(port != null)
             {
-                if(port.ConnectorSide == HardwarePort.HardwarePortConnectorSide.Left)
+                if(port.ConnectorSide == HardwarePort.HardwarePortHubConnectorSide.Left)
                 {
                     portOneHubIndexHighlightTime = Time.realtimeSinceStartup;
                     PortOneHubIndexImage.sprite = PortOneHubIndexHighlightSprite;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UI.Views;
+using Views;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

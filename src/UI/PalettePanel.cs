@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using UI.Views;
+using Views;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

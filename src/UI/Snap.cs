@@ -1,18 +1,14 @@
 using System;
-using Application.Manager;
 using Managers;
 using Messaging;
 using Model;
-using Real_Unity;
 using UI;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Bundles;
 using Views;
 using Views.Ghosts;
-using ZenFulcrum.EmbeddedBrowser;
 using System.Linq;
 
 namespace UI

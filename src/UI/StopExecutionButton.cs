@@ -3,7 +3,6 @@ using Managers;
 using Messaging;
 using UnityEngine;
 using UnityEngine.UI;
-using Views.InstructionViews;
 
 namespace UI
 {

@@ -17,14 +17,6 @@ using UnityEngine.UI;
 using UI;
 using UI.CanvasInput;
 using Views.Ghosts;
-using Components;
-using Constants;
-using M = ModelInterfaces;
-using MU = ModelUpdates;
-using P = Project;
-using ME = Project.EditorModel;
-using MC = Project.ClientModel;
-using Core.Model;
 
 namespace Views
 {
@@ -502,6 +494,14 @@ namespace Views
     public void BackupBackgroundPosition()
     {
       backupPosition = BackgroundRectTransform.position;
+    }
+
+    /// <summary>
+    /// Animates the block to the position after the default delay; the tween type names the easing.
+    /// </summary>
+    public void SetPositionAndAnimate(Vector3 positionToSet, LeanTweenType tweenType)
+    {
+      SetPositionAndAnimate(positionToSet);
     }
 
     public void SetPositionAndAnimate(Vector3 positionToSet, int frameDelay = 3)

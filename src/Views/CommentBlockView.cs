@@ -13,8 +13,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Views;
 using Views.Ghosts;
-using M = ModelInterfaces;
-using MU = ModelUpdates;
 
 namespace Views
 {

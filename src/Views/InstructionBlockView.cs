@@ -4,8 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Managers;
 using Model;
-using Tutorial;
-using Views.Commands;
 using Views.Ghosts;
 using Messaging;
 using Hardware;
@@ -267,7 +265,7 @@ namespace Views
         /// </summary>
         public override void OnLongPress()
         {
-            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode != HardwareAddressing.Mode.All && !HardwareAddressingView.gameObject.activeSelf)
+            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode != HardwareAddressing.Mode.Unsupported && !HardwareAddressingView.gameObject.activeSelf)
             {
                 ActivateInstructionHardwareAddressingView();
             }
@@ -339,7 +337,7 @@ namespace Views
         /// </summary>
         private void ActivateInstructionHardwareAddressingView()
         {
-            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode == HardwareAddressing.Mode.All)
+            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode == HardwareAddressing.Mode.Unsupported)
             {
                 Debug.LogWarning("Cannot add hardware addressing view for mode HardwarePortAddressingModeAll");
                 return;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Managers;
 using Model;
-using Views.ContentSizeFitters;
 
 namespace Views {
     public class InstructionBlockViewFactory : Manager {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Model;
-using BitStrap;
 using Managers;
 
 namespace Views
@@ -188,7 +187,7 @@ namespace Views
 		{
 			Sprite typeSprite = null;
 			string key = (instructionTypeDefinition.MayHaveParameter() ? "WithPar" : "WithoutPar");
-			if(instructionTypeDefinition.InstructionCategory == InstructionCategory.Movement) {
+			if(instructionTypeDefinition.InstructionCategory == InstructionCategory.HardwareOutput) {
 				typeSprite = ApplicationSpriteManager.Instance.Load("BlockGreen" + key + "Palette");
 			} else if(instructionTypeDefinition.InstructionCategory == InstructionCategory.SmartDeviceOutput) {
 				typeSprite = ApplicationSpriteManager.Instance.Load("BlockRed" + key + "Palette");

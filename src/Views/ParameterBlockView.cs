@@ -260,7 +260,7 @@ namespace Views {
 				
 				if (Parameter.Instruction != null) {
 					if (Parameter.ParameterTypeDefinition.ParameterType == ParameterType.TextInput || Parameter.ParameterTypeDefinition.ParameterType == ParameterType.NumberInput) {
-						if (Parameter.Instruction.InstructionTypeDefinition.ParameterFormatDefinition.SupportedFormat == ParameterFormat.Text) {
+						if (Parameter.Instruction.InstructionTypeDefinition.ParameterFormatDefinition.SupportedFormat == ParameterFormat.String) {
 							ShowKeyboard(eventData);
 						} else if (Parameter.Instruction.InstructionTypeDefinition.ParameterFormatDefinition.SupportedFormat == ParameterFormat.Float || Parameter.Instruction.InstructionTypeDefinition.ParameterFormatDefinition.SupportedFormat == ParameterFormat.NaturalInteger || Parameter.Instruction.InstructionTypeDefinition.ParameterFormatDefinition.SupportedFormat == ParameterFormat.PositiveFloat) {
 							ShowAdorner(eventData);

@@ -71,7 +71,7 @@ namespace ZenvaRio
             {
                 if (_state != value)
                 {
-                    if (value == DeviceState.DisconnectedNotAdvertising || value == DeviceState.Disconnected)
+                    if (value == DeviceState.DisconnectedNotAdvertising || value == DeviceState.DisconnectedAdvertising)
                     {
                         foreach (var service in Services)
                             RemoveService(service);

@@ -63,7 +63,7 @@ namespace Hardware.Motors
 				if (motor != null)
 				{
 					LEGOMotor.MotorDirection direction = (LEGOMotor.MotorDirection)(mergedOptions.Direction == MotorOptions.MotorOptionsDirection.MotorOptionsDirectionLeft ? 1 : 2);
-					motor.Run(direction, (float)mergedOptions.RawSpeed);
+					motor.Run(direction, mergedOptions.RawSpeed);
 				}
 				
 

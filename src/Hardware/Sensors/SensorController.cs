@@ -174,7 +174,7 @@ namespace Hardware.Sensors
 			for (int i = this.SensorControllerObservers.Count -1 ; i > -1 ; i--)
 			{
 				bool removeObserver = false;
-				removeObserver = this.SensorControllerObservers[i] == null || this.SensorControllerObservers[i].DidUpdateValueData(this, (int)newValue, port, service.ioType);
+				removeObserver = this.SensorControllerObservers[i] == null || this.SensorControllerObservers[i].DidUpdateValueData(this, (int)newValue, port, service.ConnectInfo.Type);
 				if (removeObserver)
 				{
 					this.SensorControllerObservers.Remove(this.SensorControllerObservers[i]);

@@ -4,7 +4,6 @@ using System;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using UI;
-using LanguageManager = Managers.LanguageManager;
 using Model.Project;
 using Consts = UI.Consts;
 

@@ -1,0 +1,9 @@
+namespace Views
+{
+    /// <summary>
+    /// The view of one instruction on the canvas.
+    /// </summary>
+    public interface IInstructionView
+    {
+    }
+}

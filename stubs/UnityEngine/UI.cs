@@ -1,0 +1,234 @@
+// Stand-in for the engine's UI widgets: state only, nothing is drawn and no layout pass runs. A button's
+// click, an input field's edits and a scroll rect's drags behave as the engine's do.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : UIBehaviour
+	{
+		public Color color = Color.white;
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
+	}
+
+	public abstract class MaskableGraphic : Graphic { }
+
+	public class Image : MaskableGraphic
+	{
+		public enum Type { Simple, Sliced, Tiled, Filled }
+
+		public Sprite sprite, overrideSprite;
+		public bool preserveAspect;
+		public Type type;
+		public float fillAmount = 1;
+	}
+
+	public class RawImage : MaskableGraphic
+	{
+		public Texture texture;
+		public Rect uvRect = new Rect (0, 0, 1, 1);
+	}
+
+	public class Text : MaskableGraphic
+	{
+		public string text = "";
+		public Font font;
+		public int fontSize = 14;
+		public FontStyle fontStyle;
+		public TextAnchor alignment;
+		public float lineSpacing = 1;
+	}
+
+	public struct SpriteState
+	{
+		public Sprite highlightedSprite, pressedSprite, disabledSprite;
+	}
+
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+	{
+		public enum Transition { None, ColorTint, SpriteSwap, Animation }
+
+		public Image image;
+		public bool interactable = true;
+		public SpriteState spriteState;
+		public Transition transition = Transition.ColorTint;
+
+		public bool IsInteractable () { return interactable && enabled; }
+
+		public virtual void Select () { EventSystem.current.SetSelectedGameObject (gameObject); }
+
+		public virtual void OnPointerDown (PointerEventData eventData) { }
+		public virtual void OnPointerUp (PointerEventData eventData) { }
+		public virtual void OnPointerEnter (PointerEventData eventData) { }
+		public virtual void OnPointerExit (PointerEventData eventData) { }
+	}
+
+	public class Button : Selectable, IPointerClickHandler
+	{
+		[Serializable]
+		public class ButtonClickedEvent : UnityEvent { }
+
+		public ButtonClickedEvent onClick = new ButtonClickedEvent ();
+
+		public virtual void OnPointerClick (PointerEventData eventData)
+		{
+			if (IsActive () && IsInteractable ()) onClick.Invoke ();
+		}
+
+		bool IsActive () { return isActiveAndEnabled; }
+	}
+
+	public class Toggle : Selectable
+	{
+		[Serializable]
+		public class ToggleEvent : UnityEvent<bool> { }
+
+		public ToggleEvent onValueChanged = new ToggleEvent ();
+		bool on;
+
+		public bool isOn
+		{
+			get { return on; }
+			set { if (on == value) return; on = value; onValueChanged.Invoke (value); }
+		}
+	}
+
+	public class Slider : Selectable
+	{
+		[Serializable]
+		public class SliderEvent : UnityEvent<float> { }
+
+		public SliderEvent onValueChanged = new SliderEvent ();
+		public float minValue, maxValue = 1;
+		float current;
+
+		public float value
+		{
+			get { return current; }
+			set {
+				float v = Mathf.Clamp (value, minValue, maxValue);
+				if (v == current) return;
+				current = v;
+				onValueChanged.Invoke (v);
+			}
+		}
+	}
+
+	/// <summary>Setting the text calls onValueChange; ending the edit calls onEndEdit.</summary>
+	public class InputField : Selectable
+	{
+		[Serializable]
+		public class OnChangeEvent : UnityEvent<string> { }
+
+		[Serializable]
+		public class SubmitEvent : UnityEvent<string> { }
+
+		public OnChangeEvent onValueChange = new OnChangeEvent ();
+		public SubmitEvent onEndEdit = new SubmitEvent ();
+		public Text textComponent;
+		public int characterLimit;
+		public float caretBlinkRate = 0.85f;
+		public bool shouldHideMobileInput;
+		string value = "";
+
+		public OnChangeEvent onValueChanged { get { return onValueChange; } }
+
+		public bool isFocused { get; private set; }
+
+		public string text
+		{
+			get { return value; }
+			set {
+				string v = value ?? "";
+				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring (0, characterLimit);
+				if (v == this.value) return;
+				this.value = v;
+				if (textComponent) textComponent.text = v;
+				onValueChange.Invoke (v);
+			}
+		}
+
+		public void ActivateInputField () { isFocused = true; }
+
+		public void DeactivateInputField ()
+		{
+			if (!isFocused) return;
+			isFocused = false;
+			onEndEdit.Invoke (value);
+		}
+
+		public void MoveTextEnd (bool shift) { }
+	}
+
+	/// <summary>Drags move the content by the pointer's delta.</summary>
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+	{
+		public enum MovementType { Unrestricted, Elastic, Clamped }
+
+		public RectTransform content;
+		public MovementType movementType = MovementType.Elastic;
+		public bool horizontal = true, vertical = true;
+
+		public virtual void OnBeginDrag (PointerEventData eventData) { }
+
+		public virtual void OnDrag (PointerEventData eventData)
+		{
+			if (!content) return;
+			content.anchoredPosition += new Vector2 (horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0);
+		}
+
+		public virtual void OnEndDrag (PointerEventData eventData) { }
+	}
+
+	public class LayoutElement : UIBehaviour
+	{
+		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+	}
+
+	public class RectOffset
+	{
+		public int left, right, top, bottom;
+	}
+
+	public abstract class LayoutGroup : UIBehaviour
+	{
+		public RectOffset padding = new RectOffset ();
+	}
+
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+	{
+		public float spacing;
+	}
+
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class GridLayoutGroup : LayoutGroup
+	{
+		public Vector2 cellSize = new Vector2 (100, 100), spacing;
+	}
+
+	public class ContentSizeFitter : UIBehaviour { }
+
+	public class AspectRatioFitter : UIBehaviour
+	{
+		public float aspectRatio = 1;
+	}
+
+	public class CanvasScaler : UIBehaviour
+	{
+		public Vector2 referenceResolution = new Vector2 (800, 600);
+		public float referencePixelsPerUnit = 100;
+	}
+
+	public class Mask : UIBehaviour { }
+}
+
+namespace UnityEngine
+{
+	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+}
