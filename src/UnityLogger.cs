@@ -20,7 +20,7 @@ public class UnityLogger : ILogger
 	public bool Log(string eventMessage, string[] keys, string[] values)
 	{
 		if(!Application.isEditor)
-		Debug.Log (eventMessage+":Keys:"+keys+":Values:"+values);
+		Debug.Log (eventMessage+":Keys:"+string.Join(",", keys)+":Values:"+string.Join(",", values));
 		return true;
 	}
 }

@@ -33,15 +33,18 @@ namespace UnityEngine
 		/// <summary>Objects made inside <paramref name="build"/> are assets (prefabs): never woken, updated or found.</summary>
 		public static T Asset<T> (Func<T> build)
 		{
+			int first = objects.Count;
 			BuildingAssets++;
-			try { return build (); } finally { BuildingAssets--; }
+			try { return build (); } finally { WireFrom (first); BuildingAssets--; }
 		}
 
 		/// <summary>Loads a scene as the engine would: every object is made first, then all wake in the order made.</summary>
 		public static void LoadScene (Action build)
 		{
+			int first = objects.Count;
 			Deferred++;
 			try { build (); } finally { Deferred--; }
+			WireFrom (first);
 			if (Deferred > 0) return;
 			MonoBehaviour[] wake = deferredWake.ToArray ();
 			deferredWake.Clear ();
@@ -50,6 +53,49 @@ namespace UnityEngine
 		}
 
 		internal static void Register (GameObject go) { objects.Add (go); }
+
+		/// <summary>
+		/// The editor's wiring, for the objects made since index <paramref name="first"/>: each unassigned serialized
+		/// field of the project's components that holds an engine object gets a fresh child object of that type, and
+		/// strings, lists, arrays and serializable classes get empty values, as the engine's serialization gives them.
+		/// </summary>
+		static void WireFrom (int first)
+		{
+			foreach (GameObject go in objects.Skip (first).ToArray ())
+				foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour> ().ToArray ())
+					if (mb.GetType ().Assembly != typeof (Object).Assembly) Wire (mb);
+		}
+
+		static void Wire (MonoBehaviour mb) { WireFields (mb, mb.GetType (), mb.transform); }
+
+		static void WireFields (object target, Type type, Transform parent)
+		{
+			for (Type t = type; t != null && t != typeof (MonoBehaviour) && t != typeof (object) && t != typeof (ValueType); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if ((!f.IsPublic && f.GetCustomAttribute<SerializeField> () == null) || f.IsInitOnly) continue;
+					Type ft = f.FieldType;
+					object value = f.GetValue (target);
+					if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsSerializable && ft.Assembly != typeof (Object).Assembly) {
+						WireFields (value, ft, parent);
+						f.SetValue (target, value);
+						continue;
+					}
+					if (value != null) continue;
+					if (ft == typeof (GameObject) || (typeof (Component).IsAssignableFrom (ft) && ft.Assembly == typeof (Object).Assembly && !ft.IsAbstract)) {
+						var child = new GameObject (f.Name, typeof (RectTransform));
+						child.transform.SetParentSilently (parent);
+						value = ft == typeof (GameObject) ? child : typeof (Transform).IsAssignableFrom (ft) ? (object)child.transform : child.AddComponent (ft);
+					} else if (ft == typeof (string)) {
+						value = "";
+					} else if (ft.IsArray) {
+						value = Array.CreateInstance (ft.GetElementType (), 0);
+					} else if (ft.IsGenericType && ft.GetGenericTypeDefinition () == typeof (List<>) || (!typeof (Object).IsAssignableFrom (ft) && ft.IsClass && ft.IsSerializable && ft.GetConstructor (Type.EmptyTypes) != null && !typeof (Delegate).IsAssignableFrom (ft))) {
+						value = Activator.CreateInstance (ft);
+						if (!ft.IsGenericType && ft.Assembly != typeof (Object).Assembly) WireFields (value, ft, parent);
+					}
+					if (value != null) f.SetValue (target, value);
+				}
+		}
 
 		internal static void ComponentAdded (Component c)
 		{

@@ -49,10 +49,17 @@ namespace UnityEngine.UI
 	{
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
-		public Image image;
+		[SerializeField] Image targetImage;
 		public bool interactable = true;
 		public SpriteState spriteState;
 		public Transition transition = Transition.ColorTint;
+
+		/// <summary>The image the selectable tints: the one set, else the image on its own object.</summary>
+		public Image image
+		{
+			get { return targetImage ? targetImage : (targetImage = GetComponent<Image> () ?? gameObject.AddComponent<Image> ()); }
+			set { targetImage = value; }
+		}
 
 		public bool IsInteractable () { return interactable && enabled; }
 
