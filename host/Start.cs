@@ -100,6 +100,14 @@ public static class Start
 		Make<LoadManager> ("LoadManager");
 	}
 
+	static TextLocalizer Localized (string name, Transform parent, string key)
+	{
+		var localizer = Make<TextLocalizer> (name, parent);
+		localizer.LocalizerKey = key;
+		localizer.Text = localizer.gameObject.AddComponent<Text> ();
+		return localizer;
+	}
+
 	static LanguageNameCodePair Language (string unityName, string name, string code, string iso)
 	{
 		return new LanguageNameCodePair { UnityLanguageName = unityName, LanguageName = name, LanguageCode = code, ISOLanguageCode = iso, Released = true };
@@ -148,7 +156,13 @@ public static class Start
 		lobby.ProjectPanel = lobby.ProjectPanels.gameObject;
 		lobby.LobbyVideo = Make<LobbyVideo> ("LobbyVideo", lobby.transform);
 
-		Make<StartupManager> ("StartupManager");
+		lobby.NewProject = Make<Button> ("NewProject", lobby.transform);
+		Localized ("NewProjectLabel", lobby.NewProject.transform, "LobbyNewProject");
+
+		var eula = Make<StartupManager> ("StartupManager", canvas.transform);
+		eula.SubmitButton = Make<Button> ("SubmitButton", eula.transform);
+		Localized ("AcceptLabel", eula.SubmitButton.transform, "StartupEulaAccept");
+		Make<TextVersionAppender> ("VersionLabel", eula.transform).TextLocalizer = Localized ("VersionText", eula.transform, "AppVersion");
 		Make<AppUpdateManager> ("AppUpdateManager");
 
 		var languageButtons = Make<LobbyLanguageButtonManager> ("LanguageButtons", lobby.transform);

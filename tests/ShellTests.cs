@@ -1,7 +1,11 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using Managers;
+using UI;
+using UI.Lobby;
 using Xunit;
 
 public class ShellTests
@@ -13,9 +17,8 @@ public class ShellTests
 		Harness.Start ();
 		Assert.Equal (ApplicationMode.Startup, AppManager.Instance.ApplicationMode);
 		Assert.NotNull (TopBar.Instance);
-		Assert.True (Harness.Logged ("Arrived at: Golden Code"));
 		StartupManager eula = Harness.Find<StartupManager> ();
-		Assert.NotNull (eula);
+		Assert.Equal ("I accept the licence agreement", eula.SubmitButton.GetComponentInChildren<Text> ().text);
 
 		eula.OnSubmitButton ();
 		Harness.Frames (2);
@@ -26,5 +29,49 @@ public class ShellTests
 		Harness.Start ();
 		Assert.Equal (ApplicationMode.Lobby, AppManager.Instance.ApplicationMode);
 		Assert.False (Harness.Find<StartupManager> ());
+	}
+
+	[Fact]
+	public void AnalyticsEventsAreLoggedWithTheirKeysAndValues ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
+		Harness.Find<StartupManager> ().OnSubmitButton ();
+		Harness.Frames (1);
+		Assert.True (Harness.Logged ("Arrived at: Lobby"));
+		AnalyticsLogger.Instance.LogApplicationEvent ("Export", new[] { "Format", "Pages" }, new[] { "PDF", "3" });
+		Assert.True (Harness.Logged ("Export:Keys:Format,Pages:Values:PDF,3"));
+	}
+
+	[Fact]
+	public void ChoosingALanguageRelabelsTheAppKeepsTheChoiceAndTellsThePage ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
+		Harness.Find<StartupManager> ().OnSubmitButton ();
+		Harness.Frames (2);
+		GameObject german = Harness.Find<LobbyLanguageButtonManager> ().transform.Find ("Deutsch").gameObject;
+
+		ExecuteEvents.Execute (german.GetComponent<LanguageButton> ().Button.gameObject, new PointerEventData (EventSystem.current), ExecuteEvents.pointerClickHandler);
+		Harness.Frames (2);
+		Text label = LobbyManager.Instance.NewProject.GetComponentInChildren<Text> ();
+		Assert.Equal ("Neues Projekt", label.text);
+		Assert.Contains (" ✓ Deutsch", german.GetComponent<LanguageButton> ().Text.text);
+		Assert.Equal ("Deutsch", PlayerPrefs.GetString ("LanguageName"));
+		Assert.Contains ("unityEmitMessage('LanguageChange', 'de_de')", Harness.Find<UWKWebView> ().EvaluatedScripts);
+
+		Harness.Start ();
+		Assert.Equal ("Neues Projekt", LobbyManager.Instance.NewProject.GetComponentInChildren<Text> ().text);
+	}
+
+	[Fact]
+	public void ALanguageWithoutItsFileFallsBackToTheDefaultStrings ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
+		LanguageManager.Instance.SetSelectedLanguage ("Svenska", "sv_se");
+		Harness.Frames (1);
+		Assert.Equal ("I accept the licence agreement", Harness.Find<StartupManager> ().SubmitButton.GetComponentInChildren<Text> ().text);
+		Assert.Equal ("LOCALIZATION_ID_NOT_FOUND_Svenska_NoSuchKey", LanguageManager.Instance.GetLocalizedText ("NoSuchKey").Value);
 	}
 }

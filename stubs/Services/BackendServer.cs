@@ -17,6 +17,9 @@ public sealed class BackendServer : IDisposable
 
 	public int Port { get; private set; }
 
+	/// <summary>While this is reset, replies wait, as they would from a slow distant server.</summary>
+	public readonly ManualResetEventSlim Replying = new ManualResetEventSlim (true);
+
 	public BackendServer (string settingsFile, int port = 0)
 	{
 		this.settingsFile = settingsFile;
@@ -47,7 +50,7 @@ public sealed class BackendServer : IDisposable
 			} catch (Exception) {
 				return;
 			}
-			Answer (context);
+			ThreadPool.QueueUserWorkItem (_ => { Replying.Wait (); Answer (context); });
 		}
 	}
 

@@ -345,7 +345,7 @@ namespace UnityEngine
 		static object Remap (object value, Dictionary<Object, Object> map)
 		{
 			if (value is Object o) return map.TryGetValue (o, out Object m) ? m : o;
-			if (value is Array arr && arr.GetType ().GetElementType () is Type et && (typeof (Object).IsAssignableFrom (et) || et.IsValueType || et == typeof (string))) {
+			if (value is Array arr && arr.GetType ().GetElementType () is Type et) {
 				Array na = Array.CreateInstance (et, arr.Length);
 				for (int i = 0; i < arr.Length; i++) na.SetValue (Remap (arr.GetValue (i), map), i);
 				return na;
@@ -354,6 +354,14 @@ namespace UnityEngine
 				IList nl = (IList)Activator.CreateInstance (value.GetType ());
 				foreach (object item in list) nl.Add (Remap (item, map));
 				return nl;
+			}
+			Type vt = value?.GetType ();
+			if (vt != null && vt.IsClass && vt.IsSerializable && !(value is string) && !(value is Delegate) && vt.GetConstructor (Type.EmptyTypes) != null) {
+				object copy = Activator.CreateInstance (vt);
+				for (Type t = vt; t != null && t != typeof (object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsInitOnly && f.GetCustomAttribute<NonSerializedAttribute> () == null) f.SetValue (copy, Remap (f.GetValue (value), map));
+				return copy;
 			}
 			return value;
 		}
