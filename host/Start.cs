@@ -168,6 +168,12 @@ public static class Start
 		var languageButtons = Make<LobbyLanguageButtonManager> ("LanguageButtons", lobby.transform);
 		languageButtons.LanguageButtonPrefab = Prefab ("LanguageButton", typeof (LanguageButton));
 
+		var programming = Make<ProgrammingCanvas> ("ProgrammingCanvas", canvas.transform);
+		programming.Canvas = canvas;
+		Make<CaptureToolPane> ("CaptureToolPane", canvas.transform);
+		Make<MicrophoneController> ("MicrophoneController");
+		Make<SelectionHighlighter> ("SelectionHighlighter", canvas.transform);
+
 		var hub = new GameObject ("LEGODeviceManager");
 		hub.AddComponent<LEGODeviceManager> ();
 		hub.AddComponent<LEGODeviceCallbacks> ();

@@ -11,12 +11,24 @@ using Xunit;
 public class ShellTests
 {
 	[Fact]
-	public void StartShowsTheEulaThenTheLobbyOnceAccepted ()
+	public void StartBringsTheAppUpInStartupModeWithItsManagers ()
 	{
 		Harness.FreshUser ();
 		Harness.Start ();
 		Assert.Equal (ApplicationMode.Startup, AppManager.Instance.ApplicationMode);
+		Assert.NotNull (AppManager.Instance.ExecutionEngine);
+		Assert.NotNull (AppManager.Instance.SnapRuleManager);
+		Assert.NotNull (AppManager.Instance.LEGODeviceManager);
 		Assert.NotNull (TopBar.Instance);
+		Assert.EndsWith ("html_content/index.html", Harness.Find<UWKWebView> ().URL);
+		Assert.False (Harness.Logged ("Exception"));
+	}
+
+	[Fact]
+	public void AcceptingTheEulaShowsTheLobbyAndIsRemembered ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
 		StartupManager eula = Harness.Find<StartupManager> ();
 		Assert.Equal ("I accept the licence agreement", eula.SubmitButton.GetComponentInChildren<Text> ().text);
 

@@ -146,12 +146,14 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> values;
+		static string loadedFrom;
 
 		static string FilePath { get { return Path.Combine (Application.persistentDataPath, "PlayerPrefs.txt"); } }
 
 		internal static void Load ()
 		{
 			values = new Dictionary<string, string> ();
+			loadedFrom = FilePath;
 			if (!File.Exists (FilePath)) return;
 			foreach (string line in File.ReadAllLines (FilePath)) {
 				int tab = line.IndexOf ('\t');
@@ -159,7 +161,7 @@ namespace UnityEngine
 			}
 		}
 
-		static Dictionary<string, string> Values { get { if (values == null) Load (); return values; } }
+		static Dictionary<string, string> Values { get { if (values == null || loadedFrom != FilePath) Load (); return values; } }
 
 		public static void Save ()
 		{
