@@ -23,7 +23,9 @@ public class AVProWindowsMediaMovie : MonoBehaviour
 
 	public bool LoadMovie (bool showErrors)
 	{
+		// The folder comes from a Windows-style path that lost its root; it is taken from the file system's root.
 		string path = Path.Combine (_folder ?? string.Empty, _filename ?? string.Empty);
+		if (!Path.IsPathRooted (path)) path = "/" + path;
 		if (!File.Exists (path)) {
 			if (showErrors) Debug.LogError ("[AVProWindowsMedia] Movie not found at " + path);
 			return false;

@@ -7,7 +7,9 @@ public static class OpenInFileBrowser
 {
 	public static void Open (string path)
 	{
+		// A file URI loses its third slash to the Windows-style path; the path is then from the file system's root.
 		string local = PrefixManager.FileURIToPath (path);
+		if (!Path.IsPathRooted (local)) local = "/" + local;
 		if (File.Exists (local) || Directory.Exists (local)) Debug.Log ("Opened in the shell: " + local);
 		else Debug.LogError ("Nothing to open at " + local);
 	}

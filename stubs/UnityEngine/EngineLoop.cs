@@ -156,7 +156,7 @@ namespace UnityEngine
 		/// <summary>Calls a message method by name, at any access level, as the engine does; logs what it throws.</summary>
 		public static object Invoke (object target, string name, object arg)
 		{
-			MethodInfo m = FindMethod (target.GetType (), name, arg == null ? 0 : 1) ?? (arg == null ? FindMethod (target.GetType (), name, 1) : FindMethod (target.GetType (), name, 0));
+			MethodInfo m = FindMethod (target.GetType (), name, arg == null ? 0 : 1) ?? (arg == null ? null : FindMethod (target.GetType (), name, 0));
 			if (m == null) return null;
 			object[] args = m.GetParameters ().Length == 0 ? null : new[] { arg };
 			try {
@@ -361,11 +361,17 @@ namespace UnityEngine
 				if (Live (mb) && mb.started) Invoke (mb, message, null);
 		}
 
-		/// <summary>Runs frames until Application.Quit, at about 60 frames a second.</summary>
+		/// <summary>Runs frames until Application.Quit, at about 60 frames a second; Ctrl+C closes the window.</summary>
 		public static void Run ()
 		{
+			bool closing = false;
+			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; closing = true; };
 			var clock = System.Diagnostics.Stopwatch.StartNew ();
 			while (!quitRequested) {
+				if (closing) {
+					closing = false;
+					Application.Quit ();
+				}
 				Frame ();
 				int wait = (int)(frameCount * 1000f / 60f - clock.ElapsedMilliseconds);
 				if (wait > 0) Thread.Sleep (wait);
