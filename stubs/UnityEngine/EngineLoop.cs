@@ -75,7 +75,7 @@ namespace UnityEngine
 					if ((!f.IsPublic && f.GetCustomAttribute<SerializeField> () == null) || f.IsInitOnly) continue;
 					Type ft = f.FieldType;
 					object value = f.GetValue (target);
-					if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsSerializable && ft.Assembly != typeof (Object).Assembly) {
+					if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsDefined (typeof (SerializableAttribute), false) && ft.Assembly != typeof (Object).Assembly) {
 						WireFields (value, ft, parent);
 						f.SetValue (target, value);
 						continue;
@@ -89,7 +89,7 @@ namespace UnityEngine
 						value = "";
 					} else if (ft.IsArray) {
 						value = Array.CreateInstance (ft.GetElementType (), 0);
-					} else if (ft.IsGenericType && ft.GetGenericTypeDefinition () == typeof (List<>) || (!typeof (Object).IsAssignableFrom (ft) && ft.IsClass && ft.IsSerializable && ft.GetConstructor (Type.EmptyTypes) != null && !typeof (Delegate).IsAssignableFrom (ft))) {
+					} else if (ft.IsGenericType && ft.GetGenericTypeDefinition () == typeof (List<>) || (!typeof (Object).IsAssignableFrom (ft) && ft.IsClass && ft.IsDefined (typeof (SerializableAttribute), false) && ft.GetConstructor (Type.EmptyTypes) != null && !typeof (Delegate).IsAssignableFrom (ft))) {
 						value = Activator.CreateInstance (ft);
 						if (!ft.IsGenericType && ft.Assembly != typeof (Object).Assembly) WireFields (value, ft, parent);
 					}

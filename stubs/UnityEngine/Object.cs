@@ -300,6 +300,7 @@ namespace UnityEngine
 			GameObject root = original is Component rc ? rc.gameObject : (GameObject)original;
 			var map = new Dictionary<Object, Object> ();
 			GameObject copy = CopyTree (root, null, map);
+			copy.name = root.name + "(Clone)";
 			foreach (var pair in map)
 				if (pair.Key is Component) CopyFields ((Component)pair.Key, (Component)pair.Value, map);
 			if (position.HasValue) copy.transform.position = position.Value;
@@ -356,7 +357,7 @@ namespace UnityEngine
 				return nl;
 			}
 			Type vt = value?.GetType ();
-			if (vt != null && vt.IsClass && vt.IsSerializable && !(value is string) && !(value is Delegate) && vt.GetConstructor (Type.EmptyTypes) != null) {
+			if (vt != null && vt.IsClass && vt.IsDefined (typeof (SerializableAttribute), false) && !(value is string) && !(value is Delegate) && vt.GetConstructor (Type.EmptyTypes) != null) {
 				object copy = Activator.CreateInstance (vt);
 				for (Type t = vt; t != null && t != typeof (object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
