@@ -1,6 +1,6 @@
 // Stand-in for the embedded web view plug-in (a browser engine, not rebuilt here). It keeps the page URL,
 // its size and whether it is shown, reports a load as finished at once, and records the scripts it is
-// asked to run; page messages reach the project through JSMessageReceived, as the real view raises them.
+// asked to run.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -52,18 +52,6 @@ public class UWKWebView : MonoBehaviour
 	{
 		EvaluatedScripts.Add (javascript);
 		if (requiresCallback && AsyncJSEvaludateCallback != null) AsyncJSEvaludateCallback (string.Empty);
-	}
-
-	/// <summary>Delivers a message from the page, as the page's script would send it.</summary>
-	public void ReceiveMessage (string message, string json, Dictionary<string, object> values)
-	{
-		if (JSMessageReceived != null) JSMessageReceived (this, message, json, values);
-	}
-
-	/// <summary>Hands the result of an evaluated script back, as the browser would when it is done.</summary>
-	public static void ReturnScriptResult (string value)
-	{
-		if (AsyncJSEvaludateCallback != null) AsyncJSEvaludateCallback (value);
 	}
 
 	public void Show () { Visible = true; }

@@ -184,18 +184,15 @@ namespace UnityEngine
 		public bool loop;
 		float startedAt = -1;
 
-		/// <summary>Clips played anywhere, newest last, so a test can tell what would be heard.</summary>
-		public static readonly System.Collections.Generic.List<AudioClip> Played = new System.Collections.Generic.List<AudioClip> ();
-
 		public bool isPlaying { get { return startedAt >= 0 && clip != null && (loop || Time.time - startedAt < clip.length); } }
 
 		public float time { get { return isPlaying ? (Time.time - startedAt) % Math.Max (clip.length, 1e-6f) : 0; } }
 
-		public void Play () { startedAt = Time.time; if (clip != null) Played.Add (clip); }
+		public void Play () { startedAt = Time.time; }
 
 		public void Stop () { startedAt = -1; }
 
-		public static void PlayClipAtPoint (AudioClip clip, Vector3 position) { if (clip != null) Played.Add (clip); }
+		public static void PlayClipAtPoint (AudioClip clip, Vector3 position) { }
 	}
 
 	public static class Microphone

@@ -241,10 +241,9 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; set; }
 		public static bool mousePresent { get { return true; } }
 		public static int touchCount { get { return 0; } }
-		internal static readonly HashSet<int> buttonsUp = new HashSet<int> ();
 
 		public static Touch GetTouch (int index) { throw new ArgumentOutOfRangeException (nameof (index)); }
-		public static bool GetMouseButtonUp (int button) { return buttonsUp.Contains (button); }
+		public static bool GetMouseButtonUp (int button) { return false; }
 	}
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }
