@@ -3,6 +3,7 @@
  * whether the hub sends notifications at all. Read from the SDK's JSON, and written back to it.
  */
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace ZenvaRio
 {
@@ -35,7 +36,7 @@ namespace ZenvaRio
                 { "DeltaInterval", DeltaInterval },
                 { "NotificationsEnabled", NotificationsEnabled }
             };
-            return JSONSerializer.JSONNodeToString(JSONSerializer.ConvertDictionaryToJSONNode(data));
+            return JsonConvert.SerializeObject(data);
         }
     }
 }
