@@ -25,9 +25,6 @@ namespace UnityEngine
 		internal static float time, deltaTime = 1f / 60f;
 		static bool endOfFramePhase;
 
-		/// <summary>True once Application.Quit went through.</summary>
-		public static bool HasQuit { get { return quitRequested; } }
-
 		internal static IEnumerable<GameObject> Objects { get { return objects.Where (g => !g.destroyed && !g.isAsset).ToArray (); } }
 
 		/// <summary>Objects made inside <paramref name="build"/> are assets (prefabs): never woken, updated or found.</summary>
