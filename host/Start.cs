@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using Managers;
 using UI;
 using UI.Lobby;
@@ -45,6 +46,16 @@ public static class Start
 	static GameObject Prefab (string name, params Type[] components)
 	{
 		return EngineLoop.Asset (() => new GameObject (name, new[] { typeof (RectTransform) }.Concat (components).ToArray ()));
+	}
+
+	/// <summary>A prefab whose root holds T; <paramref name="setup"/> sets what the editor's wiring does not.</summary>
+	static GameObject Prefab<T> (Action<T> setup, params Type[] more) where T : Component
+	{
+		return EngineLoop.Asset (() => {
+			GameObject prefab = Prefab (typeof (T).Name, new[] { typeof (T) }.Concat (more).ToArray ());
+			setup (prefab.GetComponent<T> ());
+			return prefab;
+		});
 	}
 
 	static T[] Children<T> (Transform parent, string name, int count) where T : Component
@@ -113,6 +124,13 @@ public static class Start
 		return new LanguageNameCodePair { UnityLanguageName = unityName, LanguageName = name, LanguageCode = code, ISOLanguageCode = iso, Released = true };
 	}
 
+	static void Trigger (GameObject target, EventTriggerType type, UnityEngine.Events.UnityAction<BaseEventData> call)
+	{
+		var entry = new EventTrigger.Entry { eventID = type };
+		entry.callback.AddListener (call);
+		(target.GetComponent<EventTrigger> () ?? target.AddComponent<EventTrigger> ()).triggers.Add (entry);
+	}
+
 	static void MainScene ()
 	{
 		var app = Make<AppManager> ("AppManager");
@@ -122,7 +140,7 @@ public static class Start
 		app.InstructionBlockViewFactoryPrefab = Prefab ("InstructionBlockViewFactory", typeof (Views.InstructionBlockViewFactory));
 		app.ParameterBlockViewFactoryPrefab = Prefab ("ParameterBlockViewFactory", typeof (Views.ParameterBlockViewFactory));
 		app.CommentBlockViewFactoryPrefab = Prefab ("CommentBlockViewFactory", typeof (Views.CommentBlockViewFactory));
-		app.PaletteViewFactoryPrefab = Prefab ("PaletteViewFactory", typeof (Views.PaletteViewFactory));
+		app.PaletteViewFactoryPrefab = Prefab<Views.PaletteViewFactory> (factory => factory.PaletteViewPrefab = Prefab ("PaletteView", typeof (Views.PaletteView), typeof (LayoutElement)));
 		app.GhostViewManagerPrefab = Prefab ("GhostViewManager", typeof (GhostViewManager));
 		app.DispatcherPrefab = Prefab ("Dispatcher", typeof (Execution.Dispatcher));
 		app.AudioManagerPrefab = Prefab ("AudioManager", typeof (AudioManager));
@@ -173,6 +191,27 @@ public static class Start
 		Make<CaptureToolPane> ("CaptureToolPane", canvas.transform);
 		Make<MicrophoneController> ("MicrophoneController");
 		Make<SelectionHighlighter> ("SelectionHighlighter", canvas.transform);
+
+		// The bottom panels: the palette and the connection centre with a panel for each connected hub.
+		GameObject detectedDevice = Prefab<DetectedDevice> (row => {
+			row.DeviceNameInput.onValueChange.AddListener (row.OnChangeValue);
+			row.DeviceNameInput.onEndEdit.AddListener (row.EndEdit);
+			row.DisconnectDeviceButton.onClick.AddListener (row.ConnectDisconnectButtonPressed);
+			row.ConnectedCheckButton.onClick.AddListener (row.ConnectedCheckButtonPressed);
+			Trigger (row.gameObject, EventTriggerType.PointerDown, row.PointerDown);
+			Trigger (row.gameObject, EventTriggerType.PointerUp, row.PointerUp);
+		}, typeof (LayoutElement));
+		GameObject hubList = Prefab<HubDialogPanel> (list => {
+			list.DetectedDevicePrefab = detectedDevice;
+			list.ScrollRect.content = Make<RectTransform> ("Content", list.ScrollRect.transform);
+		});
+		var panels = Make<PanelContainer> ("PanelContainer", canvas.transform);
+		panels.PalettePanel = Prefab<PalettePanel> (palette => palette.GetComponent<CustomScrollRect> ().content.gameObject.AddComponent<HorizontalLayoutGroup> (), typeof (CustomScrollRect));
+		panels.ConnectionCenterPanel = Prefab<ConnectionCenterPanel> (center => {
+			center.HubDialogContainer = Prefab<UI.Dialogs.HubDialogContainer> (dialog => dialog.HubDialogPanelPrefab = hubList);
+			center.ConnectedHubPanelPrefab = Prefab<ConnectedHubPanel> (hubPanel => { });
+			center.ConnectPanelButton.onClick.AddListener (center.DisplayConnectionDialog);
+		});
 
 		var hub = new GameObject ("LEGODeviceManager");
 		hub.AddComponent<LEGODeviceManager> ();

@@ -25,9 +25,26 @@ public static class Harness
 	public static void Start ()
 	{
 		lock (Debug.History) Debug.History.Clear ();
+		ResetSingletons ();
 		global::Start.Boot ();
 		Assert.True (EngineLoop.RunUntil (() => AppManager.Instance && !UnityEngine.Object.FindObjectOfType<LoadManager> ()), "the main scene did not load");
 		Frames (3);
+	}
+
+	/// <summary>A new process would start with no plain-C# singletons: the program's lazy ones are dropped.</summary>
+	static void ResetSingletons ()
+	{
+		foreach (Type type in typeof (AppManager).Assembly.GetTypes ().Where (t => !typeof (UnityEngine.Object).IsAssignableFrom (t)))
+			foreach (var field in type.GetFields (System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where (f => f.FieldType == type && !f.IsInitOnly))
+				field.SetValue (null, null);
+	}
+
+	/// <summary>A tap as the event system delivers it: pointer down, then pointer up, on the object.</summary>
+	public static void Tap (GameObject target)
+	{
+		var data = new UnityEngine.EventSystems.PointerEventData (UnityEngine.EventSystems.EventSystem.current);
+		UnityEngine.EventSystems.ExecuteEvents.Execute (target, data, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+		UnityEngine.EventSystems.ExecuteEvents.Execute (target, data, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
 	}
 
 	public static void Frames (int count)

@@ -102,10 +102,11 @@ namespace Hardware
 					break;
 			}
 			
-			if (this.connectionCenter == null) {
+			UI.Panels.IConnectionCenter center = this.connectionCenter ?? UI.ConnectionCenterPanel.Instance;
+			if (center == null) {
 				return null;
 			}
-			return this.connectionCenter.GetDeviceAtHubIndex(result);
+			return center.GetDeviceAtHubIndex(result);
 		}
 		
 		public override int GetHashCode() 

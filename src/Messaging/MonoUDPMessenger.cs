@@ -18,13 +18,14 @@ namespace Messaging
             // Define a UDP client to receive messages and bind to the receivePort
             this.receivePort = receivePort;
             this.messengerDelegate = messengerDelegate;
-            ReceiverUdpClient = new UdpClient(receivePort);
+            ReceiverUdpClient = new UdpClient();
             SenderUdpClient = new UdpClient();
             ReceiveEndPoint = new IPEndPoint(IPAddress.Broadcast, receivePort);
 
 			// enable socket reuse to make it possible to have Unity players and the Editor to run at the same time
 			//Assumption is that app is stopped AND any it's threads are done before this function is called, if in the editor
 			ReceiverUdpClient.Client.SetSocketOption (SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+			ReceiverUdpClient.Client.Bind (new IPEndPoint (IPAddress.Any, receivePort));
 			ReceiverUdpClient.EnableBroadcast = true;
 			SenderUdpClient.Client.SetSocketOption (SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			SenderUdpClient.EnableBroadcast = true;
@@ -62,7 +63,9 @@ namespace Messaging
         {
             if (ReceiverUdpClient != null)
             {
-                byte[] data = ReceiverUdpClient.EndReceive(ar, ref ReceiveEndPoint);
+                byte[] data;
+                try { data = ReceiverUdpClient.EndReceive(ar, ref ReceiveEndPoint); }
+                catch (ObjectDisposedException) { return; } // the socket was closed while a receive was pending
                 if (messengerDelegate != null)
                 {
                     messengerDelegate.DidReceiveData(data);

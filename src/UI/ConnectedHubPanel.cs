@@ -48,6 +48,8 @@ namespace UI
                 if(device != null)
                 {
                     device.RegisterDelegate(this);
+                    foreach (ILEGOService service in device.Services)
+                        DidAddService(device, service);
                 }
             }
         }

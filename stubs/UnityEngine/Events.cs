@@ -16,6 +16,15 @@ namespace UnityEngine.Events
 
 		public void RemoveAllListeners () { listeners.Clear (); }
 
+		/// <summary>A clone's copy: the persistent calls (methods of engine objects), aimed at the clone's objects.</summary>
+		internal UnityEventBase Copy (Func<Object, Object> remap)
+		{
+			var copy = (UnityEventBase)Activator.CreateInstance (GetType ());
+			foreach (Delegate d in listeners)
+				if (d.Target is Object target) copy.listeners.Add (Delegate.CreateDelegate (d.GetType (), remap (target), d.Method));
+			return copy;
+		}
+
 		protected void InvokeAll (params object[] args)
 		{
 			foreach (Delegate d in listeners.ToArray ()) d.DynamicInvoke (args);

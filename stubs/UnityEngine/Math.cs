@@ -194,6 +194,7 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys = new Keyframe[0];
 
+		public AnimationCurve () { }
 		public AnimationCurve (params Keyframe[] keys) { this.keys = keys; }
 
 		public float Evaluate (float t)

@@ -346,6 +346,7 @@ namespace UnityEngine
 		static object Remap (object value, Dictionary<Object, Object> map)
 		{
 			if (value is Object o) return map.TryGetValue (o, out Object m) ? m : o;
+			if (value is Events.UnityEventBase ev) return ev.Copy (t => map.TryGetValue (t, out Object m) ? m : t);
 			if (value is Array arr && arr.GetType ().GetElementType () is Type et) {
 				Array na = Array.CreateInstance (et, arr.Length);
 				for (int i = 0; i < arr.Length; i++) na.SetValue (Remap (arr.GetValue (i), map), i);

@@ -123,6 +123,7 @@ namespace Hardware.Sensors
 		
 
 		public void DidConnectoToDevice(ILEGODevice legoDevice) {
+			legoDevice.RegisterDelegate(this);
 		}
 
 		public void DidChangeState(ILEGODevice legoDevice, DeviceState oldState, DeviceState newState) {
