@@ -77,7 +77,9 @@ public static class Start
 
 	static Sprite BlankSprite (string name)
 	{
-		Sprite sprite = Sprite.Create (new Texture2D (64, 64), new Rect (0, 0, 64, 64), new Vector2 (0.5f, 0.5f));
+		// Blocks and parameters get room for their whitespace and colliders; every other picture is an icon.
+		int size = name.EndsWith ("Palette") || name.EndsWith ("Palette@2x") ? 64 : new[] { "Start", "Block", "Loop" }.Any (name.StartsWith) ? 160 : name.StartsWith ("Parameter") ? 96 : 64;
+		Sprite sprite = Sprite.Create (new Texture2D (size, size), new Rect (0, 0, size, size), new Vector2 (0.5f, 0.5f));
 		sprite.name = name;
 		return sprite;
 	}
@@ -124,10 +126,53 @@ public static class Start
 		return new LanguageNameCodePair { UnityLanguageName = unityName, LanguageName = name, LanguageCode = code, ISOLanguageCode = iso, Released = true };
 	}
 
-	static void Trigger (GameObject target, EventTriggerType type, UnityEngine.Events.UnityAction<BaseEventData> call)
+	/// <summary>A block: its view, dragging, snapping (where it has a ghost) and a body for its colliders.</summary>
+	static GameObject Block<T> (GameObject ghost, Action<T> setup) where T : Views.BlockView
+	{
+		return Prefab<T> (block => {
+			block.GhostPrefab = ghost;
+			((RectTransform)block.transform).pivot = Vector2.up;
+			block.GetComponent<DragAndDrop> ().BlockView = block;
+			if (ghost) block.gameObject.AddComponent<Snap> ();
+			block.LeftCollider.enabled = block.RightCollider.enabled = block.TopCollider.enabled = false;
+			setup (block);
+		}, typeof (DragAndDrop), typeof (Rigidbody2D));
+	}
+
+	static void InstructionBlock (Views.InstructionBlockView block, GameObject addressing)
+	{
+		block.HardwareAddressingViewPrefab = addressing;
+		block.LeftCollider.gameObject.AddComponent<Views.LeftCollider> ().ParentBlockView = block;
+		block.RightCollider.gameObject.AddComponent<Views.RightCollider> ().ParentBlockView = block;
+		block.StaticColliders2D = new Collider2D[] { StaticCollider (block, Make<BoxCollider2D> ("StaticCollider", block.transform), ColliderType.InstructionStatic) };
+		block.NormalBackgroundColor = Color.white;
+		block.ExecutionHighlightColor = new Color (1f, 0.9f, 0.5f, 1f);
+		block.InputField.onValueChange.AddListener (block.OnInputFieldChange);
+		block.InputField.onEndEdit.AddListener (block.OnInputFieldEnd);
+	}
+
+	/// <summary>The inside of a loop, right of its left bar (60 units wide on the 2x sprites).</summary>
+	static BoxCollider2D Inside (BoxCollider2D collider)
+	{
+		collider.transform.localPosition = new Vector3 (60, 0, 0);
+		collider.offset = new Vector2 (35, -60);
+		collider.size = new Vector2 (70, 100);
+		return collider;
+	}
+
+	static BoxCollider2D StaticCollider (Views.InstructionBlockView block, BoxCollider2D collider, ColliderType type)
+	{
+		var info = collider.gameObject.AddComponent<ColliderInfo> ();
+		info.ColliderType = type;
+		info.Collider2D = collider;
+		info.InstructionBlockView = block;
+		return collider;
+	}
+
+	static void Trigger (GameObject target, EventTriggerType type, Delegate call)
 	{
 		var entry = new EventTrigger.Entry { eventID = type };
-		entry.callback.AddListener (call);
+		entry.callback.AddPersistentListener (call);
 		(target.GetComponent<EventTrigger> () ?? target.AddComponent<EventTrigger> ()).triggers.Add (entry);
 	}
 
@@ -137,9 +182,33 @@ public static class Start
 		app.SnapRuleManagerPrefab = Prefab ("SnapRuleManager", typeof (SnapRuleManager));
 		app.ViewManagerPrefab = Prefab ("ViewManager", typeof (ViewManager));
 		app.InstructionViewFactoryPrefab = Prefab ("InstructionViewFactory", typeof (Views.InstructionViewFactory));
-		app.InstructionBlockViewFactoryPrefab = Prefab ("InstructionBlockViewFactory", typeof (Views.InstructionBlockViewFactory));
-		app.ParameterBlockViewFactoryPrefab = Prefab ("ParameterBlockViewFactory", typeof (Views.ParameterBlockViewFactory));
-		app.CommentBlockViewFactoryPrefab = Prefab ("CommentBlockViewFactory", typeof (Views.CommentBlockViewFactory));
+		GameObject ghost = Prefab ("Ghost", typeof (Views.Ghosts.GhostView), typeof (Image));
+		GameObject addressing = Prefab<Views.HardwareAddressingView> (grid => {
+			Make<VerticalLayoutGroup> ("Grid", grid.transform);
+			Trigger (grid.gameObject, EventTriggerType.PointerDown, (UnityEngine.Events.UnityAction<BaseEventData>)grid.OnPointerDown);
+		});
+		app.InstructionBlockViewFactoryPrefab = Prefab<Views.InstructionBlockViewFactory> (factory => {
+			factory.InstructionBlockViewPrefab = Block<Views.InstructionBlockView> (ghost, block => InstructionBlock (block, addressing));
+			factory.LoopInstructionBlockViewPrefab = Block<Views.LoopBlockView> (ghost, loop => {
+				InstructionBlock (loop, addressing);
+				loop.InnerCollider = Inside (Make<BoxCollider2D> ("InnerCollider", loop.transform));
+				loop.InnerCollider.gameObject.AddComponent<Views.LoopInnerCollider> ().ParentBlockView = loop;
+				loop.InnerCollider.enabled = false;
+				loop.TopStaticCollider.offset = new Vector2 (80, -20);
+				loop.TopStaticCollider.size = new Vector2 (160, 40);
+				loop.StaticColliders2D = new Collider2D[] { StaticCollider (loop, loop.TopStaticCollider, ColliderType.LoopRightStatic), StaticCollider (loop, Inside (Make<BoxCollider2D> ("InsideCollider", loop.transform)), ColliderType.LoopInsideStatic) };
+			});
+		});
+		app.ParameterBlockViewFactoryPrefab = Prefab<Views.ParameterBlockViewFactory> (factory => factory.ParameterBlockViewPrefab = Block<Views.ParameterBlockView> (ghost, parameter => {
+			parameter.HardwareAddressingViewPrefab = addressing;
+			parameter.TopCollider.gameObject.AddComponent<Views.TopCollider> ().ParentBlockView = parameter;
+			parameter.InputField.onValueChange.AddListener (parameter.OnChangeValue);
+			parameter.InputField.onEndEdit.AddListener (parameter.OnInputTextEndEdit);
+		}));
+		app.CommentBlockViewFactoryPrefab = Prefab<Views.CommentBlockViewFactory> (factory => factory.CommentBlockViewPrefab = Block<Views.CommentBlockView> (null, comment => {
+			comment.InputField.onValueChange.AddListener (comment.OnChangeValue);
+			comment.InputField.onEndEdit.AddListener (comment.EndEdit);
+		}));
 		app.PaletteViewFactoryPrefab = Prefab<Views.PaletteViewFactory> (factory => factory.PaletteViewPrefab = Prefab ("PaletteView", typeof (Views.PaletteView), typeof (LayoutElement)));
 		app.GhostViewManagerPrefab = Prefab ("GhostViewManager", typeof (GhostViewManager));
 		app.DispatcherPrefab = Prefab ("Dispatcher", typeof (Execution.Dispatcher));
@@ -151,6 +220,7 @@ public static class Start
 
 		var canvas = Make<Canvas> ("Canvas");
 		canvas.tag = TagManager.PaletteCanvas;
+		canvas.transform.position = new Vector3 (Screen.width / 2, Screen.height / 2, 0);
 		((RectTransform)canvas.transform).sizeDelta = new Vector2 (Screen.width, Screen.height);
 		Make<ScreenResolutionManager> ("ScreenResolutionManager");
 
@@ -188,6 +258,32 @@ public static class Start
 
 		var programming = Make<ProgrammingCanvas> ("ProgrammingCanvas", canvas.transform);
 		programming.Canvas = canvas;
+		programming.canvasRectTransform = (RectTransform)canvas.transform;
+		var scroll = Make<CanvasScrollRect> ("CanvasScrollRect", programming.transform);
+		var content = Make<UI.CanvasInput.CanvasContentSizeManager> ("Content", scroll.transform);
+		scroll.content = (RectTransform)content.transform;
+		content.CanvasScrollRect = scroll;
+		content.Canvas = content.viewRectTransform = (RectTransform)canvas.transform;
+		foreach (Button edge in new[] { content.LeftScrollButton = Make<Button> ("LeftScrollButton", canvas.transform), content.RightScrollButton = Make<Button> ("RightScrollButton", canvas.transform), content.TopScrollButton = Make<Button> ("TopScrollButton", canvas.transform), content.BottomScrollButton = Make<Button> ("BottomScrollButton", canvas.transform) })
+			edge.onClick.AddListener (edge == content.LeftScrollButton ? content.ScrollLeft : edge == content.RightScrollButton ? (UnityEngine.Events.UnityAction)content.ScrollRight : edge == content.TopScrollButton ? content.ScrollUp : content.ScrollDown);
+		programming.Content = content.gameObject;
+		programming.GhostContainer = Make<RectTransform> ("GhostContainer", content.transform).gameObject;
+		Make<DeletionCanvas> ("DeletionCanvas", canvas.transform);
+
+		// The parameter editors: number keys, colours, pictures, sounds and the text format bar.
+		var adorners = Make<AdornerManager> ("AdornerManager", canvas.transform);
+		adorners.NumericalKeyboardPrefab = Prefab<NumericalKeyboardPanel> (keyboard => {
+			foreach (string key in "0123456789".Select (c => c.ToString ()).Concat (new[] { "KeyboardDelete" }))
+				Make<Button> (key, keyboard.Content).onClick.AddPersistentListener ((UnityEngine.Events.UnityAction<string>)keyboard.ButtonClicked, key);
+		});
+		adorners.ColorPalettePrefab = Prefab<ColorKeyboardPanel> (colours => colours.ButtonPrefab = Prefab<Button> (button => Make<Text> ("Text", button.transform), typeof (Image)));
+		GameObject picture = Prefab<DisplayBackgroundPictureView> (view => { }, typeof (LayoutElement));
+		adorners.PicturePalettePrefab = Prefab<PictureAdornerPanel> (pictures => pictures.DisplayPicture = (RectTransform)picture.transform);
+		adorners.AudioPreviewPrefab = Prefab<AudioPreviewAdornerPanel> (sounds => sounds.DisplayPicture = (RectTransform)picture.transform);
+		adorners.FormatAdornerPrefab = Prefab<FormatAdorner> (format => {
+			foreach (string button in new[] { "textsizesmall", "textsizemedium", "textsizelarge", "textalignleft", "textaligncenter", "textalignright", "textcolorblack", "textcolorred", "textcolorblue" })
+				Make<Image> (button, format.Content);
+		}, typeof (Image));
 		Make<CaptureToolPane> ("CaptureToolPane", canvas.transform);
 		Make<MicrophoneController> ("MicrophoneController");
 		Make<SelectionHighlighter> ("SelectionHighlighter", canvas.transform);
@@ -198,15 +294,22 @@ public static class Start
 			row.DeviceNameInput.onEndEdit.AddListener (row.EndEdit);
 			row.DisconnectDeviceButton.onClick.AddListener (row.ConnectDisconnectButtonPressed);
 			row.ConnectedCheckButton.onClick.AddListener (row.ConnectedCheckButtonPressed);
-			Trigger (row.gameObject, EventTriggerType.PointerDown, row.PointerDown);
-			Trigger (row.gameObject, EventTriggerType.PointerUp, row.PointerUp);
+			Trigger (row.gameObject, EventTriggerType.PointerDown, (UnityEngine.Events.UnityAction<BaseEventData>)row.PointerDown);
+			Trigger (row.gameObject, EventTriggerType.PointerUp, (UnityEngine.Events.UnityAction<BaseEventData>)row.PointerUp);
 		}, typeof (LayoutElement));
 		GameObject hubList = Prefab<HubDialogPanel> (list => {
 			list.DetectedDevicePrefab = detectedDevice;
 			list.ScrollRect.content = Make<RectTransform> ("Content", list.ScrollRect.transform);
 		});
 		var panels = Make<PanelContainer> ("PanelContainer", canvas.transform);
-		panels.PalettePanel = Prefab<PalettePanel> (palette => palette.GetComponent<CustomScrollRect> ().content.gameObject.AddComponent<HorizontalLayoutGroup> (), typeof (CustomScrollRect));
+		panels.transform.localPosition = new Vector3 (0, 100 - Screen.height / 2, 0);
+		((RectTransform)panels.transform).sizeDelta = new Vector2 (Screen.width, 200);
+		panels.PalettePanel = Prefab<PalettePanel> (palette => {
+			((RectTransform)palette.transform).sizeDelta = new Vector2 (Screen.width, 200);
+			palette.GetComponent<CustomScrollRect> ().content.gameObject.AddComponent<HorizontalLayoutGroup> ();
+			Trigger (palette.gameObject, EventTriggerType.PointerDown, (UnityEngine.Events.UnityAction)palette.OnPointerDown);
+			Trigger (palette.gameObject, EventTriggerType.PointerUp, (UnityEngine.Events.UnityAction)palette.OnPointerUp);
+		}, typeof (CustomScrollRect));
 		panels.ConnectionCenterPanel = Prefab<ConnectionCenterPanel> (center => {
 			center.HubDialogContainer = Prefab<UI.Dialogs.HubDialogContainer> (dialog => dialog.HubDialogPanelPrefab = hubList);
 			center.ConnectedHubPanelPrefab = Prefab<ConnectedHubPanel> (hubPanel => { });

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Managers;
 using Xunit;
 
@@ -45,6 +46,33 @@ public static class Harness
 		var data = new UnityEngine.EventSystems.PointerEventData (UnityEngine.EventSystems.EventSystem.current);
 		UnityEngine.EventSystems.ExecuteEvents.Execute (target, data, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
 		UnityEngine.EventSystems.ExecuteEvents.Execute (target, data, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+	}
+
+	/// <summary>
+	/// A drag as the event system delivers it: pointer down and begin drag on the object, a drag event and a frame at each
+	/// point, then pointer up and end drag on whatever the drag was handed to.
+	/// </summary>
+	public static PointerEventData Drag (GameObject target, params Vector2[] path)
+	{
+		var data = new PointerEventData (EventSystem.current) { position = path[0], pressPosition = path[0] };
+		Input.mousePosition = path[0];
+		data.pointerPress = ExecuteEvents.GetEventHandler<IPointerDownHandler> (target);
+		data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler> (target);
+		ExecuteEvents.Execute (data.pointerPress, data, ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.Execute (data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+		data.dragging = true;
+		foreach (Vector2 point in path.Skip (1)) {
+			data.delta = point - data.position;
+			data.position = point;
+			Input.mousePosition = point;
+			ExecuteEvents.Execute (data.pointerDrag, data, ExecuteEvents.dragHandler);
+			Frames (1);
+		}
+		ExecuteEvents.Execute (data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+		ExecuteEvents.Execute (data.pointerDrag, data, ExecuteEvents.endDragHandler);
+		data.dragging = false;
+		Frames (12);
+		return data;
 	}
 
 	public static void Frames (int count)

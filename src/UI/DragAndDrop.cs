@@ -165,6 +165,7 @@ namespace UI
             }
             if(this.BlockView.Snap != null)
                 this.BlockView.Snap.SnapBasedOnCurrentlyValidatedViews();
+            Managers.ViewManager.CurrentlyDraggedViews.Remove(this.BlockView);
             this.SetColliderToDragState(false);
             this.BlockView.LiftStrip(false);
             // Dropping over the panel container deletes the whole block object, after it has been

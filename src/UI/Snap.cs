@@ -293,7 +293,7 @@ namespace UI
                         break;
 
                     default:
-                        SnappingStrips.Remove(FindCandidateOwner());
+                        SnappingStrips.Remove(draggedView);
                         Debug.LogError("Unable to snap based on snapping rule " + CurrentlyValidatedSnapRule);
                         break;
                 }

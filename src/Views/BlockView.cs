@@ -481,7 +481,7 @@ namespace Views
           initialAnimationPosition = Vector3.zero;
           newTargetPositionProgress = 0;
           CompletingSnappingAnimation = false;
-          Snap.SnappingStrips.Remove (Snap.FindCandidateOwner());
+          Snap.SnappingStrips.Remove (this);
         }
       }
     }

@@ -21,13 +21,27 @@ namespace UnityEngine.Events
 		{
 			var copy = (UnityEventBase)Activator.CreateInstance (GetType ());
 			foreach (Delegate d in listeners)
-				if (d.Target is Object target) copy.listeners.Add (Delegate.CreateDelegate (d.GetType (), remap (target), d.Method));
+				if (d.Target is Object target) {
+					Delegate call = Delegate.CreateDelegate (d.GetType (), remap (target), d.Method);
+					copy.listeners.Add (call);
+					if (arguments.TryGetValue (d, out object[] own)) copy.arguments[call] = own;
+				}
 			return copy;
+		}
+
+		readonly Dictionary<Delegate, object[]> arguments = new Dictionary<Delegate, object[]> ();
+
+		/// <summary>The editor's persistent call: a method of an engine object, with the event's argument, none, or its own.</summary>
+		public void AddPersistentListener (Delegate call, params object[] argument)
+		{
+			listeners.Add (call);
+			if (argument.Length > 0) arguments[call] = argument;
 		}
 
 		protected void InvokeAll (params object[] args)
 		{
-			foreach (Delegate d in listeners.ToArray ()) d.DynamicInvoke (args);
+			foreach (Delegate d in listeners.ToArray ())
+				d.DynamicInvoke (arguments.TryGetValue (d, out object[] own) ? own : d.Method.GetParameters ().Length == 0 ? null : args);
 		}
 	}
 

@@ -412,10 +412,15 @@ namespace UnityEngine
 		public Vector2 offset;
 	}
 
+	/// <summary>A body: the colliders below it, up to the next body, are one compound and do not trigger each other.</summary>
+	public class Rigidbody2D : Component { }
+
 	/// <summary>A box for the 2D triggers: overlapping enabled boxes get OnTriggerEnter2D / OnTriggerExit2D.</summary>
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size = Vector2.one;
+
+		internal Rigidbody2D Body { get { return GetComponentInParent<Rigidbody2D> (); } }
 
 		internal Rect WorldRect
 		{

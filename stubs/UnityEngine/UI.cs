@@ -1,6 +1,7 @@
-// Stand-in for the engine's UI widgets: state only, nothing is drawn and no layout pass runs. A button's
+// Stand-in for the engine's UI widgets: state only and nothing is drawn; layout groups line up their children. A button's
 // click, an input field's edits and a scroll rect's drags behave as the engine's do.
 using System;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -203,14 +204,31 @@ namespace UnityEngine.UI
 		public RectOffset padding = new RectOffset ();
 	}
 
+	/// <summary>Lays its active children out in a row (left to right) or a column (top down) after each frame's updates.</summary>
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		public float spacing;
+
+		protected abstract bool Horizontal { get; }
+
+		void LateUpdate ()
+		{
+			var own = (RectTransform)transform;
+			float at = Horizontal ? -own.pivot.x * own.sizeDelta.x + padding.left : (1 - own.pivot.y) * own.sizeDelta.y - padding.top;
+			foreach (Transform t in transform.children.ToArray ()) {
+				if (!(t is RectTransform child) || !child.gameObject.activeSelf) continue;
+				var element = child.GetComponent<LayoutElement> ();
+				float w = element && element.preferredWidth >= 0 ? element.preferredWidth : child.sizeDelta.x;
+				float h = element && element.preferredHeight >= 0 ? element.preferredHeight : child.sizeDelta.y;
+				child.localPosition = Horizontal ? new Vector3 (at + child.pivot.x * w, child.localPosition.y, child.localPosition.z) : new Vector3 (child.localPosition.x, at - (1 - child.pivot.y) * h, child.localPosition.z);
+				at += Horizontal ? w + spacing : -(h + spacing);
+			}
+		}
 	}
 
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected override bool Horizontal { get { return true; } } }
 
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected override bool Horizontal { get { return false; } } }
 
 	public class GridLayoutGroup : LayoutGroup
 	{

@@ -1,0 +1,96 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Managers;
+using Model;
+using UI;
+using Views;
+using Xunit;
+
+/// <summary>Building programs on the canvas with the pointer: the palette, dragging, snapping, deleting and editing blocks.</summary>
+public class CanvasTests
+{
+	static PaletteView Tile (string name) { return Object.FindObjectsOfType<PaletteView> ().Single (v => v.name == name); }
+
+	/// <summary>Drags a tile out of the palette to a point on the canvas, as the user would; returns the new block.</summary>
+	public static T DragOut<T> (string tile, Vector2 to) where T : BlockView
+	{
+		var before = Object.FindObjectsOfType<T> ().ToList ();
+		Vector2 from = Tile (tile).transform.position;
+		Harness.Drag (Harness.Find<PalettePanel> ().gameObject, from, from + new Vector2 (0, 150), to - new Vector2 (0, 20), to);
+		return Object.FindObjectsOfType<T> ().Single (v => !before.Contains (v));
+	}
+
+	static void Open ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
+		Harness.Frames (5);
+	}
+
+	[Fact]
+	public void ThePaletteHoldsATilePerBlockType ()
+	{
+		Open ();
+		PaletteView[] tiles = Object.FindObjectsOfType<PaletteView> ();
+		Assert.Equal (25, tiles.Length);
+		Assert.Contains (tiles, t => t.name == "Repeat" && t.InstructionTypeDefinition.InstructionType == InstructionType.Repeat);
+		Assert.Contains (tiles, t => t.name == "CommentBlock" && t.InstructionTypeDefinition == null && t.ParameterTypeDefinition == null);
+		Assert.Equal (25, tiles.Select (t => t.transform.position.x).Distinct ().Count ());
+	}
+
+	[Fact]
+	public void DraggingATileOutMakesABlockWithItsDefaultParameter ()
+	{
+		Open ();
+		var block = DragOut<InstructionBlockView> ("MotorOnFor", new Vector2 (600, 600));
+		Assert.Equal (InstructionType.MotorOnFor, block.Instruction.InstructionTypeDefinition.InstructionType);
+		Assert.NotNull (block.Instruction.Parameter);
+		Assert.Same (block.Instruction.Parameter.View.transform.parent, block.BottomAttachPoint);
+		Assert.Same (ProgrammingCanvas.Instance.Content.transform, block.Transform ().parent);
+		Assert.Empty (ViewManager.CurrentlyDraggedViews);
+	}
+}
+public class CanvasSnapTests
+{
+	/// <summary>Drags a block on the canvas by its position to the target.</summary>
+	public static void Move (BlockView block, Vector2 to)
+	{
+		Vector2 from = block.Position ();
+		Harness.Drag (block.gameObject, from, Vector2.Lerp (from, to, 0.5f), to);
+	}
+
+	[Fact]
+	public void BlocksSnapIntoStripsLoopsAndUnderInstructions ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
+		Harness.Frames (5);
+		var start = CanvasTests.DragOut<InstructionBlockView> ("Start", new Vector2 (300, 900));
+		var motor = CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (900, 700));
+		Move (motor, start.RightAttachPoint.position);
+		Assert.Same (motor.Instruction, start.Instruction.NextInstruction);
+		Assert.Empty (motor.Snap.SnappingStrips);
+
+		var light = CanvasTests.DragOut<InstructionBlockView> ("Light", new Vector2 (900, 400));
+		var wait = CanvasTests.DragOut<InstructionBlockView> ("WaitFor", new Vector2 (500, 400));
+		Move (wait, light.Position () - new Vector3 (150, 0));
+		Assert.Same (light.Instruction, wait.Instruction.NextInstruction);
+
+		var loop = CanvasTests.DragOut<LoopBlockView> ("Repeat", new Vector2 (1200, 900));
+		Move (light, loop.InnerAttachPoint.position);
+		var repeat = (LoopInstruction)loop.Instruction;
+		Assert.Same (light.Instruction, repeat.LeftMostInstructionInsideLoop);
+		Assert.Null (wait.Instruction.NextInstruction);
+
+		var number = CanvasTests.DragOut<ParameterBlockView> ("NumberInput", new Vector2 (1500, 500));
+		Move (number, wait.BottomAttachPoint.position);
+		Assert.Same (number.Parameter, wait.Instruction.Parameter);
+		Assert.Same (wait.BottomAttachPoint, number.transform.parent);
+
+		var around = CanvasTests.DragOut<LoopBlockView> ("Repeat", new Vector2 (1500, 900));
+		Move (around, wait.Position () - new Vector3 (60, 0));
+		Assert.Same (wait.Instruction, ((LoopInstruction)around.Instruction).LeftMostInstructionInsideLoop);
+		Assert.Same (around.InnerAttachPoint, wait.Transform ().parent);
+	}
+}
