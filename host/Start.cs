@@ -206,6 +206,7 @@ public static class Start
 			parameter.InputField.onEndEdit.AddListener (parameter.OnInputTextEndEdit);
 		}));
 		app.CommentBlockViewFactoryPrefab = Prefab<Views.CommentBlockViewFactory> (factory => factory.CommentBlockViewPrefab = Block<Views.CommentBlockView> (null, comment => {
+			comment.InputField.textComponent = Make<Text> ("InputText", comment.InputField.transform);
 			comment.InputField.onValueChange.AddListener (comment.OnChangeValue);
 			comment.InputField.onEndEdit.AddListener (comment.EndEdit);
 		}));
@@ -259,6 +260,7 @@ public static class Start
 		var programming = Make<ProgrammingCanvas> ("ProgrammingCanvas", canvas.transform);
 		programming.Canvas = canvas;
 		programming.canvasRectTransform = (RectTransform)canvas.transform;
+		((RectTransform)programming.transform).sizeDelta = new Vector2 (Screen.width, Screen.height);
 		var scroll = Make<CanvasScrollRect> ("CanvasScrollRect", programming.transform);
 		var content = Make<UI.CanvasInput.CanvasContentSizeManager> ("Content", scroll.transform);
 		scroll.content = (RectTransform)content.transform;
@@ -274,7 +276,7 @@ public static class Start
 		var adorners = Make<AdornerManager> ("AdornerManager", canvas.transform);
 		adorners.NumericalKeyboardPrefab = Prefab<NumericalKeyboardPanel> (keyboard => {
 			foreach (string key in "0123456789".Select (c => c.ToString ()).Concat (new[] { "KeyboardDelete" }))
-				Make<Button> (key, keyboard.Content).onClick.AddPersistentListener ((UnityEngine.Events.UnityAction<string>)keyboard.ButtonClicked, key);
+				Make<Button> (key.StartsWith ("Keyboard") ? key : "Keyboard" + key, keyboard.Content).onClick.AddPersistentListener ((UnityEngine.Events.UnityAction<string>)keyboard.ButtonClicked, key);
 		});
 		adorners.ColorPalettePrefab = Prefab<ColorKeyboardPanel> (colours => colours.ButtonPrefab = Prefab<Button> (button => Make<Text> ("Text", button.transform), typeof (Image)));
 		GameObject picture = Prefab<DisplayBackgroundPictureView> (view => { }, typeof (LayoutElement));

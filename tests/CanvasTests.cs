@@ -94,3 +94,107 @@ public class CanvasSnapTests
 		Assert.Same (around.InnerAttachPoint, wait.Transform ().parent);
 	}
 }
+
+public class CanvasEditingTests
+{
+	static void Open ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
+		Harness.Frames (5);
+	}
+
+	static void LongPress (GameObject target)
+	{
+		var data = new PointerEventData (EventSystem.current);
+		ExecuteEvents.Execute (target, data, ExecuteEvents.pointerDownHandler);
+		Harness.Frames (70);
+		ExecuteEvents.Execute (target, data, ExecuteEvents.pointerUpHandler);
+		Harness.Frames (1);
+	}
+
+	[Fact]
+	public void ABlockDroppedOnThePaletteIsDeletedWithItsParameter ()
+	{
+		Open ();
+		var motor = CanvasTests.DragOut<InstructionBlockView> ("MotorOnFor", new Vector2 (600, 600));
+		ParameterBlockView parameter = motor.Instruction.Parameter.View;
+		CanvasSnapTests.Move (motor, new Vector2 (600, 100));
+		Assert.False (motor);
+		Assert.False (parameter);
+		Assert.DoesNotContain (AppManager.Instance.ViewManager.ViewOnCanvas, v => v == motor);
+	}
+
+	[Fact]
+	public void TappingAParameterOpensItsEditorOrTogglesItsMode ()
+	{
+		Open ();
+		var motor = CanvasTests.DragOut<InstructionBlockView> ("MotorOnFor", new Vector2 (600, 600));
+		Harness.Tap (motor.Instruction.Parameter.View.gameObject);
+		var keyboard = Assert.IsType<NumericalKeyboardPanel> (AdornerManager.Instance.CurrentlyShownPanel);
+		keyboard.Content.Find ("Keyboard3").GetComponent<UnityEngine.UI.Button> ().onClick.Invoke ();
+		Assert.Equal ("3", motor.Instruction.Parameter.Value);
+
+		var light = CanvasTests.DragOut<InstructionBlockView> ("Light", new Vector2 (600, 900));
+		Harness.Tap (light.Instruction.Parameter.View.gameObject);
+		Assert.IsType<ColorKeyboardPanel> (AdornerManager.Instance.CurrentlyShownPanel);
+
+		var tilt = CanvasTests.DragOut<ParameterBlockView> ("TiltSensorNeutral", new Vector2 (1200, 600));
+		string mode = tilt.Parameter.Mode;
+		Harness.Tap (tilt.gameObject);
+		Assert.NotEqual (mode, tilt.Parameter.Mode);
+	}
+
+	[Fact]
+	public void ACommentKeepsItsTextAndGrowsWithIt ()
+	{
+		Open ();
+		var comment = CanvasTests.DragOut<CommentBlockView> ("CommentBlock", new Vector2 (700, 700));
+		Harness.Tap (comment.gameObject);
+		Assert.True (comment.InputField.enabled);
+		float height = comment.InputField.GetComponent<RectTransform> ().sizeDelta.y;
+		comment.InputField.text = "turn the motor on then wait";
+		comment.InputField.onEndEdit.Invoke (comment.InputField.text);
+		Harness.Frames (1);
+		Assert.Equal ("turn the motor on then wait", comment.Text.text);
+		Assert.True (comment.InputField.GetComponent<RectTransform> ().sizeDelta.y > height);
+		Assert.Empty (ViewManager.CurrentlyDraggedViews);
+	}
+
+	[Fact]
+	public void ALongPressShowsTheBlocksPortsAndATapMovesToTheNextPort ()
+	{
+		Open ();
+		var motor = CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (600, 600));
+		LongPress (motor.gameObject);
+		Assert.True (motor.HardwareAddressingView.gameObject.activeSelf);
+		Assert.Equal (Hardware.HardwarePort.HardwarePortHubConnectorSide.Left, motor.Instruction.Port.ConnectorSide);
+
+		Harness.Tap (motor.HardwareAddressingView.gameObject);
+		Assert.Equal (Hardware.HardwarePort.HardwarePortHubConnectorSide.Right, motor.Instruction.Port.ConnectorSide);
+		Assert.Equal ("hw_adr_12@2x", motor.HardwareAddressingView.IndexImage.sprite.name);
+	}
+
+	[Fact]
+	public void TheCanvasPansWithTwoFingersAndTheEdgeButtonsBringFarBlocksIn ()
+	{
+		Open ();
+		var comment = CanvasTests.DragOut<CommentBlockView> ("CommentBlock", new Vector2 (700, 700));
+		var far = CanvasTests.DragOut<InstructionBlockView> ("Start", new Vector2 (1900, 700));
+		var size = Harness.Find<UI.CanvasInput.CanvasContentSizeManager> ();
+		Harness.Frames (10);
+		Assert.True (size.RightScrollButton.gameObject.activeSelf);
+		size.RightScrollButton.onClick.Invoke ();
+		Harness.Frames (120);
+		Assert.True (far.Position ().x < 1900);
+
+		Input.touches = new Touch[2];
+		try {
+			float before = far.Position ().x;
+			Harness.Drag (Harness.Find<CanvasScrollRect> ().gameObject, new Vector2 (900, 500), new Vector2 (800, 500), new Vector2 (700, 500));
+			Assert.True (far.Position ().x < before);
+		} finally {
+			Input.touches = new Touch[0];
+		}
+	}
+}

@@ -235,14 +235,15 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	/// <summary>No touch screen; the mouse is where a test puts it.</summary>
+	/// <summary>The mouse is where a test puts it; so are the fingers on the touch screen (none unless a test puts them).</summary>
 	public static class Input
 	{
 		public static Vector3 mousePosition { get; set; }
 		public static bool mousePresent { get { return true; } }
-		public static int touchCount { get { return 0; } }
+		public static Touch[] touches = new Touch[0];
+		public static int touchCount { get { return touches.Length; } }
 
-		public static Touch GetTouch (int index) { throw new ArgumentOutOfRangeException (nameof (index)); }
+		public static Touch GetTouch (int index) { return touches[index]; }
 		public static bool GetMouseButtonUp (int button) { return false; }
 	}
 

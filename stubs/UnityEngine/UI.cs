@@ -213,7 +213,7 @@ namespace UnityEngine.UI
 
 		void LateUpdate ()
 		{
-			var own = (RectTransform)transform;
+			var own = gameObject.AddComponent<RectTransform> (); // a layout group requires one, as the engine adds it
 			float at = Horizontal ? -own.pivot.x * own.sizeDelta.x + padding.left : (1 - own.pivot.y) * own.sizeDelta.y - padding.top;
 			foreach (Transform t in transform.children.ToArray ()) {
 				if (!(t is RectTransform child) || !child.gameObject.activeSelf) continue;
