@@ -75,6 +75,18 @@ public static class Harness
 		return data;
 	}
 
+	/// <summary>Runs frames at about 60 a second until the condition holds or the seconds are spent (program waits use the clock).</summary>
+	public static bool RunFor (double seconds, Func<bool> until = null)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew ();
+		while (clock.Elapsed.TotalSeconds < seconds) {
+			if (until != null && until ()) return true;
+			EngineLoop.Frame ();
+			System.Threading.Thread.Sleep (16);
+		}
+		return until != null && until ();
+	}
+
 	public static void Frames (int count)
 	{
 		for (int i = 0; i < count; i++) EngineLoop.Frame ();

@@ -278,7 +278,7 @@ namespace Execution
 					if(!String.IsNullOrEmpty(param))
 					{
 						AppManager.Instance.AudioManager.PlaySound(param);
-						WaitForController.Instance.InitWithInstruction (instruction, InterpretParameter(instruction.Parameter), completionAction);
+						WaitForController.Instance.InitWithInstruction (instruction, param, completionAction);
 					}
 					else{
 						completionAction(); 
@@ -289,7 +289,7 @@ namespace Execution
 			if (instruction.InstructionTypeDefinition.InstructionType == InstructionType.WaitFor)
 			{
 				return (param) => {
-					WaitForController.Instance.InitWithInstruction (instruction, InterpretParameter(instruction.Parameter), completionAction);
+					WaitForController.Instance.InitWithInstruction (instruction, param, completionAction);
 				};
 			}
 

@@ -190,6 +190,7 @@ namespace Model {
             List<IInstruction> list = new List<IInstruction>();
             IInstruction current = this;
             list.Add(current);
+            if (current is LoopInstruction first) list.AddRange(first.GetInnerInstructions());
 
             while (current.NextInstruction != null) {
                 list.Add(current.NextInstruction);

@@ -192,7 +192,14 @@ namespace UnityEngine
 
 		public void Stop () { startedAt = -1; }
 
-		public static void PlayClipAtPoint (AudioClip clip, Vector3 position) { }
+		/// <summary>Plays the clip on a new object's source, as the engine does.</summary>
+		public static void PlayClipAtPoint (AudioClip clip, Vector3 position)
+		{
+			var source = new GameObject ("One shot audio").AddComponent<AudioSource> ();
+			source.transform.position = position;
+			source.clip = clip;
+			source.Play ();
+		}
 	}
 
 	public static class Microphone
