@@ -194,8 +194,8 @@ public static class Start
 				loop.InnerCollider = Inside (Make<BoxCollider2D> ("InnerCollider", loop.transform));
 				loop.InnerCollider.gameObject.AddComponent<Views.LoopInnerCollider> ().ParentBlockView = loop;
 				loop.InnerCollider.enabled = false;
-				loop.TopStaticCollider.offset = new Vector2 (80, -20);
-				loop.TopStaticCollider.size = new Vector2 (160, 40);
+				loop.TopStaticCollider.offset = new Vector2 (80, -62);
+				loop.TopStaticCollider.size = new Vector2 (160, 124);
 				loop.StaticColliders2D = new Collider2D[] { StaticCollider (loop, loop.TopStaticCollider, ColliderType.LoopRightStatic), StaticCollider (loop, Inside (Make<BoxCollider2D> ("InsideCollider", loop.transform)), ColliderType.LoopInsideStatic) };
 			});
 		});
@@ -271,6 +271,8 @@ public static class Start
 		programming.Content = content.gameObject;
 		programming.GhostContainer = Make<RectTransform> ("GhostContainer", content.transform).gameObject;
 		Make<DeletionCanvas> ("DeletionCanvas", canvas.transform);
+		var stop = Make<StopExecutionButton> ("StopExecutionButton", canvas.transform);
+		(stop.ButtonStop = Make<Button> ("ButtonStop", stop.transform)).onClick.AddListener (stop.StopExecution);
 
 		// The parameter editors: number keys, colours, pictures, sounds and the text format bar.
 		var adorners = Make<AdornerManager> ("AdornerManager", canvas.transform);

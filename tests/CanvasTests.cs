@@ -81,6 +81,7 @@ public class CanvasSnapTests
 		Move (light, loop.InnerAttachPoint.position);
 		var repeat = (LoopInstruction)loop.Instruction;
 		Assert.Same (light.Instruction, repeat.LeftMostInstructionInsideLoop);
+		Assert.Contains (light.Instruction, repeat.GetAllInstructionsInStrip ());
 		Assert.Null (wait.Instruction.NextInstruction);
 
 		var number = CanvasTests.DragOut<ParameterBlockView> ("NumberInput", new Vector2 (1500, 500));

@@ -36,8 +36,10 @@ public static class Harness
 	static void ResetSingletons ()
 	{
 		foreach (Type type in typeof (AppManager).Assembly.GetTypes ().Where (t => !typeof (UnityEngine.Object).IsAssignableFrom (t)))
-			foreach (var field in type.GetFields (System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where (f => f.FieldType == type && !f.IsInitOnly))
+			foreach (var field in type.GetFields (System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where (f => f.FieldType == type && !f.IsInitOnly)) {
+				(field.GetValue (null) as Messaging.LANController)?.CloseSockets ();
 				field.SetValue (null, null);
+			}
 	}
 
 	/// <summary>A tap as the event system delivers it: pointer down, then pointer up, on the object.</summary>

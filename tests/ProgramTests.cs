@@ -54,4 +54,109 @@ public class ProgramTests
 		Assert.True (Harness.RunFor (3, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
 		Assert.False (strip[0].Instruction.IsStripExecuting ());
 	}
+
+	[Fact]
+	public void TheDisplayBlocksComputeOnTheLabelAndRepeatCountsItsRounds ()
+	{
+		StartWithHub ();
+		var strip = Strip (new Vector2 (300, 800), "Start", "Display", "DisplayAdd", "DisplayAdd", "DisplayResize", "DisplayBackground");
+		strip[1].Instruction.Parameter.Value = "10";
+		strip[2].Instruction.Parameter.Value = "5";
+		Harness.Tap (strip[3].gameObject);
+		Harness.Tap (strip[3].gameObject);
+		strip[3].Instruction.Parameter.Value = "3";
+		Harness.Tap (strip[4].gameObject);
+		var loop = CanvasTests.DragOut<LoopBlockView> ("Repeat", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (loop, strip[5].RightAttachPoint.position);
+		var add = CanvasTests.DragOut<InstructionBlockView> ("DisplayAdd", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (add, loop.InnerAttachPoint.position);
+		var rounds = CanvasTests.DragOut<ParameterBlockView> ("NumberInput", new Vector2 (1600, 500));
+		CanvasSnapTests.Move (rounds, loop.BottomAttachPoint.position);
+		rounds.Parameter.Value = "4";
+		add.Instruction.Parameter.Value = "1";
+
+		Harness.Tap (strip[0].gameObject);
+		Assert.True (Harness.RunFor (5, () => !strip[0].Instruction.IsStripExecuting () && Harness.Logged ("Execution Started")));
+		Assert.Equal ("DisplayMultiplication", strip[3].Instruction.Mode);
+		Assert.Equal ("49", DisplayPaneModel.Instance.Label);
+		Assert.Equal ("10", DisplayPaneModel.Instance.ImageId);
+		Assert.Equal ("DisplayLarger", strip[4].Instruction.Mode);
+		Assert.True (DisplayPaneModel.Instance.IsFullscreen);
+	}
+
+	[Fact]
+	public void TheStopButtonStopsEveryStripAndItsMotors ()
+	{
+		StartWithHub ();
+		var strip = Strip (new Vector2 (300, 800), "Start", "MotorPower", "Light", "WaitFor");
+		strip[3].Instruction.Parameter.Value = "30";
+		Harness.Tap (strip[0].gameObject);
+		Assert.True (Harness.RunFor (2, () => strip[3].Instruction.IsExecuting ()));
+		Assert.Equal (80, Hub[0].Power);
+
+		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
+		Assert.True (Harness.RunFor (2, () => Hub[0].Power == 0 && !strip[0].Instruction.IsStripExecuting ()));
+		Assert.True (Harness.RunFor (2, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
+	}
+
+	[Fact]
+	public void AKeyStartsTheStripsWaitingForIt ()
+	{
+		StartWithHub ();
+		var strip = Strip (new Vector2 (300, 800), "StartOnKeyPress", "MotorThisWay");
+		Event.Enqueue (new Event { type = EventType.KeyDown, character = 'B' });
+		Harness.Frames (3);
+		Assert.Equal (0, Hub[0].Power);
+		Event.Enqueue (new Event { type = EventType.KeyDown, character = 'A' });
+		Assert.True (Harness.RunFor (2, () => Hub[0].Power > 0));
+	}
+
+	[Fact]
+	public void ASentMessageStartsTheStripsWaitingForItHereAndFromAnotherInstance ()
+	{
+		StartWithHub ();
+		var sender = Strip (new Vector2 (300, 900), "Start", "SendMessage");
+		var receiver = Strip (new Vector2 (300, 500), "StartOnMessage", "Light");
+		receiver[1].Instruction.Parameter.Value = "7";
+		Harness.RunFor (1.2);
+		Harness.Tap (sender[0].gameObject);
+		Assert.True (Harness.RunFor (2, () => Hub[50].ColorIndex == 7));
+		Assert.True (Harness.RunFor (3, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
+
+		receiver[1].Instruction.Parameter.Value = "6";
+		using (var other = new System.Net.Sockets.UdpClient ()) {
+			byte[] package = System.Text.Encoding.UTF8.GetBytes ("{\"guid\": \"" + System.Guid.NewGuid () + "\", \"timestamp\": \"now\", \"message\": \"abc\"}");
+			other.Send (package, package.Length, "127.0.0.1", 61557);
+		}
+		Assert.True (Harness.RunFor (3, () => Hub[50].ColorIndex == 6));
+	}
+
+	[Fact]
+	public void WaitBlocksWaitForTheTiltAndTheDistanceAskedFor ()
+	{
+		StartWithHub ();
+		var tiltStrip = Strip (new Vector2 (300, 900), "Start", "WaitFor", "MotorThisWay");
+		var tilt = CanvasTests.DragOut<ParameterBlockView> ("TiltSensorNeutral", new Vector2 (1600, 500));
+		CanvasSnapTests.Move (tilt, tiltStrip[1].BottomAttachPoint.position);
+		while (tilt.Parameter.Mode != "TiltSensorLeft") Harness.Tap (tilt.gameObject);
+		Harness.Tap (tiltStrip[0].gameObject);
+		Harness.RunFor (0.5);
+		Assert.Equal (0, Hub[0].Power);
+		Hub[1].Tilt (7);
+		Assert.True (Harness.RunFor (2, () => Hub[0].Power > 0));
+
+		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
+		Hub.Attach (1, ZenvaRio.IOType.LEIOTypeMotionSensor);
+		Harness.RunFor (1.2);
+		var distanceStrip = Strip (new Vector2 (300, 500), "Start", "WaitFor", "MotorThatWay");
+		var distance = CanvasTests.DragOut<ParameterBlockView> ("MotionSensor", new Vector2 (1600, 500));
+		CanvasSnapTests.Move (distance, distanceStrip[1].BottomAttachPoint.position);
+		while (distance.Parameter.Mode != "DistanceSensorDefault") Harness.Tap (distance.gameObject);
+		Assert.Equal (0, Hub[0].Power);
+		Harness.Tap (distanceStrip[0].gameObject);
+		Harness.RunFor (0.5);
+		Assert.Equal (0, Hub[0].Power);
+		Hub[1].SetDistance (3);
+		Assert.True (Harness.RunFor (2, () => Hub[0].Power > 0));
+	}
 }

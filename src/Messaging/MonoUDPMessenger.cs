@@ -65,7 +65,7 @@ namespace Messaging
             {
                 byte[] data;
                 try { data = ReceiverUdpClient.EndReceive(ar, ref ReceiveEndPoint); }
-                catch (ObjectDisposedException) { return; } // the socket was closed while a receive was pending
+                catch (Exception e) when (e is ObjectDisposedException || e is SocketException) { return; } // the socket was closed while a receive was pending
                 if (messengerDelegate != null)
                 {
                     messengerDelegate.DidReceiveData(data);

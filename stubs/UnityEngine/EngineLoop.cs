@@ -386,7 +386,7 @@ namespace UnityEngine
 			return condition ();
 		}
 
-		/// <summary>Destroys every object and starts over, as a fresh start of the program would.</summary>
+		/// <summary>Destroys every object and starts over, as a fresh start of the program would; the clock and frame count run on.</summary>
 		public static void Reset ()
 		{
 			foreach (GameObject go in objects.ToArray ())
@@ -399,8 +399,6 @@ namespace UnityEngine
 			touching.Clear ();
 			guiEvents.Clear ();
 			quitRequested = quitCanceled = false;
-			frameCount = 0;
-			time = 0;
 			Resources.prefabs.Clear ();
 			Application.scenes.Clear ();
 			PlayerPrefs.Load ();
