@@ -245,7 +245,19 @@ public static class Start
 		lobby.ProjectPanel = lobby.ProjectPanels.gameObject;
 		lobby.LobbyVideo = Make<LobbyVideo> ("LobbyVideo", lobby.transform);
 
+		lobby.LobbyProjectPrefab = Prefab<LobbyProject> (tile => {
+			tile.Title = Make<LobbyProjectTitle> ("Title", tile.transform);
+			tile.Title.LobbyProject = tile;
+			tile.Title.TitleInput = Make<InputField> ("TitleInput", tile.Title.transform);
+			tile.Title.TitleInput.onValueChange.AddListener (tile.Title.OnChangeValue);
+			tile.Title.TitleInput.onEndEdit.AddListener (tile.Title.EndEdit);
+			var button = Make<LobbyProjectButton> ("Button", tile.transform);
+			button.LobbyProject = tile;
+			(button.ButtonClose = Make<Button> ("ButtonClose", button.transform)).onClick.AddListener (button.Delete);
+			(button.ButtonDuplicate = Make<Button> ("ButtonDuplicate", button.transform)).onClick.AddListener (button.Duplicate);
+		});
 		lobby.NewProject = Make<Button> ("NewProject", lobby.transform);
+		lobby.NewProject.onClick.AddListener (lobby.CreateNewProject);
 		Localized ("NewProjectLabel", lobby.NewProject.transform, "LobbyNewProject");
 
 		var eula = Make<StartupManager> ("StartupManager", canvas.transform);
@@ -288,7 +300,10 @@ public static class Start
 			foreach (string button in new[] { "textsizesmall", "textsizemedium", "textsizelarge", "textalignleft", "textaligncenter", "textalignright", "textcolorblack", "textcolorred", "textcolorblue" })
 				Make<Image> (button, format.Content);
 		}, typeof (Image));
-		Make<CaptureToolPane> ("CaptureToolPane", canvas.transform);
+		var capture = Make<CaptureToolPane> ("CaptureToolPane", canvas.transform);
+		capture.LivePreviewRawImage = Make<RawImage> ("LivePreview", capture.transform);
+		capture.LivePreviewRawImage.gameObject.AddComponent<AspectRatioFitter> ();
+		Make<ProgrammingCamera> ("ProgrammingCamera").gameObject.AddComponent<Camera> ();
 		Make<MicrophoneController> ("MicrophoneController");
 		Make<SelectionHighlighter> ("SelectionHighlighter", canvas.transform);
 

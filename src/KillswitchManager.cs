@@ -214,7 +214,7 @@ public class KillswitchManager : MonoBehaviour
 							reader.Read();
 							string minimumVersion = (string)reader.Value;
 							System.Version minVersion = new System.Version(minimumVersion);
-							System.Version currentVersion = new System.Version(AppManager.Instance.Version);
+							System.Version currentVersion = new System.Version(AppManager.Instance ? AppManager.Instance.Version : (Resources.Load("Version") as TextAsset).text);
 							int result = minVersion.CompareTo(currentVersion);
 							minVersionActivated = result > 0;
 							PlayerPrefs.SetString (minimumVersionActivatedKey, (minVersionActivated ? "1" : "0"));

@@ -21,7 +21,7 @@ public class LobbyVideo : MonoBehaviour
     public void ToggleVideo()
     {
             if (!AppManager.Instance.PlayingMovieThroughPlugin()){
-            AppManager.Instance.PlayVideoInFullscreen (PrefixManager.GetCurrentFilePrefix () + Application.streamingAssetsPath + @"\" + Consts.LobbyVideoWin7, false);
+            AppManager.Instance.PlayVideoInFullscreen (PrefixManager.GetCurrentFilePrefix () + Application.streamingAssetsPath + "/" + Consts.LobbyVideoWin7, false);
             }
     }
     #endregion

@@ -53,6 +53,18 @@ public class BackendTests : IDisposable
 	}
 
 	[Fact]
+	public void AReplyBeforeTheMainSceneStillAppliesTheMinimumVersion ()
+	{
+		Serve ("{\"killswitch\": \"0\", \"minimumversion\": \"2.1.0\", \"minimumversiontext\": \"Too old\"}");
+		Harness.Start ();
+		Harness.Frames (30);
+		KillswitchManager overlay = Harness.Find<KillswitchManager> ();
+		Assert.True (overlay && overlay.Content.activeInHierarchy);
+		Assert.Equal ("Too old", overlay.Message.text);
+		Assert.False (Harness.Logged ("Exception"));
+	}
+
+	[Fact]
 	public void AnOpenReplyHandsThePolicyLinksOnAndRemovesTheOverlay ()
 	{
 		Serve ("{\"killswitch\": \"0\", \"minimumversion\": \"1.4.2\", \"cookiepolicy\": \"http://127.0.0.1/cookie\", \"privacypolicy\": \"http://127.0.0.1/privacy\"}");

@@ -21,6 +21,9 @@ namespace UnityEngine
 		static readonly HashSet<(BoxCollider2D, BoxCollider2D)> touching = new HashSet<(BoxCollider2D, BoxCollider2D)> ();
 		internal static readonly Queue<Event> guiEvents = new Queue<Event> ();
 		internal static bool quitRequested, quitCanceled;
+
+		/// <summary>True once Application.Quit went through: the frame loop ends.</summary>
+		public static bool QuitRequested { get { return quitRequested; } }
 		internal static int frameCount;
 		internal static float time, deltaTime = 1f / 60f;
 		static bool endOfFramePhase;

@@ -1,0 +1,160 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Managers;
+using Model.Project;
+using UI.Lobby;
+using Views;
+using Xunit;
+
+/// <summary>The lobby of saved projects: new, open, save, delete, duplicate, rename, the info panel and the video.</summary>
+public class LobbyTests
+{
+	/// <summary>A new user past the licence, in the lobby.</summary>
+	public static void InLobby ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
+		Harness.Find<StartupManager> ().OnSubmitButton ();
+		Harness.Frames (3);
+	}
+
+	public static void NewProject ()
+	{
+		LobbyManager.Instance.NewProject.onClick.Invoke ();
+		Harness.Frames (5);
+	}
+
+	[Fact]
+	public void ANewProjectOpensOnTheCanvasAndIsSavedWhenGoingBackToTheLobby ()
+	{
+		InLobby ();
+		NewProject ();
+		Assert.Equal (ApplicationMode.Programming, AppManager.Instance.ApplicationMode);
+		var start = CanvasTests.DragOut<InstructionBlockView> ("Start", new Vector2 (400, 700));
+		System.Guid id = AppManager.Instance.CurrentProjectID;
+
+		TopBar.Instance.OnGotoLobby ();
+		Harness.Frames (10);
+		Assert.Equal (ApplicationMode.Lobby, AppManager.Instance.ApplicationMode);
+		Project saved = PersisterUtilities.LoadProjectFile (id);
+		Assert.Equal ("WeDo1", saved.Name);
+		Assert.Contains ("\"InstructionType\"", saved.CanvasJson);
+		Assert.True (File.Exists (PersisterUtilities.GetProjectCanvasLobbyPreviewPath (id)));
+		Assert.Single (Object.FindObjectsOfType<LobbyProject> ());
+	}
+
+	static LobbyProject Tile (string name) { return Object.FindObjectsOfType<LobbyProject> ().Single (t => t.Name == name); }
+
+	static void LongPress (GameObject target)
+	{
+		ExecuteEvents.Execute (target, new PointerEventData (EventSystem.current), ExecuteEvents.pointerDownHandler);
+		Harness.Frames (70);
+		ExecuteEvents.Execute (target, new PointerEventData (EventSystem.current), ExecuteEvents.pointerUpHandler);
+	}
+
+	[Fact]
+	public void OpeningASavedProjectRebuildsItsCanvas ()
+	{
+		InLobby ();
+		NewProject ();
+		var strip = ProgramTests.Strip (new Vector2 (300, 800), "Start", "MotorOnFor", "Light");
+		strip[1].Instruction.Parameter.Value = "4";
+		strip[1].Instruction.Port = new Hardware.HardwarePort (Hardware.HardwarePort.HardwarePortHub.One, Hardware.HardwarePort.HardwarePortHubConnectorSide.Right);
+		var loop = CanvasTests.DragOut<LoopBlockView> ("Repeat", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (loop, strip[2].RightAttachPoint.position);
+		var inside = CanvasTests.DragOut<InstructionBlockView> ("PlaySound", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (inside, loop.InnerAttachPoint.position);
+		var comment = CanvasTests.DragOut<CommentBlockView> ("CommentBlock", new Vector2 (900, 400));
+		comment.InputField.text = "hello";
+		TopBar.Instance.OnGotoLobby ();
+		Harness.Frames (10);
+		Assert.Empty (Object.FindObjectsOfType<InstructionBlockView> ());
+
+		Harness.Tap (Object.FindObjectOfType<LobbyProjectButton> ().gameObject);
+		Harness.Frames (10);
+		Assert.Equal (ApplicationMode.Programming, AppManager.Instance.ApplicationMode);
+		var start = Object.FindObjectsOfType<InstructionBlockView> ().Single (b => b.Instruction.InstructionTypeDefinition.InstructionType == Model.InstructionType.Start);
+		var motor = (Model.Instruction)start.Instruction.NextInstruction;
+		Assert.Equal (Model.InstructionType.MotorOnFor, motor.InstructionTypeDefinition.InstructionType);
+		Assert.Equal ("4", motor.Parameter.Value);
+		Assert.Equal (Hardware.HardwarePort.HardwarePortHubConnectorSide.Right, motor.Port.ConnectorSide);
+		var repeat = (Model.LoopInstruction)motor.NextInstruction.NextInstruction;
+		Assert.Equal (Model.InstructionType.PlaySound, repeat.LeftMostInstructionInsideLoop.InstructionTypeDefinition.InstructionType);
+		Assert.Equal ("hello", Object.FindObjectOfType<CommentBlockView> ().Text.text);
+	}
+
+	[Fact]
+	public void TilesListTheReadableProjectsAndAreDuplicatedRenamedAndDeleted ()
+	{
+		InLobby ();
+		NewProject ();
+		TopBar.Instance.OnGotoLobby ();
+		Harness.Frames (10);
+		string broken = Path.Combine (PersisterUtilities.ApplicationProjectSavePath (), "broken.proj");
+		File.WriteAllText (broken, "not a project");
+		Harness.Start ();
+		Assert.Single (Object.FindObjectsOfType<LobbyProject> ());
+		Assert.False (File.Exists (broken));
+
+		LobbyProject original = Tile ("WeDo1");
+		LobbyProjectButton button = original.GetComponentInChildren<LobbyProjectButton> ();
+		LongPress (button.gameObject);
+		button.ButtonDuplicate.onClick.Invoke ();
+		Harness.Frames (2);
+		LobbyProject copy = Tile ("WeDo1-1");
+		Assert.True (File.Exists (PersisterUtilities.GetProjectFilePath (copy.ProjectID)));
+		Assert.True (File.Exists (PersisterUtilities.GetProjectCanvasLobbyPreviewPath (copy.ProjectID)));
+
+		LongPress (copy.Title.gameObject);
+		copy.Title.TitleInput.text = "Rover";
+		copy.Title.TitleInput.DeactivateInputField ();
+		Assert.Equal ("Rover", PersisterUtilities.LoadProjectFile (copy.ProjectID).Name);
+
+		LongPress (button.gameObject);
+		button.ButtonClose.onClick.Invoke ();
+		Harness.Frames (2);
+		Assert.False (File.Exists (PersisterUtilities.GetProjectFilePath (original.ProjectID)));
+		Assert.False (Directory.Exists (PersisterUtilities.ApplicationProjectSavePath () + original.ProjectID));
+		Assert.Equal (new[] { "Rover" }, Object.FindObjectsOfType<LobbyProject> ().Select (t => t.Name));
+	}
+
+	[Fact]
+	public void TheInfoPanelGuideLinksVideoAndExitDoTheirActions ()
+	{
+		InLobby ();
+		LobbyManager.Instance.OnShowInfo ();
+		Harness.Frames (40);
+		Assert.True (LobbyManager.Instance.InfoPanelRectTransform.gameObject.activeSelf);
+		LobbyManager.Instance.OnShowTeachersGuide ();
+		Assert.True (Harness.Logged ("Opened in the shell: " + Application.streamingAssetsPath + "/TeacherGuides/full/TeacherGuide-en-US.pdf"));
+		LanguageManager.Instance.AddPolicyURLFromBackend (LanguageManager.BackendPolicyType.Privacy, "http://127.0.0.1/privacy");
+		LobbyManager.Instance.OnShowPrivacyPolicy ();
+		Assert.True (Harness.Logged ("OpenURL: http://127.0.0.1/privacy"));
+
+		LobbyManager.Instance.LobbyVideo.ToggleVideo ();
+		Assert.True (AppManager.Instance.PlayingMovieThroughPlugin ());
+		Assert.True (Harness.Logged ("Movie playing: " + Application.streamingAssetsPath + "/lobby_video.avi"));
+		Event.Enqueue (new Event { type = EventType.MouseDown, button = 0, mousePosition = new Vector2 (960, 540) });
+		Harness.Frames (2);
+		Assert.Null (AppManager.Instance.GetComponent<AVProWindowsMediaMovie> ());
+
+		LobbyManager.Instance.OnLobbyExitButtonPressed ();
+		Assert.True (EngineLoop.QuitRequested);
+	}
+
+	[Fact]
+	public void QuittingOnTheCanvasSavesTheProjectBeforeTheAppCloses ()
+	{
+		InLobby ();
+		NewProject ();
+		CanvasTests.DragOut<InstructionBlockView> ("Start", new Vector2 (400, 700));
+		System.Guid id = AppManager.Instance.CurrentProjectID;
+		Application.Quit ();
+		Assert.False (EngineLoop.QuitRequested);
+		Assert.True (Harness.RunFor (3, () => EngineLoop.QuitRequested));
+		Assert.Equal (ApplicationMode.Lobby, AppManager.Instance.ApplicationMode);
+		Assert.Contains ("\"InstructionType\"", PersisterUtilities.LoadProjectFile (id).CanvasJson);
+	}
+}
