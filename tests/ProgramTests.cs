@@ -159,4 +159,39 @@ public class ProgramTests
 		Hub[1].SetDistance (3);
 		Assert.True (Harness.RunFor (2, () => Hub[0].Power > 0));
 	}
+
+	[Fact]
+	public void AWaitForSoundEndsWhenTheMicrophoneHearsALoudSound ()
+	{
+		string home = Harness.FreshUser ();
+		string loud = System.IO.Path.Combine (home, "loud.wav");
+		WriteTone (loud, 0.9f);
+		System.Environment.SetEnvironmentVariable ("MICROPHONE_WAV", loud);
+		try {
+			Harness.Start ();
+			Harness.Find<StartupManager> ().OnSubmitButton ();
+			Harness.Frames (3);
+			LobbyTests.NewProject ();
+			var strip = Strip (new Vector2 (300, 800), "Start", "WaitFor", "DisplayBackground");
+			var sound = CanvasTests.DragOut<ParameterBlockView> ("SoundSensorInput", new Vector2 (1600, 500));
+			CanvasSnapTests.Move (sound, strip[1].BottomAttachPoint.position);
+			Harness.Tap (strip[0].gameObject);
+			Assert.True (Harness.RunFor (3, () => DisplayPaneModel.Instance.ImageId == "10"));
+			Assert.True (MicrophoneController.Instance.MicrophoneModel.Volume >= 8);
+		} finally {
+			System.Environment.SetEnvironmentVariable ("MICROPHONE_WAV", null);
+		}
+	}
+
+	/// <summary>One second of a tone at the amplitude, as 16-bit PCM: what a person says into the microphone.</summary>
+	public static void WriteTone (string path, float amplitude)
+	{
+		const int rate = 28000;
+		using (var w = new System.IO.BinaryWriter (System.IO.File.Create (path))) {
+			w.Write (System.Text.Encoding.ASCII.GetBytes ("RIFF")); w.Write (36 + rate * 2); w.Write (System.Text.Encoding.ASCII.GetBytes ("WAVEfmt "));
+			w.Write (16); w.Write ((short)1); w.Write ((short)1); w.Write (rate); w.Write (rate * 2); w.Write ((short)2); w.Write ((short)16);
+			w.Write (System.Text.Encoding.ASCII.GetBytes ("data")); w.Write (rate * 2);
+			for (int i = 0; i < rate; i++) w.Write ((short)(amplitude * 32767 * System.Math.Sin (i * 2 * System.Math.PI * 440 / rate)));
+		}
+	}
 }
