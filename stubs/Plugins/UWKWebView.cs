@@ -1,6 +1,6 @@
 // Stand-in for the embedded web view plug-in (a browser engine, not rebuilt here). It keeps the page URL,
-// its size and whether it is shown, reports a load as finished at once, and records the scripts it is
-// asked to run.
+// its size and whether it is shown, reports a load as finished when the page's file is there, and records
+// the scripts it is asked to run. A test acts as the page: it sends messages and answers scripts.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -44,8 +44,23 @@ public class UWKWebView : MonoBehaviour
 	public void LoadURL (string url)
 	{
 		URL = url;
+		// A file URI loses its third slash to the Windows-style path; the path is then from the file system's root.
+		string local = url.StartsWith ("file:") ? PrefixManager.FileURIToPath (url) : null;
+		if (local != null && !System.IO.File.Exists (System.IO.Path.IsPathRooted (local) ? local : "/" + local)) return;
 		if (LoadProgress != null) LoadProgress (this, 100);
 		if (LoadFinished != null) LoadFinished (this);
+	}
+
+	/// <summary>The page sends the program a message, as its script does: "UnityMessage" with a value "Type?key=value&amp;...".</summary>
+	public void MessageFromPage (string message, Dictionary<string, object> values)
+	{
+		if (JSMessageReceived != null) JSMessageReceived (this, message, string.Empty, values);
+	}
+
+	/// <summary>The page's answer to a script the program ran with a callback.</summary>
+	public static void ResultFromPage (string value)
+	{
+		if (AsyncJSEvaludateCallback != null) AsyncJSEvaludateCallback (value);
 	}
 
 	public void EvaluateJavascript (string javascript, bool requiresCallback)
