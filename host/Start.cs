@@ -88,8 +88,9 @@ public static class Start
 	{
 		var sprites = Make<ApplicationSpriteManager> ("ApplicationSpriteManager");
 		sprites.SpritesGlobalGO = Make<SpriteManager> ("SpritesGlobal", sprites.transform).gameObject;
-		sprites.SpritesGlobalGO.AddComponent<DisplayPaneSpriteManager> ();
-		sprites.SpritesGlobalGO.AddComponent<AudioPaneSpriteManager> ();
+		// The display pane's pictures and the speaker's sounds, as the picture and sound pickers list them.
+		sprites.SpritesGlobalGO.AddComponent<DisplayPaneSpriteManager> ().sprites = Enumerable.Range (1, 20).Select (n => BlankSprite (n.ToString ())).ToList ();
+		sprites.SpritesGlobalGO.AddComponent<AudioPaneSpriteManager> ().sprites = Enumerable.Range (1, 20).Select (n => BlankSprite (n.ToString ())).ToList ();
 
 		var language = Make<LanguageManager> ("LanguageManager");
 		language.Languages = new[] {
@@ -167,6 +168,12 @@ public static class Start
 		info.Collider2D = collider;
 		info.InstructionBlockView = block;
 		return collider;
+	}
+
+	static void Pictures (PictureAdornerPanel panel, GameObject picture)
+	{
+		panel.DisplayPicture = (RectTransform)picture.transform;
+		panel.Content.gameObject.AddComponent<HorizontalLayoutGroup> ();
 	}
 
 	static void Trigger (GameObject target, EventTriggerType type, Delegate call)
@@ -283,6 +290,7 @@ public static class Start
 		programming.Content = content.gameObject;
 		programming.GhostContainer = Make<RectTransform> ("GhostContainer", content.transform).gameObject;
 		Make<DeletionCanvas> ("DeletionCanvas", canvas.transform);
+		Make<Content.DisplayPane> ("DisplayPane", canvas.transform);
 		var stop = Make<StopExecutionButton> ("StopExecutionButton", canvas.transform);
 		(stop.ButtonStop = Make<Button> ("ButtonStop", stop.transform)).onClick.AddListener (stop.StopExecution);
 
@@ -294,8 +302,8 @@ public static class Start
 		});
 		adorners.ColorPalettePrefab = Prefab<ColorKeyboardPanel> (colours => colours.ButtonPrefab = Prefab<Button> (button => Make<Text> ("Text", button.transform), typeof (Image)));
 		GameObject picture = Prefab<DisplayBackgroundPictureView> (view => { }, typeof (LayoutElement));
-		adorners.PicturePalettePrefab = Prefab<PictureAdornerPanel> (pictures => pictures.DisplayPicture = (RectTransform)picture.transform);
-		adorners.AudioPreviewPrefab = Prefab<AudioPreviewAdornerPanel> (sounds => sounds.DisplayPicture = (RectTransform)picture.transform);
+		adorners.PicturePalettePrefab = Prefab<PictureAdornerPanel> (pictures => Pictures (pictures, picture));
+		adorners.AudioPreviewPrefab = Prefab<AudioPreviewAdornerPanel> (sounds => Pictures (sounds, picture));
 		adorners.FormatAdornerPrefab = Prefab<FormatAdorner> (format => {
 			foreach (string button in new[] { "textsizesmall", "textsizemedium", "textsizelarge", "textalignleft", "textaligncenter", "textalignright", "textcolorblack", "textcolorred", "textcolorblue" })
 				Make<Image> (button, format.Content);

@@ -47,4 +47,87 @@ public class WebTests
 		foreach (var line in Page.EvaluatedScripts) System.Console.WriteLine ("JS " + line);
 		Assert.True (Ran ("window.goto('#/help/topic-2')"));
 	}
+
+	[Fact]
+	public void EachPageMessageDoesItsActionAndTheNextIsRequested ()
+	{
+		LobbyTests.InLobby ();
+		LobbyTests.NewProject ();
+		Harness.Frames (60);
+		Send ("FormatAdorner?State=Show");
+		var format = Assert.IsType<FormatAdorner> (AdornerManager.Instance.CurrentlyShownPanel);
+		Send ("UpdateButtonState?EnableButton=textsizelarge");
+		Assert.Equal (Consts.DarkGrayColor, format.Content.Find ("textsizelarge").GetComponent<UnityEngine.UI.Image> ().color);
+		Send ("UpdateWebViewSize?Size=Half");
+		Assert.Equal (Content.WebViewManager.WebViewSize.Half, TopBar.Instance.WebViewManager.CurrentWebViewSize);
+		Send ("ApplicationDataPath?");
+		Assert.Contains (Page.EvaluatedScripts, s => s.StartsWith ("window.setSDTPath('file:"));
+		Send ("ProjectDataPath?");
+		Assert.Contains (Page.EvaluatedScripts, s => s.StartsWith ("window.setProjectPath('file:"));
+		Send ("LockedStatus?");
+		Assert.True (Ran ("window.setLockedStatus(false)"));
+		Send ("Language?Request=Current");
+		Assert.True (Ran ("unityEmitMessage('LanguageChange', 'en_us')"));
+		Send ("AnalyticEvent?Entered=Lesson%203");
+		Assert.True (Harness.Logged ("Arrived at: Lesson 3"));
+		Send ("Export?Type=PDF");
+		Assert.True (Ran ("window.getExportPDF()"));
+		Send ("GetPlatform?");
+		Assert.True (Ran ("unityEmitMessage('setPlatform', 'WIN_STANDALONE')"));
+		Assert.Contains ("requestNextUniWebViewMessage()", Page.EvaluatedScripts);
+		Send ("PlayVideo?Path=" + System.Uri.EscapeDataString (PrefixManager.GetCurrentFilePrefix () + Application.streamingAssetsPath + "/lobby_video.avi"));
+		Assert.True (AppManager.Instance.PlayingMovieThroughPlugin ());
+		Event.Enqueue (new Event { type = EventType.MouseDown, button = 0, mousePosition = new Vector2 (960, 540) });
+		Harness.Frames (2);
+		Assert.Null (AppManager.Instance.GetComponent<AVProWindowsMediaMovie> ());
+		Assert.False (Harness.Logged ("Logging ErrorInformation"));
+	}
+
+	[Fact]
+	public void TheDocumentationToolSavesItsDataPreviewAndExports ()
+	{
+		LobbyTests.InLobby ();
+		LobbyTests.NewProject ();
+		Harness.Frames (60);
+		System.Guid id = AppManager.Instance.CurrentProjectID;
+		TopBar.Instance.OnStudentDocumentationTool ();
+		Harness.Frames (60);
+		Assert.True (Ran ("window.goto('#/documentation')"));
+		TopBar.Instance.OnStudentDocumentationTool ();
+		Harness.Frames (120);
+		Assert.Contains (Page.EvaluatedScripts, s => s.Contains (id.ToString ()));
+		UWKWebView.ResultFromPage ("SAVEDATA_" + id + "@{pages:1}");
+		Assert.Equal ("{pages:1}", Model.Project.PersisterUtilities.LoadProjectFile (id).StudentDocumentationToolProject);
+		Send ("LoadProject?");
+		Assert.True (Ran ("window.loadProject({pages:1})"));
+
+		string jpeg = System.Convert.ToBase64String (new Texture2D (4, 4).EncodeToJPG (75));
+		UWKWebView.ResultFromPage ("PREVIEW_@data:image/jpeg;base64," + jpeg);
+		Assert.True (System.IO.File.Exists (Model.Project.PersisterUtilities.GetProjectSDTLobbyPreviewPath (id)));
+		UWKWebView.ResultFromPage ("data:image/jpeg;base64," + jpeg);
+		UWKWebView.ResultFromPage ("data:application/pdf;base64," + System.Convert.ToBase64String (System.Text.Encoding.ASCII.GetBytes ("%PDF-1.4")));
+		Harness.Frames (5);
+		Assert.True (Ran ("window.ExportDone()"));
+		Assert.True (Harness.Logged ("Opened in the shell: " + Model.Project.PersisterUtilities.GetMediaStorageLocation ()));
+		Assert.True (Harness.Logged ("Opened in the shell: " + Model.Project.PersisterUtilities.GetDocumentStorageLocation ()));
+	}
+
+	[Fact]
+	public void TheDisplayPaneTabTogglesTheModelsModes ()
+	{
+		LobbyTests.InLobby ();
+		LobbyTests.NewProject ();
+		Harness.Frames (60);
+		Assert.False (DisplayPaneModel.Instance.IsShown);
+		TopBar.Instance.OnDisplayPane ();
+		Harness.Frames (60);
+		Assert.True (DisplayPaneModel.Instance.IsShown);
+		Assert.Equal (TopBar.TopBarGroups.DisplayPane, TopBar.Instance.CurrentActiveSelection);
+		DisplayPaneModel.Instance.SetLabel ("Hello");
+		DisplayPaneModel.Instance.SetBackground ("7");
+		Harness.Frames (2);
+		var pane = Harness.Find<Content.DisplayPane> ();
+		Assert.Equal ("Hello", pane.Label.text);
+		Assert.Equal ("7", pane.BackgroundImage.sprite.name);
+	}
 }
