@@ -70,6 +70,8 @@ public class WebTests
 		Assert.True (Ran ("unityEmitMessage('LanguageChange', 'en_us')"));
 		Send ("AnalyticEvent?Entered=Lesson%203");
 		Assert.True (Harness.Logged ("Arrived at: Lesson 3"));
+		Send ("LobbySDTPreview?");
+		Assert.True (Ran ("window.getLobbySDTPreview()"));
 		Send ("Export?Type=PDF");
 		Assert.True (Ran ("window.getExportPDF()"));
 		Send ("GetPlatform?");
@@ -80,6 +82,7 @@ public class WebTests
 		Event.Enqueue (new Event { type = EventType.MouseDown, button = 0, mousePosition = new Vector2 (960, 540) });
 		Harness.Frames (2);
 		Assert.Null (AppManager.Instance.GetComponent<AVProWindowsMediaMovie> ());
+		Assert.True (Page.Visible);
 		Assert.False (Harness.Logged ("Logging ErrorInformation"));
 	}
 
@@ -93,6 +96,13 @@ public class WebTests
 		TopBar.Instance.OnStudentDocumentationTool ();
 		Harness.Frames (60);
 		Assert.True (Ran ("window.goto('#/documentation')"));
+		TopBar.Instance.OnSDTAddPage (new GameObject ("addPage"));
+		var lockToggle = new GameObject ("Lock").AddComponent<UnityEngine.UI.Toggle> ();
+		lockToggle.isOn = true;
+		TopBar.Instance.OnSDTLock (lockToggle);
+		Harness.Frames (5);
+		Assert.True (Ran ("window.unityEmitMessage('addPage')"));
+		Assert.True (Ran ("window.unityEmitMessage('lock')"));
 		TopBar.Instance.OnStudentDocumentationTool ();
 		Harness.Frames (120);
 		Assert.Contains (Page.EvaluatedScripts, s => s.Contains (id.ToString ()));
@@ -129,5 +139,44 @@ public class WebTests
 		var pane = Harness.Find<Content.DisplayPane> ();
 		Assert.Equal ("Hello", pane.Label.text);
 		Assert.Equal ("7", pane.BackgroundImage.sprite.name);
+	}
+
+	/// <summary>What the user picks in the file dialog: the native picker reads the process's own environment.</summary>
+	static void Pick (string file) { setenv ("FILE_PICKER_SELECTION", file, 1); }
+
+	[System.Runtime.InteropServices.DllImport ("libc")]
+	static extern int setenv (string name, string value, int overwrite);
+
+	[Fact]
+	public void TheMediaPickerCopiesThePickedImageForThePageAndDeleteMediaRemovesIt ()
+	{
+		string home = Harness.FreshUser ();
+		string picked = System.IO.Path.Combine (home, "photo.jpg");
+		System.IO.File.WriteAllBytes (picked, new Texture2D (4, 4).EncodeToJPG (75));
+		Pick (picked);
+		try {
+			Harness.Start ();
+			Harness.Find<StartupManager> ().OnSubmitButton ();
+			Harness.Frames (3);
+			LobbyTests.NewProject ();
+			Harness.Frames (60);
+			Send ("ShowMediaPicker?Type=Image&ElementID=picture-1");
+			Harness.Frames (5);
+			string script = Page.EvaluatedScripts.Single (s => s.StartsWith ("window.unityEmitMessage('imagePath','"));
+			string copy = script.Split ('\'')[3];
+			Assert.EndsWith ("','0','picture-1')", script);
+			Assert.True (System.IO.File.Exists (AppManager.Instance.CurrentProjectSavePath + copy));
+
+			Send ("DeleteMedia?Path=" + System.Uri.EscapeDataString (copy));
+			Assert.False (System.IO.File.Exists (AppManager.Instance.CurrentProjectSavePath + copy));
+			Assert.True (System.IO.File.Exists (picked));
+
+			Pick ("");
+			Send ("ShowMediaPicker?Type=Image&ElementID=picture-2");
+			Harness.Frames (5);
+			Assert.DoesNotContain (Page.EvaluatedScripts, s => s.Contains ("picture-2"));
+		} finally {
+			Pick ("");
+		}
 	}
 }
