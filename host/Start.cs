@@ -312,6 +312,8 @@ public static class Start
 		capture.LivePreviewRawImage = Make<RawImage> ("LivePreview", capture.transform);
 		capture.LivePreviewRawImage.gameObject.AddComponent<AspectRatioFitter> ();
 		Make<ProgrammingCamera> ("ProgrammingCamera").gameObject.AddComponent<Camera> ();
+		Make<CaptureToolPluginCallbackReceiver> ("CaptureToolPluginCallbackReceiver");
+		Resources.Register ("WebcamCapturePrefab", Prefab ("WebcamCapturePrefab", typeof (AVProMovieCaptureFromTexture)));
 		Make<MicrophoneController> ("MicrophoneController");
 		Make<SelectionHighlighter> ("SelectionHighlighter", canvas.transform);
 
@@ -341,6 +343,14 @@ public static class Start
 			center.HubDialogContainer = Prefab<UI.Dialogs.HubDialogContainer> (dialog => dialog.HubDialogPanelPrefab = hubList);
 			center.ConnectedHubPanelPrefab = Prefab<ConnectedHubPanel> (hubPanel => { });
 			center.ConnectPanelButton.onClick.AddListener (center.DisplayConnectionDialog);
+			center.RecordPanelButton.onClick.AddListener (center.DisplayAudioRecordingDialog);
+			center.AudioDialogContainer = Prefab<AudioRecordingPanel> (recorder => {
+				recorder.Record.onClick.AddListener (recorder.OnRecord);
+				recorder.Playback.onClick.AddListener (recorder.OnPlayback);
+				recorder.Stop.onClick.AddListener (recorder.OnStop);
+				recorder.SliderLeft.onValueChanged.AddPersistentListener ((UnityEngine.Events.UnityAction)recorder.OnSliderLeftChanged);
+				recorder.SliderRight.onValueChanged.AddPersistentListener ((UnityEngine.Events.UnityAction)recorder.OnSliderRightChanged);
+			});
 		});
 
 		var hub = new GameObject ("LEGODeviceManager");

@@ -1,0 +1,100 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Managers;
+using Model.Project;
+using UI;
+using Views;
+using Xunit;
+
+/// <summary>Sound recording, the capture tool, and media previews.</summary>
+public class MediaTests
+{
+	static void OpenProjectHearing (string wav)
+	{
+		System.Environment.SetEnvironmentVariable ("MICROPHONE_WAV", wav);
+		Harness.Start ();
+		Harness.Find<StartupManager> ().OnSubmitButton ();
+		Harness.Frames (3);
+		LobbyTests.NewProject ();
+		Harness.Frames (60);
+	}
+
+	[Fact]
+	public void ARecordedSoundIsTrimmedPlayedSavedAndPlayedBySoundTwentyOne ()
+	{
+		string home = Harness.FreshUser ();
+		string voice = Path.Combine (home, "voice.wav");
+		ProgramTests.WriteTone (voice, 0.5f);
+		try {
+			OpenProjectHearing (voice);
+			ConnectionCenterPanel.Instance.RecordPanelButton.onClick.Invoke ();
+			Harness.Frames (3);
+			var recorder = Harness.Find<AudioRecordingPanel> ();
+			recorder.Record.onClick.Invoke ();
+			Harness.Frames (60 * 6 + 30);
+			Assert.False (MicrophoneController.Instance.IsRecording);
+			Assert.NotNull (MicrophoneController.Instance.DrawWaveform.Texture);
+			Assert.True (recorder.Playback.interactable);
+
+			recorder.SliderLeft.value = 1f;
+			recorder.SliderRight.value = -3f;
+			Assert.Equal (1f, MicrophoneController.Instance.MicrophoneModel.RecordedClipBeginTime);
+			Assert.Equal (3f, MicrophoneController.Instance.MicrophoneModel.RecordedClipEndTime);
+			recorder.Playback.onClick.Invoke ();
+			Assert.True (MicrophoneController.Instance.playbackAudioSource.isPlaying);
+			Assert.Equal (2f, MicrophoneController.Instance.playbackAudioSource.clip.length, 1);
+			DialogManager.Instance.BackgroundPressed ();
+			Harness.Frames (10);
+
+			System.Guid id = AppManager.Instance.CurrentProjectID;
+			TopBar.Instance.OnGotoLobby ();
+			Harness.Frames (10);
+			Assert.True (File.Exists (PersisterUtilities.GetUserClipPathForProjectID (id)));
+			Assert.True (File.Exists (PersisterUtilities.GetUserClipDataPathForProjectID (id)));
+
+			Harness.Tap (Object.FindObjectOfType<UI.Lobby.LobbyProjectButton> ().gameObject);
+			Harness.Frames (10);
+			var strip = ProgramTests.Strip (new Vector2 (300, 800), "Start", "PlaySound");
+			strip[1].Instruction.Parameter.Value = "21";
+			Harness.Tap (strip[0].gameObject);
+			Assert.True (Harness.RunFor (2, () => Object.FindObjectsOfType<AudioSource> ().Any (s => s.isPlaying && s.clip && System.Math.Abs (s.clip.length - 2f) < 0.1f)));
+		} finally {
+			System.Environment.SetEnvironmentVariable ("MICROPHONE_WAV", null);
+		}
+	}
+}
+
+public class CaptureTests
+{
+	static string[] Media () { return Directory.Exists (PersisterUtilities.GetMediaStorageLocation ()) ? Directory.GetFiles (PersisterUtilities.GetMediaStorageLocation ()) : new string[0]; }
+
+	[Fact]
+	public void TheCaptureToolTakesAPhotoAVideoAndAPictureOfTheCanvas ()
+	{
+		LobbyTests.InLobby ();
+		LobbyTests.NewProject ();
+		Harness.Frames (60);
+		TopBar.Instance.OnCaptureTool ();
+		Harness.Frames (60);
+		Assert.Equal (CaptureToolPane.CaptureMode.Camera, CaptureToolPane.Instance.CurrentCaptureMode);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (60);
+		Assert.Single (Media (), f => f.EndsWith (".jpg"));
+
+		TopBar.Instance.OnCaptureToolVideo ();
+		Harness.Frames (150);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (30);
+		Harness.Frames (150);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (60);
+		Assert.Single (Media (), f => f.EndsWith (".avi"));
+
+		TopBar.Instance.OnCaptureToolCanvas ();
+		Harness.Frames (150);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (60);
+		Assert.Equal (2, Media ().Count (f => f.EndsWith (".jpg")));
+	}
+}
