@@ -225,6 +225,7 @@ public static class Start
 		var dialogs = Make<DialogManager> ("DialogManager");
 		dialogs.BaseDialogPanelPrefab = Prefab ("BaseDialogPanel", typeof (DialogPanel));
 		dialogs.UpdateAppDialog = Prefab ("UpdateAppDialog", typeof (UpdateAppDialog));
+		dialogs.CaptureToolPreviewPrefab = Prefab ("CaptureToolPreview", typeof (CaptureToolPreviewDialog));
 
 		var canvas = Make<Canvas> ("Canvas");
 		canvas.tag = TagManager.PaletteCanvas;

@@ -97,4 +97,40 @@ public class CaptureTests
 		Harness.Frames (60);
 		Assert.Equal (2, Media ().Count (f => f.EndsWith (".jpg")));
 	}
+
+	[Fact]
+	public void APreviewShowsTheLastPhotoOrVideoAndItsCloseLeavesLaterPageClicksAlone ()
+	{
+		LobbyTests.InLobby ();
+		LobbyTests.NewProject ();
+		Harness.Frames (60);
+		TopBar.Instance.OnCaptureTool ();
+		Harness.Frames (60);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (150);
+		CaptureToolPane.Instance.OnShowPreview ();
+		Harness.Frames (90);
+		var page = Harness.Find<UWKWebView> ();
+		Assert.True (Harness.Find<CaptureToolPreviewDialog> ());
+		Assert.Contains (page.EvaluatedScripts, s => s.StartsWith ("window.setImage('file:") && s.EndsWith (".jpg')"));
+		DialogManager.Instance.BackgroundPressed ();
+		Harness.Frames (30);
+		Assert.False (Harness.Find<CaptureToolPreviewDialog> ());
+		int pauses = page.EvaluatedScripts.Count (s => s.Contains ("pauseVideo"));
+		page.MessageFromPage ("UnityMessage", new System.Collections.Generic.Dictionary<string, object> { { "message", "ContentInteraction?InteractionType=Clicked" } });
+		Harness.Frames (10);
+		Assert.Equal (pauses, page.EvaluatedScripts.Count (s => s.Contains ("pauseVideo")));
+
+		TopBar.Instance.OnCaptureToolVideo ();
+		Harness.Frames (150);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (150);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (150);
+		CaptureToolPane.Instance.OnShowPreview ();
+		Harness.Frames (10);
+		var movie = Harness.Find<CaptureToolPreviewDialog> ().GetComponent<AVProWindowsMediaMovie> ();
+		Assert.NotNull (movie.MovieInstance);
+		Assert.EndsWith (".avi", movie.MovieInstance.Path);
+	}
 }

@@ -106,6 +106,7 @@ namespace UI {
 		/// </summary>
 		private void OnDestroy() {
 			if (!UseWindowsMediaPlugin()) {
+				WebViewManager.OnContentClicked -= OnContentClicked;
 				WebViewManager.Hide();
 				if (CaptureToolPane.Instance && CaptureToolPane.Instance.gameObject.activeSelf) {
 					// The CaptureTool Pane was in another mode before
