@@ -67,28 +67,39 @@ public class MediaTests
 
 public class CaptureTests
 {
-	static string[] Media () { return Directory.Exists (PersisterUtilities.GetMediaStorageLocation ()) ? Directory.GetFiles (PersisterUtilities.GetMediaStorageLocation ()) : new string[0]; }
-
-	[Fact]
-	public void TheCaptureToolTakesAPhotoAVideoAndAPictureOfTheCanvas ()
+	/// <summary>A new project with the capture tool open in camera mode.</summary>
+	static void OpenCaptureTool ()
 	{
 		LobbyTests.InLobby ();
 		LobbyTests.NewProject ();
 		Harness.Frames (60);
 		TopBar.Instance.OnCaptureTool ();
 		Harness.Frames (60);
+	}
+
+	/// <summary>Records a video: switch to video, press capture to start and again to stop, two seconds apart.</summary>
+	static void RecordVideo ()
+	{
+		TopBar.Instance.OnCaptureToolVideo ();
+		Harness.Frames (150);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (150);
+		CaptureToolPane.Instance.Capture ();
+		Harness.Frames (150);
+	}
+
+	static string[] Media () { return Directory.Exists (PersisterUtilities.GetMediaStorageLocation ()) ? Directory.GetFiles (PersisterUtilities.GetMediaStorageLocation ()) : new string[0]; }
+
+	[Fact]
+	public void TheCaptureToolTakesAPhotoAVideoAndAPictureOfTheCanvas ()
+	{
+		OpenCaptureTool ();
 		Assert.Equal (CaptureToolPane.CaptureMode.Camera, CaptureToolPane.Instance.CurrentCaptureMode);
 		CaptureToolPane.Instance.Capture ();
 		Harness.Frames (60);
 		Assert.Single (Media (), f => f.EndsWith (".jpg"));
 
-		TopBar.Instance.OnCaptureToolVideo ();
-		Harness.Frames (150);
-		CaptureToolPane.Instance.Capture ();
-		Harness.Frames (30);
-		Harness.Frames (150);
-		CaptureToolPane.Instance.Capture ();
-		Harness.Frames (60);
+		RecordVideo ();
 		Assert.Single (Media (), f => f.EndsWith (".avi"));
 
 		TopBar.Instance.OnCaptureToolCanvas ();
@@ -101,11 +112,7 @@ public class CaptureTests
 	[Fact]
 	public void APreviewShowsTheLastPhotoOrVideoAndItsCloseLeavesLaterPageClicksAlone ()
 	{
-		LobbyTests.InLobby ();
-		LobbyTests.NewProject ();
-		Harness.Frames (60);
-		TopBar.Instance.OnCaptureTool ();
-		Harness.Frames (60);
+		OpenCaptureTool ();
 		CaptureToolPane.Instance.Capture ();
 		Harness.Frames (150);
 		CaptureToolPane.Instance.OnShowPreview ();
@@ -121,12 +128,7 @@ public class CaptureTests
 		Harness.Frames (10);
 		Assert.Equal (pauses, page.EvaluatedScripts.Count (s => s.Contains ("pauseVideo")));
 
-		TopBar.Instance.OnCaptureToolVideo ();
-		Harness.Frames (150);
-		CaptureToolPane.Instance.Capture ();
-		Harness.Frames (150);
-		CaptureToolPane.Instance.Capture ();
-		Harness.Frames (150);
+		RecordVideo ();
 		CaptureToolPane.Instance.OnShowPreview ();
 		Harness.Frames (10);
 		var movie = Harness.Find<CaptureToolPreviewDialog> ().GetComponent<AVProWindowsMediaMovie> ();
