@@ -47,6 +47,8 @@ public class ProgramTests
 		Harness.Tap (strip[0].gameObject);
 		Assert.True (Harness.RunFor (1, () => Hub[0].Power > 0));
 		Assert.Equal (80, Hub[0].Power);
+		Harness.Frames (2);
+		Assert.Equal ("8", Harness.Find<ConnectedHubPanel> ().PortOneValueLabel.text);
 		Assert.True (Harness.RunFor (3, () => Hub[50].ColorIndex == 9));
 		Assert.Equal (3, Hub[0].Direction);
 		Assert.True (Harness.RunFor (3, () => DisplayPaneModel.Instance.Label == "123"));
