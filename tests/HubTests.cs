@@ -35,7 +35,7 @@ public class HubTests
 	{
 		DetectedDevice row = OpenConnectionDialog ();
 		Assert.Single (Object.FindObjectsOfType<DetectedDevice> ());
-		Assert.Equal ("Smarthub", row.DeviceName.text);
+		Assert.Equal ("Hub", row.DeviceName.text);
 		Assert.Equal (DeviceState.DisconnectedAdvertising, row.Device.State);
 		Assert.True (LegoDeviceSDK.Wrapper.LegoDeviceSDK.Instance.Scanning);
 

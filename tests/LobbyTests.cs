@@ -39,7 +39,7 @@ public class LobbyTests
 		Harness.Frames (10);
 		Assert.Equal (ApplicationMode.Lobby, AppManager.Instance.ApplicationMode);
 		Project saved = PersisterUtilities.LoadProjectFile (id);
-		Assert.Equal ("WeDo1", saved.Name);
+		Assert.Equal (UI.Consts.DefaultProjectName + "1", saved.Name);
 		Assert.Contains ("\"InstructionType\"", saved.CanvasJson);
 		Assert.True (File.Exists (PersisterUtilities.GetProjectCanvasLobbyPreviewPath (id)));
 		Assert.Single (Object.FindObjectsOfType<LobbyProject> ());
@@ -98,12 +98,12 @@ public class LobbyTests
 		Assert.Single (Object.FindObjectsOfType<LobbyProject> ());
 		Assert.False (File.Exists (broken));
 
-		LobbyProject original = Tile ("WeDo1");
+		LobbyProject original = Tile (UI.Consts.DefaultProjectName + "1");
 		LobbyProjectButton button = original.GetComponentInChildren<LobbyProjectButton> ();
 		LongPress (button.gameObject);
 		button.ButtonDuplicate.onClick.Invoke ();
 		Harness.Frames (2);
-		LobbyProject copy = Tile ("WeDo1-1");
+		LobbyProject copy = Tile (UI.Consts.DefaultProjectName + "1-1");
 		Assert.True (File.Exists (PersisterUtilities.GetProjectFilePath (copy.ProjectID)));
 		Assert.True (File.Exists (PersisterUtilities.GetProjectCanvasLobbyPreviewPath (copy.ProjectID)));
 

@@ -27,7 +27,7 @@ namespace LegoDeviceSDK.Wrapper
 			DeviceWrapper = new Device { sdk = this };
 			ServiceWrapper = new Service { sdk = this };
 			LoggerWrapper = new Logger ();
-			Hubs = new List<SimulatedHub> { new SimulatedHub (this, "1", "Smarthub") };
+			Hubs = new List<SimulatedHub> { new SimulatedHub (this, "1", "Hub") };
 			Hubs[0].Attach (0, IOType.LEIOTypeMotor);
 			Hubs[0].Attach (1, IOType.LEIOTypeTiltSensor);
 			Instance = this;
