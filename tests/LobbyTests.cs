@@ -145,16 +145,22 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void QuittingOnTheCanvasSavesTheProjectBeforeTheAppCloses ()
+	public void PausingOrQuittingOnTheCanvasSavesTheProject ()
 	{
 		InLobby ();
 		NewProject ();
 		CanvasTests.DragOut<InstructionBlockView> ("Start", new Vector2 (400, 700));
 		System.Guid id = AppManager.Instance.CurrentProjectID;
+		EngineLoop.Broadcast ("OnApplicationPause", true);
+		Harness.Frames (10);
+		Assert.Equal (ApplicationMode.Programming, AppManager.Instance.ApplicationMode);
+		Assert.Contains ("\"InstructionType\"", PersisterUtilities.LoadProjectFile (id).CanvasJson);
+		EngineLoop.Broadcast ("OnApplicationPause", false);
+		CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (800, 500));
 		Application.Quit ();
 		Assert.False (EngineLoop.QuitRequested);
 		Assert.True (Harness.RunFor (3, () => EngineLoop.QuitRequested));
 		Assert.Equal (ApplicationMode.Lobby, AppManager.Instance.ApplicationMode);
-		Assert.Contains ("\"InstructionType\"", PersisterUtilities.LoadProjectFile (id).CanvasJson);
+		Assert.Equal (2, PersisterUtilities.LoadProjectFile (id).CanvasJson.Split ("\"InstructionType\"").Length - 1);
 	}
 }
