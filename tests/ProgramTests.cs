@@ -58,10 +58,12 @@ public class ProgramTests
 	}
 
 	[Fact]
-	public void TheDisplayBlocksComputeOnTheLabelAndRepeatCountsItsRounds ()
+	public void TheDisplayBlocksComputeOnTheLabelRepeatCountsItsRoundsAndTheMotorStops ()
 	{
 		StartWithHub ();
 		var strip = Strip (new Vector2 (300, 800), "Start", "Display", "DisplayAdd", "DisplayAdd", "DisplayResize", "DisplayBackground");
+		var motor = CanvasTests.DragOut<InstructionBlockView> ("MotorPower", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (motor, strip[0].RightAttachPoint.position);
 		strip[1].Instruction.Parameter.Value = "10";
 		strip[2].Instruction.Parameter.Value = "5";
 		Harness.Tap (strip[3].gameObject);
@@ -76,29 +78,40 @@ public class ProgramTests
 		CanvasSnapTests.Move (rounds, loop.BottomAttachPoint.position);
 		rounds.Parameter.Value = "4";
 		add.Instruction.Parameter.Value = "1";
+		var off = CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (off, loop.RightAttachPoint.position);
 
 		Harness.Tap (strip[0].gameObject);
+		Assert.True (Harness.RunFor (2, () => Hub[0].Power == 80));
 		Assert.True (Harness.RunFor (5, () => !strip[0].Instruction.IsStripExecuting () && Harness.Logged ("Execution Started")));
 		Assert.Equal ("DisplayMultiplication", strip[3].Instruction.Mode);
 		Assert.Equal ("49", DisplayPaneModel.Instance.Label);
 		Assert.Equal ("10", DisplayPaneModel.Instance.ImageId);
 		Assert.Equal ("DisplayLarger", strip[4].Instruction.Mode);
 		Assert.True (DisplayPaneModel.Instance.IsFullscreen);
+		Assert.Equal (0, Hub[0].Power);
+		Assert.Equal (3, Hub[0].Direction);
 	}
 
 	[Fact]
 	public void TheStopButtonStopsEveryStripAndItsMotors ()
 	{
 		StartWithHub ();
-		var strip = Strip (new Vector2 (300, 800), "Start", "MotorPower", "Light", "WaitFor");
-		strip[3].Instruction.Parameter.Value = "30";
+		var strip = Strip (new Vector2 (300, 800), "Start", "MotorPower", "Light");
+		var forever = CanvasTests.DragOut<LoopBlockView> ("Repeat", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (forever, strip[2].RightAttachPoint.position);
+		var count = CanvasTests.DragOut<InstructionBlockView> ("DisplayAdd", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (count, forever.InnerAttachPoint.position);
 		Harness.Tap (strip[0].gameObject);
-		Assert.True (Harness.RunFor (2, () => strip[3].Instruction.IsExecuting ()));
+		Assert.True (Harness.RunFor (4, () => DisplayPaneModel.Instance.Label == "3"));
 		Assert.Equal (80, Hub[0].Power);
 
 		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
 		Assert.True (Harness.RunFor (2, () => Hub[0].Power == 0 && !strip[0].Instruction.IsStripExecuting ()));
 		Assert.True (Harness.RunFor (2, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
+		string rounds = DisplayPaneModel.Instance.Label;
+		Harness.RunFor (1);
+		Assert.Equal (rounds, DisplayPaneModel.Instance.Label);
 	}
 
 	[Fact]
@@ -134,13 +147,13 @@ public class ProgramTests
 	}
 
 	[Fact]
-	public void WaitBlocksWaitForTheTiltAndTheDistanceAskedFor ()
+	public void WaitBlocksAndLoopsWaitForTheTiltAndTheDistanceAskedFor ()
 	{
 		StartWithHub ();
 		var tiltStrip = Strip (new Vector2 (300, 900), "Start", "WaitFor", "MotorThisWay");
 		var tilt = CanvasTests.DragOut<ParameterBlockView> ("TiltSensorNeutral", new Vector2 (1600, 500));
 		CanvasSnapTests.Move (tilt, tiltStrip[1].BottomAttachPoint.position);
-		while (tilt.Parameter.Mode != "TiltSensorLeft") Harness.Tap (tilt.gameObject);
+		for (int i = 0; i < 6 && tilt.Parameter.Mode != "TiltSensorLeft"; i++) Harness.Tap (tilt.gameObject);
 		Harness.Tap (tiltStrip[0].gameObject);
 		Harness.RunFor (0.5);
 		Assert.Equal (0, Hub[0].Power);
@@ -153,13 +166,30 @@ public class ProgramTests
 		var distanceStrip = Strip (new Vector2 (300, 500), "Start", "WaitFor", "MotorThatWay");
 		var distance = CanvasTests.DragOut<ParameterBlockView> ("MotionSensor", new Vector2 (1600, 500));
 		CanvasSnapTests.Move (distance, distanceStrip[1].BottomAttachPoint.position);
-		while (distance.Parameter.Mode != "DistanceSensorDefault") Harness.Tap (distance.gameObject);
+		for (int i = 0; i < 4 && distance.Parameter.Mode != "DistanceSensorDefault"; i++) Harness.Tap (distance.gameObject);
 		Assert.Equal (0, Hub[0].Power);
 		Harness.Tap (distanceStrip[0].gameObject);
 		Harness.RunFor (0.5);
 		Assert.Equal (0, Hub[0].Power);
 		Hub[1].SetDistance (3);
 		Assert.True (Harness.RunFor (2, () => Hub[0].Power > 0));
+
+		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
+		Hub.Attach (1, ZenvaRio.IOType.LEIOTypeTiltSensor);
+		Harness.RunFor (1.2);
+		var untilStrip = Strip (new Vector2 (900, 700), "Start");
+		var loop = CanvasTests.DragOut<LoopBlockView> ("Repeat", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (loop, untilStrip[0].RightAttachPoint.position);
+		var inside = CanvasTests.DragOut<InstructionBlockView> ("DisplayAdd", new Vector2 (1600, 900));
+		CanvasSnapTests.Move (inside, loop.InnerAttachPoint.position);
+		var until = CanvasTests.DragOut<ParameterBlockView> ("TiltSensorNeutral", new Vector2 (1600, 500));
+		CanvasSnapTests.Move (until, loop.BottomAttachPoint.position);
+		for (int i = 0; i < 6 && until.Parameter.Mode != "TiltSensorForward"; i++) Harness.Tap (until.gameObject);
+		Harness.Tap (untilStrip[0].gameObject);
+		Harness.RunFor (1);
+		Assert.True (untilStrip[0].Instruction.IsStripExecuting ());
+		Hub[1].Tilt (9);
+		Assert.True (Harness.RunFor (2, () => !untilStrip[0].Instruction.IsStripExecuting ()));
 	}
 
 	[Fact]
