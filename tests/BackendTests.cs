@@ -57,8 +57,8 @@ public class BackendTests : IDisposable
 	{
 		Serve ("{\"killswitch\": \"0\", \"minimumversion\": \"2.1.0\", \"minimumversiontext\": \"Too old\"}");
 		Harness.Start ();
-		Harness.Frames (30);
 		KillswitchManager overlay = Harness.Find<KillswitchManager> ();
+		EngineLoop.RunUntil (() => !overlay || overlay.Content.activeSelf);
 		Assert.True (overlay && overlay.Content.activeInHierarchy);
 		Assert.Equal ("Too old", overlay.Message.text);
 		Assert.False (Harness.Logged ("Exception"));
