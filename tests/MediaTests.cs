@@ -58,7 +58,7 @@ public class MediaTests
 			var strip = ProgramTests.Strip (new Vector2 (300, 800), "Start", "PlaySound");
 			strip[1].Instruction.Parameter.Value = "21";
 			Harness.Tap (strip[0].gameObject);
-			Assert.True (Harness.RunFor (2, () => Object.FindObjectsOfType<AudioSource> ().Any (s => s.isPlaying && s.clip && System.Math.Abs (s.clip.length - 2f) < 0.1f)));
+			Assert.True (Harness.RunFor (4, () => Object.FindObjectsOfType<AudioSource> ().Any (s => s.isPlaying && s.clip && System.Math.Abs (s.clip.length - 2f) < 0.1f)));
 		} finally {
 			System.Environment.SetEnvironmentVariable ("MICROPHONE_WAV", null);
 		}

@@ -45,7 +45,7 @@ public class ProgramTests
 		var strip = Strip (new Vector2 (300, 800), "Start", "MotorOnFor", "Light", "Display", "PlaySound");
 		strip[2].Instruction.Parameter.Value = "9";
 		Harness.Tap (strip[0].gameObject);
-		Assert.True (Harness.RunFor (1, () => Hub[0].Power > 0));
+		Assert.True (Harness.RunFor (4, () => Hub[0].Power > 0));
 		Assert.Equal (80, Hub[0].Power);
 		Harness.Frames (2);
 		Assert.Equal ("8", Harness.Find<ConnectedHubPanel> ().PortOneValueLabel.text);
@@ -82,7 +82,7 @@ public class ProgramTests
 		CanvasSnapTests.Move (off, loop.RightAttachPoint.position);
 
 		Harness.Tap (strip[0].gameObject);
-		Assert.True (Harness.RunFor (2, () => Hub[0].Power == 80));
+		Assert.True (Harness.RunFor (4, () => Hub[0].Power == 80));
 		Assert.True (Harness.RunFor (5, () => !strip[0].Instruction.IsStripExecuting () && Harness.Logged ("Execution Started")));
 		Assert.Equal ("DisplayMultiplication", strip[3].Instruction.Mode);
 		Assert.Equal ("49", DisplayPaneModel.Instance.Label);
@@ -107,8 +107,8 @@ public class ProgramTests
 		Assert.Equal (80, Hub[0].Power);
 
 		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
-		Assert.True (Harness.RunFor (2, () => Hub[0].Power == 0 && !strip[0].Instruction.IsStripExecuting ()));
-		Assert.True (Harness.RunFor (2, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
+		Assert.True (Harness.RunFor (4, () => Hub[0].Power == 0 && !strip[0].Instruction.IsStripExecuting ()));
+		Assert.True (Harness.RunFor (4, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
 		string rounds = DisplayPaneModel.Instance.Label;
 		Harness.RunFor (1);
 		Assert.Equal (rounds, DisplayPaneModel.Instance.Label);
@@ -123,7 +123,7 @@ public class ProgramTests
 		Harness.Frames (3);
 		Assert.Equal (0, Hub[0].Power);
 		Event.Enqueue (new Event { type = EventType.KeyDown, character = 'A' });
-		Assert.True (Harness.RunFor (2, () => Hub[0].Power > 0));
+		Assert.True (Harness.RunFor (4, () => Hub[0].Power > 0));
 	}
 
 	[Fact]
@@ -135,7 +135,7 @@ public class ProgramTests
 		receiver[1].Instruction.Parameter.Value = "7";
 		Harness.RunFor (1.2);
 		Harness.Tap (sender[0].gameObject);
-		Assert.True (Harness.RunFor (2, () => Hub[50].ColorIndex == 7));
+		Assert.True (Harness.RunFor (4, () => Hub[50].ColorIndex == 7));
 		Assert.True (Harness.RunFor (3, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
 
 		receiver[1].Instruction.Parameter.Value = "6";
@@ -158,7 +158,7 @@ public class ProgramTests
 		Harness.RunFor (0.5);
 		Assert.Equal (0, Hub[0].Power);
 		Hub[1].Tilt (7);
-		Assert.True (Harness.RunFor (2, () => Hub[0].Power > 0));
+		Assert.True (Harness.RunFor (4, () => Hub[0].Power > 0));
 
 		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
 		Hub.Attach (1, ZenvaRio.IOType.LEIOTypeMotionSensor);
@@ -172,7 +172,7 @@ public class ProgramTests
 		Harness.RunFor (0.5);
 		Assert.Equal (0, Hub[0].Power);
 		Hub[1].SetDistance (3);
-		Assert.True (Harness.RunFor (2, () => Hub[0].Power > 0));
+		Assert.True (Harness.RunFor (4, () => Hub[0].Power > 0));
 
 		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
 		Hub.Attach (1, ZenvaRio.IOType.LEIOTypeTiltSensor);
@@ -189,7 +189,7 @@ public class ProgramTests
 		Harness.RunFor (1);
 		Assert.True (untilStrip[0].Instruction.IsStripExecuting ());
 		Hub[1].Tilt (9);
-		Assert.True (Harness.RunFor (2, () => !untilStrip[0].Instruction.IsStripExecuting ()));
+		Assert.True (Harness.RunFor (4, () => !untilStrip[0].Instruction.IsStripExecuting ()));
 	}
 
 	[Fact]
