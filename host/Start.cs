@@ -145,7 +145,6 @@ public static class Start
 		block.HardwareAddressingViewPrefab = addressing;
 		block.LeftCollider.gameObject.AddComponent<Views.LeftCollider> ().ParentBlockView = block;
 		block.RightCollider.gameObject.AddComponent<Views.RightCollider> ().ParentBlockView = block;
-		block.StaticColliders2D = new Collider2D[] { StaticCollider (block, Make<BoxCollider2D> ("StaticCollider", block.transform), ColliderType.InstructionStatic) };
 		block.NormalBackgroundColor = Color.white;
 		block.ExecutionHighlightColor = new Color (1f, 0.9f, 0.5f, 1f);
 		block.InputField.onValueChange.AddListener (block.OnInputFieldChange);
@@ -195,7 +194,10 @@ public static class Start
 			Trigger (grid.gameObject, EventTriggerType.PointerDown, (UnityEngine.Events.UnityAction<BaseEventData>)grid.OnPointerDown);
 		});
 		app.InstructionBlockViewFactoryPrefab = Prefab<Views.InstructionBlockViewFactory> (factory => {
-			factory.InstructionBlockViewPrefab = Block<Views.InstructionBlockView> (ghost, block => InstructionBlock (block, addressing));
+			factory.InstructionBlockViewPrefab = Block<Views.InstructionBlockView> (ghost, block => {
+				InstructionBlock (block, addressing);
+				block.StaticColliders2D = new Collider2D[] { StaticCollider (block, Make<BoxCollider2D> ("StaticCollider", block.transform), ColliderType.InstructionStatic) };
+			});
 			factory.LoopInstructionBlockViewPrefab = Block<Views.LoopBlockView> (ghost, loop => {
 				InstructionBlock (loop, addressing);
 				loop.InnerCollider = Inside (Make<BoxCollider2D> ("InnerCollider", loop.transform));
