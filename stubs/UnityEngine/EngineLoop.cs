@@ -302,10 +302,11 @@ namespace UnityEngine
 		static void Triggers ()
 		{
 			BoxCollider2D[] colliders = FindObjects (typeof (BoxCollider2D)).Cast<BoxCollider2D> ().Where (b => b.enabled).ToArray ();
+			Rigidbody2D[] bodies = colliders.Select (c => c.Body).ToArray ();
 			var now = new HashSet<(BoxCollider2D, BoxCollider2D)> ();
 			for (int i = 0; i < colliders.Length; i++)
 				for (int j = 0; j < colliders.Length; j++)
-					if (i != j && colliders[i].gameObject != colliders[j].gameObject && (colliders[i].Body == null || colliders[i].Body != colliders[j].Body) && colliders[i].WorldRect.Overlaps (colliders[j].WorldRect))
+					if (i != j && colliders[i].gameObject != colliders[j].gameObject && (bodies[i] == null || bodies[i] != bodies[j]) && colliders[i].WorldRect.Overlaps (colliders[j].WorldRect))
 						now.Add ((colliders[i], colliders[j]));
 			foreach (var pair in touching.ToArray ())
 				if (!now.Contains (pair)) {
