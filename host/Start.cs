@@ -172,7 +172,22 @@ public static class Start
 	static void Pictures (PictureAdornerPanel panel, GameObject picture)
 	{
 		panel.DisplayPicture = (RectTransform)picture.transform;
+		panel.ScrollRect.content = panel.Content;
 		panel.Content.gameObject.AddComponent<HorizontalLayoutGroup> ();
+	}
+
+	/// <summary>A click on the control's object calls the handler, as the scene's persistent call would.</summary>
+	static T Press<T> (T control, UnityEngine.Events.UnityAction call) where T : Component
+	{
+		(control.GetComponent<Button> () ?? control.gameObject.AddComponent<Button> ()).onClick.AddListener (call);
+		return control;
+	}
+
+	/// <summary>A group of sub-buttons, shown while its tab is selected.</summary>
+	static Transform Group (Transform parent, string name, out GameObject group)
+	{
+		group = Make<RectTransform> (name, parent).gameObject;
+		return group.transform;
 	}
 
 	static void Trigger (GameObject target, EventTriggerType type, Delegate call)
@@ -225,8 +240,15 @@ public static class Start
 		app.AudioManagerPrefab = Prefab ("AudioManager", typeof (AudioManager));
 
 		var dialogs = Make<DialogManager> ("DialogManager");
-		dialogs.BaseDialogPanelPrefab = Prefab ("BaseDialogPanel", typeof (DialogPanel));
-		dialogs.UpdateAppDialog = Prefab ("UpdateAppDialog", typeof (UpdateAppDialog));
+		dialogs.BaseDialogPanelPrefab = Prefab<DialogPanel> (panel => Press (panel.CloseButton, panel.CloseDialog));
+		dialogs.UpdateAppDialog = Prefab<UpdateAppDialog> (update => {
+			Press (Make<Button> ("UpdateButton", update.transform), update.OpenUpdateAppURL);
+			Press (Make<Button> ("OkButton", update.transform), update.OkPressed);
+		});
+		// The dialog canvas's dimmed background: a tap on it closes what may be closed.
+		dialogs.DialogCanvas = Make<Canvas> ("DialogCanvas", dialogs.transform);
+		dialogs.BackgroundImage = Make<Image> ("Background", dialogs.DialogCanvas.transform);
+		Trigger (dialogs.BackgroundImage.gameObject, EventTriggerType.PointerUp, (UnityEngine.Events.UnityAction<BaseEventData>)dialogs.BackgroundImage.gameObject.AddComponent<DialogCanvasCloser> ().OnPointerUp);
 		dialogs.CaptureToolPreviewPrefab = Prefab ("CaptureToolPreview", typeof (CaptureToolPreviewDialog));
 
 		var canvas = Make<Canvas> ("Canvas");
@@ -237,23 +259,55 @@ public static class Start
 
 		var topBar = Make<TopBar> ("TopBar", canvas.transform);
 		topBar.WebViewManager = topBar.gameObject.AddComponent<WebViewManager> ();
-		topBar.CaptureToolModeButtons = Children<Button> (topBar.transform, "CaptureToolModeButton", 3);
+		topBar.CaptureToolModeButtons = Children<Button> (Group (topBar.transform, "CaptureToolSubButtonGroup", out topBar.CaptureToolSubButtonGroup), "CaptureToolModeButton", 3);
+		UnityEngine.Events.UnityAction[] modes = { topBar.OnCaptureToolCamera, topBar.OnCaptureToolVideo, topBar.OnCaptureToolCanvas };
+		for (int i = 0; i < 3; i++) topBar.CaptureToolModeButtons[i].onClick.AddListener (modes[i]);
 		topBar.CaptureToolButtonImages = Children<Image> (topBar.transform, "CaptureToolButtonImage", 3);
 		topBar.CaptureToolButtonLayoutElements = Children<LayoutElement> (topBar.transform, "CaptureToolButtonLayout", 3);
-		topBar.SDTButtonImages = Children<Image> (topBar.transform, "SDTButtonImage", 5);
-		topBar.SDTButtonLayoutElements = Children<LayoutElement> (topBar.transform, "SDTButtonLayout", 5);
+		// The documentation tool's lock and toolbar items; an item's name is the message its button sends to the page.
+		Transform sdt = Group (topBar.transform, "SDTSubButtonGroup", out topBar.SDTSubButtonGroup);
+		topBar.SDTButtonImages = new[] { "lock", "addPage", "selectTemplate", "deletePage", "export" }.Select (n => Make<Image> (n, sdt)).ToArray ();
+		topBar.SDTButtonLayoutElements = topBar.SDTButtonImages.Select (i => i.gameObject.AddComponent<LayoutElement> ()).ToArray ();
+		topBar.SDTLockToggle = topBar.SDTButtonImages[0].gameObject.AddComponent<Toggle> ();
+		topBar.SDTLockToggle.onValueChanged.AddPersistentListener ((UnityEngine.Events.UnityAction<Toggle>)topBar.OnSDTLock, topBar.SDTLockToggle);
+		UnityEngine.Events.UnityAction<GameObject>[] items = { topBar.OnSDTAddPage, topBar.OnSDTTemplateSelector, topBar.OnSDTDeletePage, topBar.OnSDTExport };
+		for (int i = 1; i < 5; i++) topBar.SDTButtonImages[i].gameObject.AddComponent<Button> ().onClick.AddPersistentListener (items[i - 1], topBar.SDTButtonImages[i].gameObject);
 		topBar.SDTButtonDividers = Children<Image> (topBar.transform, "SDTButtonDivider", 4);
 		topBar.TopBarButtonDividers = Children<Image> (topBar.transform, "TopBarButtonDivider", 5);
-		topBar.ContentLibrarySubButtonImage = Make<Image> ("ContentLibrarySubButton", topBar.transform);
-		topBar.ContentModelsSubButton1Image = Make<Image> ("ContentModelsSubButton1", topBar.transform);
-		topBar.ContentModelsSubButton2Image = Make<Image> ("ContentModelsSubButton2", topBar.transform);
+		Press (topBar.ContentLibrarySubButtonImage = Make<Image> ("ContentLibrarySubButton", Group (topBar.transform, "ContentLibrarySubButtonGroup", out topBar.ContentLibrarySubButtonGroup)), topBar.OnSubContentLibrary);
+		Transform models = Group (topBar.transform, "ContentModelsSubButtonGroup", out topBar.ContentModelsSubButtonGroup);
+		Press (topBar.ContentModelsSubButton1Image = Make<Image> ("ContentModelsSubButton1", models), topBar.OnModelLibraryInspiration);
+		Press (topBar.ContentModelsSubButton2Image = Make<Image> ("ContentModelsSubButton2", models), topBar.OnModelLibraryProgramming);
+		Press (topBar.GotoLobbyImage = Make<Image> ("GotoLobby", topBar.transform), topBar.OnGotoLobby);
+		Press (topBar.ContentLibraryButtonImage = Make<Image> ("ContentLibrary", topBar.transform), topBar.OnContentLibrary);
+		Press (topBar.ContentModelsImage = Make<Image> ("ContentModels", topBar.transform), topBar.OnContentModels);
+		Press (topBar.SDTImage = Make<Image> ("StudentDocumentationTool", topBar.transform), topBar.OnStudentDocumentationTool);
+		Press (topBar.CaptureToolImage = Make<Image> ("CaptureTool", topBar.transform), topBar.OnCaptureTool);
+		Press (topBar.DisplayPaneImage = Make<Image> ("DisplayPane", topBar.transform), topBar.OnDisplayPane);
+		Press (topBar.HelpImage = Make<Image> ("Help", topBar.transform), topBar.OnHelp);
 		foreach (Image image in new[] { topBar.ContentLibrarySubButtonImage, topBar.ContentModelsSubButton1Image, topBar.ContentModelsSubButton2Image }.Concat (topBar.SDTButtonImages))
 			image.gameObject.AddComponent<ButtonSpriteSwapper> ();
 
 		var lobby = Make<LobbyManager> ("LobbyManager", canvas.transform);
 		lobby.ProjectPanels = Make<ProjectPanel> ("ProjectPanel", lobby.transform);
 		lobby.ProjectPanel = lobby.ProjectPanels.gameObject;
+		// The project list: the new-project tile first, then a tile a project, in the scroll view the tiles hand their drags to.
+		lobby.ProjectPanelContent = Make<RectTransform> ("Content", lobby.ProjectPanel.transform).gameObject;
+		lobby.ProjectPanel.AddComponent<CustomScrollRect> ().content = (RectTransform)lobby.ProjectPanelContent.transform;
 		lobby.LobbyVideo = Make<LobbyVideo> ("LobbyVideo", lobby.transform);
+		Press (lobby.LobbyVideo.ButtonPlay = Make<Image> ("ButtonPlay", lobby.LobbyVideo.transform), lobby.LobbyVideo.ToggleVideo);
+		Press (lobby.ImageExitButton = Make<Image> ("ExitButton", lobby.transform), lobby.OnLobbyExitButtonPressed);
+		Press (lobby.ImageInfoButton = Make<Image> ("InfoButton", lobby.transform), lobby.OnShowInfo);
+		Press (lobby.ExpandButton = Make<Button> ("ExpandButton", lobby.transform), lobby.ExpandContractContent);
+		// The info panel, closed until the info button opens it; its page buttons open the guide and the policies and light up.
+		lobby.InfoPanelRectTransform = Make<RectTransform> ("InfoPanel", lobby.transform);
+		lobby.InfoPanelButtonsRectTransform = Make<RectTransform> ("InfoPanelButtons", lobby.InfoPanelRectTransform);
+		UnityEngine.Events.UnityAction[] pages = { lobby.OnShowTeachersGuide, lobby.OnShowPrivacyPolicy, lobby.OnShowCookiePolicy };
+		lobby.InfoPageButtons = pages.Select (page => Press (Make<Button> (page.Method.Name, lobby.InfoPanelButtonsRectTransform), page).gameObject).ToArray ();
+		lobby.InfoPageTexts = lobby.InfoPageButtons.Select (button => Make<Text> ("Label", button.transform)).ToArray ();
+		foreach (GameObject button in lobby.InfoPageButtons)
+			button.GetComponent<Button> ().onClick.AddPersistentListener ((UnityEngine.Events.UnityAction<GameObject>)lobby.OnInfoButtonPressed, button);
+		lobby.InfoPanelRectTransform.gameObject.SetActive (false);
 
 		lobby.LobbyProjectPrefab = Prefab<LobbyProject> (tile => {
 			tile.Title = Make<LobbyProjectTitle> ("Title", tile.transform);
@@ -265,13 +319,14 @@ public static class Start
 			button.LobbyProject = tile;
 			(button.ButtonClose = Make<Button> ("ButtonClose", button.transform)).onClick.AddListener (button.Delete);
 			(button.ButtonDuplicate = Make<Button> ("ButtonDuplicate", button.transform)).onClick.AddListener (button.Duplicate);
+			button.ButtonClose.gameObject.SetActive (false);
+			button.ButtonDuplicate.gameObject.SetActive (false);
 		});
-		lobby.NewProject = Make<Button> ("NewProject", lobby.transform);
-		lobby.NewProject.onClick.AddListener (lobby.CreateNewProject);
+		Press (lobby.NewProject = Make<Button> ("NewProject", lobby.ProjectPanelContent.transform), lobby.CreateNewProject);
 		Localized ("NewProjectLabel", lobby.NewProject.transform, "LobbyNewProject");
 
 		var eula = Make<StartupManager> ("StartupManager", canvas.transform);
-		eula.SubmitButton = Make<Button> ("SubmitButton", eula.transform);
+		Press (eula.SubmitButton = Make<Button> ("SubmitButton", eula.transform), eula.OnSubmitButton);
 		Localized ("AcceptLabel", eula.SubmitButton.transform, "StartupEulaAccept");
 		Make<TextVersionAppender> ("VersionLabel", eula.transform).TextLocalizer = Localized ("VersionText", eula.transform, "AppVersion");
 		Make<AppUpdateManager> ("AppUpdateManager");
@@ -300,8 +355,10 @@ public static class Start
 		// The parameter editors: number keys, colours, pictures, sounds and the text format bar.
 		var adorners = Make<AdornerManager> ("AdornerManager", canvas.transform);
 		adorners.NumericalKeyboardPrefab = Prefab<NumericalKeyboardPanel> (keyboard => {
-			foreach (string key in "0123456789".Select (c => c.ToString ()).Concat (new[] { "KeyboardDelete" }))
+			foreach (string key in "0123456789".Select (c => c.ToString ()).Concat (new[] { "KeyboardDelete", "KeyboardDot", "KeyboardAddSubtract" }))
 				Make<Button> (key.StartsWith ("Keyboard") ? key : "Keyboard" + key, keyboard.Content).onClick.AddPersistentListener ((UnityEngine.Events.UnityAction<string>)keyboard.ButtonClicked, key);
+			keyboard.DotButton = keyboard.Content.Find ("KeyboardDot").GetComponent<Button> ().image;
+			keyboard.PlusMinusButton = keyboard.Content.Find ("KeyboardAddSubtract").GetComponent<Button> ().image;
 		});
 		adorners.ColorPalettePrefab = Prefab<ColorKeyboardPanel> (colours => colours.ButtonPrefab = Prefab<Button> (button => Make<Text> ("Text", button.transform), typeof (Image)));
 		GameObject picture = Prefab<DisplayBackgroundPictureView> (view => { }, typeof (LayoutElement));
@@ -314,6 +371,9 @@ public static class Start
 		var capture = Make<CaptureToolPane> ("CaptureToolPane", canvas.transform);
 		capture.LivePreviewRawImage = Make<RawImage> ("LivePreview", capture.transform);
 		capture.LivePreviewRawImage.gameObject.AddComponent<AspectRatioFitter> ();
+		capture.ButtonCaptureImage = Press (capture.ButtonCapture = Make<Button> ("ButtonCapture", capture.transform), capture.Capture).image;
+		capture.ButtonCameraFlipImage = Press (capture.ButtonCameraFlip = Make<Button> ("ButtonCameraFlip", capture.transform), capture.OnFlipCamera).image;
+		Press (capture.LastPreviewFrameBackground = Make<Image> ("LastPreview", capture.transform), capture.OnShowPreview);
 		Make<ProgrammingCamera> ("ProgrammingCamera").gameObject.AddComponent<Camera> ();
 		Make<CaptureToolPluginCallbackReceiver> ("CaptureToolPluginCallbackReceiver");
 		Resources.Register ("WebcamCapturePrefab", Prefab ("WebcamCapturePrefab", typeof (AVProMovieCaptureFromTexture)));
@@ -331,13 +391,21 @@ public static class Start
 		}, typeof (LayoutElement));
 		GameObject hubList = Prefab<HubDialogPanel> (list => {
 			list.DetectedDevicePrefab = detectedDevice;
+			// The rows hand their drags to the list's scroll rect, of the kind DetectedDevice looks for.
+			GameObject rows = list.ScrollRect.gameObject;
+			UnityEngine.Object.DestroyImmediate (list.ScrollRect);
+			list.ScrollRect = rows.AddComponent<CustomScrollRect> ();
 			list.ScrollRect.content = Make<RectTransform> ("Content", list.ScrollRect.transform);
 		});
 		var panels = Make<PanelContainer> ("PanelContainer", canvas.transform);
 		panels.transform.localPosition = new Vector3 (0, 100 - Screen.height / 2, 0);
 		((RectTransform)panels.transform).sizeDelta = new Vector2 (Screen.width, 200);
 		panels.PalettePanel = Prefab<PalettePanel> (palette => {
+			// Its pivot is its left edge, where PalettePanel starts the content; it scrolls sideways only.
 			((RectTransform)palette.transform).sizeDelta = new Vector2 (Screen.width, 200);
+			((RectTransform)palette.transform).pivot = new Vector2 (0, 0.5f);
+			palette.transform.localPosition = new Vector3 (-Screen.width / 2, 0, 0);
+			palette.GetComponent<CustomScrollRect> ().vertical = false;
 			palette.GetComponent<CustomScrollRect> ().content.gameObject.AddComponent<HorizontalLayoutGroup> ();
 			Trigger (palette.gameObject, EventTriggerType.PointerDown, (UnityEngine.Events.UnityAction)palette.OnPointerDown);
 			Trigger (palette.gameObject, EventTriggerType.PointerUp, (UnityEngine.Events.UnityAction)palette.OnPointerUp);

@@ -97,6 +97,14 @@ public class BackendTests : IDisposable
 		Assert.Equal (ApplicationMode.Lobby, AppManager.Instance.ApplicationMode);
 		UpdateAppDialog dialog = Harness.Find<UpdateAppDialog> ();
 		Assert.Equal (shown, (bool)dialog);
-		if (shown) Assert.True (DialogManager.instance.DialogCanvas.gameObject.activeInHierarchy);
+		if (!shown) return;
+		Assert.True (DialogManager.instance.DialogCanvas.gameObject.activeInHierarchy);
+		Harness.TapBeside ();
+		Harness.Frames (30);
+		Assert.True (dialog);
+		Harness.Click (dialog.transform.Find ("UpdateButton"));
+		Harness.Frames (30);
+		Assert.True (Harness.Logged ("OpenURL: http://127.0.0.1/download"));
+		Assert.False (Harness.Find<UpdateAppDialog> ());
 	}
 }

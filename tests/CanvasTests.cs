@@ -37,6 +37,7 @@ public class CanvasTests
 		Assert.Contains (tiles, t => t.name == "Repeat" && t.InstructionTypeDefinition.InstructionType == InstructionType.Repeat);
 		Assert.Contains (tiles, t => t.name == "CommentBlock" && t.InstructionTypeDefinition == null && t.ParameterTypeDefinition == null);
 		Assert.Equal (25, tiles.Select (t => t.transform.position.x).Distinct ().Count ());
+		Assert.InRange (tiles.Min (t => t.transform.position.x), 0, 100);
 	}
 
 	[Fact]
@@ -49,6 +50,7 @@ public class CanvasTests
 		Assert.Same (block.Instruction.Parameter.View.transform.parent, block.BottomAttachPoint);
 		Assert.Same (ProgrammingCanvas.Instance.Content.transform, block.Transform ().parent);
 		Assert.Empty (ViewManager.CurrentlyDraggedViews);
+		Assert.Equal (0, Harness.Find<CustomScrollRect> ().content.anchoredPosition.y);
 	}
 }
 public class CanvasSnapTests
@@ -133,8 +135,22 @@ public class CanvasEditingTests
 		var motor = CanvasTests.DragOut<InstructionBlockView> ("MotorOnFor", new Vector2 (600, 600));
 		Harness.Tap (motor.Instruction.Parameter.View.gameObject);
 		var keyboard = Assert.IsType<NumericalKeyboardPanel> (AdornerManager.Instance.CurrentlyShownPanel);
-		keyboard.Content.Find ("Keyboard3").GetComponent<UnityEngine.UI.Button> ().onClick.Invoke ();
-		Assert.Equal ("3", motor.Instruction.Parameter.Value);
+		foreach (string key in new[] { "Keyboard3", "KeyboardDot", "Keyboard5" }) Harness.Click (keyboard.Content.Find (key));
+		Assert.Equal ("3.5", motor.Instruction.Parameter.Value);
+
+		var add = CanvasTests.DragOut<InstructionBlockView> ("DisplayAdd", new Vector2 (900, 600));
+		Harness.Tap (add.Instruction.Parameter.View.gameObject);
+		keyboard = Assert.IsType<NumericalKeyboardPanel> (AdornerManager.Instance.CurrentlyShownPanel);
+		foreach (string key in new[] { "Keyboard2", "KeyboardAddSubtract" }) Harness.Click (keyboard.Content.Find (key));
+		Assert.Equal ("-2", add.Instruction.Parameter.Value);
+
+		var background = CanvasTests.DragOut<InstructionBlockView> ("DisplayBackground", new Vector2 (1200, 900));
+		Harness.Tap (background.Instruction.Parameter.View.gameObject);
+		var pictures = Assert.IsType<PictureAdornerPanel> (AdornerManager.Instance.CurrentlyShownPanel);
+		Harness.Frames (3);
+		Harness.Click (pictures.Content.Find ("7").GetComponent<DisplayBackgroundPictureView> ().InteractionButton);
+		Assert.Equal ("7", background.Instruction.Parameter.Value);
+		Assert.False (Harness.Logged ("Exception"));
 
 		var light = CanvasTests.DragOut<InstructionBlockView> ("Light", new Vector2 (600, 900));
 		Harness.Tap (light.Instruction.Parameter.View.gameObject);
@@ -185,7 +201,7 @@ public class CanvasEditingTests
 		var size = Harness.Find<UI.CanvasInput.CanvasContentSizeManager> ();
 		Harness.Frames (10);
 		Assert.True (size.RightScrollButton.gameObject.activeSelf);
-		size.RightScrollButton.onClick.Invoke ();
+		Harness.Click (size.RightScrollButton);
 		Harness.Frames (120);
 		Assert.True (far.Position ().x < 1900);
 

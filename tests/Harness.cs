@@ -50,6 +50,18 @@ public static class Harness
 		UnityEngine.EventSystems.ExecuteEvents.Execute (target, data, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
 	}
 
+	/// <summary>A click as the event system delivers it to the control; fails when nothing there takes a click.</summary>
+	public static void Click (Component control)
+	{
+		Assert.True (ExecuteEvents.Execute (control.gameObject, new PointerEventData (EventSystem.current), ExecuteEvents.pointerClickHandler), control.name + " takes no click");
+	}
+
+	/// <summary>A tap on the dialog canvas's background, beside the dialog.</summary>
+	public static void TapBeside ()
+	{
+		ExecuteEvents.Execute (DialogManager.Instance.BackgroundImage.gameObject, new PointerEventData (EventSystem.current), ExecuteEvents.pointerUpHandler);
+	}
+
 	/// <summary>
 	/// A drag as the event system delivers it: pointer down and begin drag on the object, a drag event and a frame at each
 	/// point, then pointer up and end drag on whatever the drag was handed to.

@@ -18,7 +18,7 @@ public class HubTests
 	{
 		Harness.FreshUser ();
 		Harness.Start ();
-		ConnectionCenterPanel.Instance.ConnectPanelButton.onClick.Invoke ();
+		Harness.Click (ConnectionCenterPanel.Instance.ConnectPanelButton);
 		Harness.Frames (3);
 		return Harness.Find<DetectedDevice> ();
 	}
@@ -39,9 +39,20 @@ public class HubTests
 		Assert.Equal (DeviceState.DisconnectedAdvertising, row.Device.State);
 		Assert.True (LegoDeviceSDK.Wrapper.LegoDeviceSDK.Instance.Scanning);
 
-		Harness.Find<UI.Dialogs.HubDialogContainer> ().RefreshButton.onClick.Invoke ();
+		Harness.Click (Harness.Find<UI.Dialogs.HubDialogContainer> ().RefreshButton);
 		Harness.Frames (2);
 		Assert.Single (Object.FindObjectsOfType<DetectedDevice> ());
+
+		RectTransform rows = Harness.Find<HubDialogPanel> ().ScrollRect.content;
+		float top = rows.anchoredPosition.y;
+		Harness.Drag (row.gameObject, new Vector2 (900, 500), new Vector2 (900, 540));
+		Assert.Equal (top + 40, rows.anchoredPosition.y);
+		Assert.Equal (DeviceState.DisconnectedAdvertising, row.Device.State);
+
+		Harness.Click (Harness.Find<DialogPanel> ().CloseButton);
+		Harness.Frames (30);
+		Assert.False (Harness.Find<DetectedDevice> ());
+		Assert.False (DialogManager.Instance.DialogCanvas.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -57,7 +68,7 @@ public class HubTests
 		Assert.Equal ("Battery4@2x", row.BatteryLevelImage.sprite.name);
 		Assert.Same (row.Device, new HardwarePort (HardwarePort.HardwarePortHub.One, HardwarePort.HardwarePortHubConnectorSide.Left).AttachedHub ());
 
-		row.DisconnectDeviceButton.onClick.Invoke ();
+		Harness.Click (row.DisconnectDeviceButton);
 		Harness.Frames (3);
 		Assert.False (Harness.Find<ConnectedHubPanel> ());
 		Assert.Equal (0, ConnectionCenterPanel.Instance.NumberOfConnectedHubs ());
@@ -108,7 +119,7 @@ public class HubTests
 		DetectedDevice row = OpenConnectionDialog ();
 		Connect (row);
 		Assert.Equal (0, SensorController.Instance.CurrentTiltSensorValue (null));
-		row.DisconnectDeviceButton.onClick.Invoke ();
+		Harness.Click (row.DisconnectDeviceButton);
 		Harness.Frames (2);
 		Connect (row);
 

@@ -16,13 +16,13 @@ public class LobbyTests
 	{
 		Harness.FreshUser ();
 		Harness.Start ();
-		Harness.Find<StartupManager> ().OnSubmitButton ();
+		Harness.Click (Harness.Find<StartupManager> ().SubmitButton);
 		Harness.Frames (3);
 	}
 
 	public static void NewProject ()
 	{
-		LobbyManager.Instance.NewProject.onClick.Invoke ();
+		Harness.Click (LobbyManager.Instance.NewProject);
 		Harness.Frames (5);
 	}
 
@@ -35,7 +35,7 @@ public class LobbyTests
 		var start = CanvasTests.DragOut<InstructionBlockView> ("Start", new Vector2 (400, 700));
 		System.Guid id = AppManager.Instance.CurrentProjectID;
 
-		TopBar.Instance.OnGotoLobby ();
+		Harness.Click (TopBar.Instance.GotoLobbyImage);
 		Harness.Frames (10);
 		Assert.Equal (ApplicationMode.Lobby, AppManager.Instance.ApplicationMode);
 		Project saved = PersisterUtilities.LoadProjectFile (id);
@@ -68,7 +68,7 @@ public class LobbyTests
 		CanvasSnapTests.Move (inside, loop.InnerAttachPoint.position);
 		var comment = CanvasTests.DragOut<CommentBlockView> ("CommentBlock", new Vector2 (900, 400));
 		comment.InputField.text = "hello";
-		TopBar.Instance.OnGotoLobby ();
+		Harness.Click (TopBar.Instance.GotoLobbyImage);
 		Harness.Frames (10);
 		Assert.Empty (Object.FindObjectsOfType<InstructionBlockView> ());
 
@@ -90,7 +90,7 @@ public class LobbyTests
 	{
 		InLobby ();
 		NewProject ();
-		TopBar.Instance.OnGotoLobby ();
+		Harness.Click (TopBar.Instance.GotoLobbyImage);
 		Harness.Frames (10);
 		string broken = Path.Combine (PersisterUtilities.ApplicationProjectSavePath (), "broken.proj");
 		File.WriteAllText (broken, "not a project");
@@ -100,10 +100,12 @@ public class LobbyTests
 
 		LobbyProject original = Tile (UI.Consts.DefaultProjectName + "1");
 		LobbyProjectButton button = original.GetComponentInChildren<LobbyProjectButton> ();
+		Assert.False (button.ButtonDuplicate.gameObject.activeSelf);
 		LongPress (button.gameObject);
-		button.ButtonDuplicate.onClick.Invoke ();
+		Harness.Click (button.ButtonDuplicate);
 		Harness.Frames (2);
 		LobbyProject copy = Tile (UI.Consts.DefaultProjectName + "1-1");
+		Assert.Equal (new[] { LobbyManager.Instance.NewProject.gameObject, copy.gameObject, original.gameObject }, LobbyManager.Instance.ProjectPanelContent.transform.Cast<Transform> ().Select (t => t.gameObject));
 		Assert.True (File.Exists (PersisterUtilities.GetProjectFilePath (copy.ProjectID)));
 		Assert.True (File.Exists (PersisterUtilities.GetProjectCanvasLobbyPreviewPath (copy.ProjectID)));
 
@@ -113,7 +115,7 @@ public class LobbyTests
 		Assert.Equal ("Rover", PersisterUtilities.LoadProjectFile (copy.ProjectID).Name);
 
 		LongPress (button.gameObject);
-		button.ButtonClose.onClick.Invoke ();
+		Harness.Click (button.ButtonClose);
 		Harness.Frames (2);
 		Assert.False (File.Exists (PersisterUtilities.GetProjectFilePath (original.ProjectID)));
 		Assert.False (Directory.Exists (PersisterUtilities.ApplicationProjectSavePath () + original.ProjectID));
@@ -124,23 +126,32 @@ public class LobbyTests
 	public void TheInfoPanelGuideLinksVideoAndExitDoTheirActions ()
 	{
 		InLobby ();
-		LobbyManager.Instance.OnShowInfo ();
+		Assert.False (LobbyManager.Instance.InfoPanelRectTransform.gameObject.activeSelf);
+		Harness.Click (LobbyManager.Instance.ImageInfoButton);
 		Harness.Frames (40);
 		Assert.True (LobbyManager.Instance.InfoPanelRectTransform.gameObject.activeSelf);
-		LobbyManager.Instance.OnShowTeachersGuide ();
+		Harness.Click (LobbyManager.Instance.InfoPageButtons[0].transform);
 		Assert.True (Harness.Logged ("Opened in the shell: " + Application.streamingAssetsPath + "/TeacherGuides/full/TeacherGuide-en-US.pdf"));
 		LanguageManager.Instance.AddPolicyURLFromBackend (LanguageManager.BackendPolicyType.Privacy, "http://127.0.0.1/privacy");
-		LobbyManager.Instance.OnShowPrivacyPolicy ();
+		Harness.Click (LobbyManager.Instance.InfoPageButtons[1].transform);
 		Assert.True (Harness.Logged ("OpenURL: http://127.0.0.1/privacy"));
+		Assert.Equal (UI.Consts.BlueTextColor, LobbyManager.Instance.InfoPageTexts[1].color);
+		Assert.Equal (UI.Consts.DarkGrayTextColor, LobbyManager.Instance.InfoPageTexts[0].color);
+		Harness.Click (LobbyManager.Instance.ImageInfoButton);
+		Harness.Frames (40);
+		Assert.False (LobbyManager.Instance.InfoPanelRectTransform.gameObject.activeSelf);
+		Harness.Click (LobbyManager.Instance.ExpandButton);
+		Harness.Frames (40);
+		Assert.Equal (-90, LobbyManager.Instance.ProjectPanelRectTransform.sizeDelta.y);
 
-		LobbyManager.Instance.LobbyVideo.ToggleVideo ();
+		Harness.Click (LobbyManager.Instance.LobbyVideo.ButtonPlay);
 		Assert.True (AppManager.Instance.PlayingMovieThroughPlugin ());
 		Assert.True (Harness.Logged ("Movie playing: " + Application.streamingAssetsPath + "/lobby_video.avi"));
 		Event.Enqueue (new Event { type = EventType.MouseDown, button = 0, mousePosition = new Vector2 (960, 540) });
 		Harness.Frames (2);
 		Assert.Null (AppManager.Instance.GetComponent<AVProWindowsMediaMovie> ());
 
-		LobbyManager.Instance.OnLobbyExitButtonPressed ();
+		Harness.Click (LobbyManager.Instance.ImageExitButton);
 		Assert.True (EngineLoop.QuitRequested);
 	}
 

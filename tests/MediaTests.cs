@@ -14,7 +14,7 @@ public class MediaTests
 	{
 		System.Environment.SetEnvironmentVariable ("MICROPHONE_WAV", wav);
 		Harness.Start ();
-		Harness.Find<StartupManager> ().OnSubmitButton ();
+		Harness.Click (Harness.Find<StartupManager> ().SubmitButton);
 		Harness.Frames (3);
 		LobbyTests.NewProject ();
 		Harness.Frames (60);
@@ -28,10 +28,10 @@ public class MediaTests
 		ProgramTests.WriteTone (voice, 0.5f);
 		try {
 			OpenProjectHearing (voice);
-			ConnectionCenterPanel.Instance.RecordPanelButton.onClick.Invoke ();
+			Harness.Click (ConnectionCenterPanel.Instance.RecordPanelButton);
 			Harness.Frames (3);
 			var recorder = Harness.Find<AudioRecordingPanel> ();
-			recorder.Record.onClick.Invoke ();
+			Harness.Click (recorder.Record);
 			Harness.Frames (60 * 6 + 30);
 			Assert.False (MicrophoneController.Instance.IsRecording);
 			Assert.NotNull (MicrophoneController.Instance.DrawWaveform.Texture);
@@ -41,14 +41,17 @@ public class MediaTests
 			recorder.SliderRight.value = -3f;
 			Assert.Equal (1f, MicrophoneController.Instance.MicrophoneModel.RecordedClipBeginTime);
 			Assert.Equal (3f, MicrophoneController.Instance.MicrophoneModel.RecordedClipEndTime);
-			recorder.Playback.onClick.Invoke ();
+			Harness.Click (recorder.Playback);
 			Assert.True (MicrophoneController.Instance.playbackAudioSource.isPlaying);
 			Assert.Equal (2f, MicrophoneController.Instance.playbackAudioSource.clip.length, 1);
-			DialogManager.Instance.BackgroundPressed ();
+			Harness.Click (recorder.Stop);
+			Assert.False (MicrophoneController.Instance.playbackAudioSource.isPlaying);
+			Assert.False (recorder.Stop.interactable);
+			Harness.TapBeside ();
 			Harness.Frames (10);
 
 			System.Guid id = AppManager.Instance.CurrentProjectID;
-			TopBar.Instance.OnGotoLobby ();
+			Harness.Click (TopBar.Instance.GotoLobbyImage);
 			Harness.Frames (10);
 			Assert.True (File.Exists (PersisterUtilities.GetUserClipPathForProjectID (id)));
 			Assert.True (File.Exists (PersisterUtilities.GetUserClipDataPathForProjectID (id)));
@@ -73,18 +76,18 @@ public class CaptureTests
 		LobbyTests.InLobby ();
 		LobbyTests.NewProject ();
 		Harness.Frames (60);
-		TopBar.Instance.OnCaptureTool ();
+		Harness.Click (TopBar.Instance.CaptureToolImage);
 		Harness.Frames (60);
 	}
 
 	/// <summary>Records a video: switch to video, press capture to start and again to stop, two seconds apart.</summary>
 	static void RecordVideo ()
 	{
-		TopBar.Instance.OnCaptureToolVideo ();
+		Harness.Click (TopBar.Instance.CaptureToolModeButtons[1]);
 		Harness.Frames (150);
-		CaptureToolPane.Instance.Capture ();
+		Harness.Click (CaptureToolPane.Instance.ButtonCapture);
 		Harness.Frames (150);
-		CaptureToolPane.Instance.Capture ();
+		Harness.Click (CaptureToolPane.Instance.ButtonCapture);
 		Harness.Frames (150);
 	}
 
@@ -95,16 +98,16 @@ public class CaptureTests
 	{
 		OpenCaptureTool ();
 		Assert.Equal (CaptureToolPane.CaptureMode.Camera, CaptureToolPane.Instance.CurrentCaptureMode);
-		CaptureToolPane.Instance.Capture ();
+		Harness.Click (CaptureToolPane.Instance.ButtonCapture);
 		Harness.Frames (60);
 		Assert.Single (Media (), f => f.EndsWith (".jpg"));
 
 		RecordVideo ();
 		Assert.Single (Media (), f => f.EndsWith (".avi"));
 
-		TopBar.Instance.OnCaptureToolCanvas ();
+		Harness.Click (TopBar.Instance.CaptureToolModeButtons[2]);
 		Harness.Frames (150);
-		CaptureToolPane.Instance.Capture ();
+		Harness.Click (CaptureToolPane.Instance.ButtonCapture);
 		Harness.Frames (60);
 		Assert.Equal (2, Media ().Count (f => f.EndsWith (".jpg")));
 	}
@@ -113,14 +116,14 @@ public class CaptureTests
 	public void APreviewShowsTheLastPhotoOrVideoAndItsCloseLeavesLaterPageClicksAlone ()
 	{
 		OpenCaptureTool ();
-		CaptureToolPane.Instance.Capture ();
+		Harness.Click (CaptureToolPane.Instance.ButtonCapture);
 		Harness.Frames (150);
-		CaptureToolPane.Instance.OnShowPreview ();
+		Harness.Click (CaptureToolPane.Instance.LastPreviewFrameBackground);
 		Harness.Frames (90);
 		var page = Harness.Find<UWKWebView> ();
 		Assert.True (Harness.Find<CaptureToolPreviewDialog> ());
 		Assert.Contains (page.EvaluatedScripts, s => s.StartsWith ("window.setImage('file:") && s.EndsWith (".jpg')"));
-		DialogManager.Instance.BackgroundPressed ();
+		Harness.TapBeside ();
 		Harness.Frames (30);
 		Assert.False (Harness.Find<CaptureToolPreviewDialog> ());
 		int pauses = page.EvaluatedScripts.Count (s => s.Contains ("pauseVideo"));
@@ -129,7 +132,7 @@ public class CaptureTests
 		Assert.Equal (pauses, page.EvaluatedScripts.Count (s => s.Contains ("pauseVideo")));
 
 		RecordVideo ();
-		CaptureToolPane.Instance.OnShowPreview ();
+		Harness.Click (CaptureToolPane.Instance.LastPreviewFrameBackground);
 		Harness.Frames (10);
 		var movie = Harness.Find<CaptureToolPreviewDialog> ().GetComponent<AVProWindowsMediaMovie> ();
 		Assert.NotNull (movie.MovieInstance);

@@ -17,11 +17,11 @@ public class ProgramTests
 	{
 		Harness.FreshUser ();
 		Harness.Start ();
-		ConnectionCenterPanel.Instance.ConnectPanelButton.onClick.Invoke ();
+		Harness.Click (ConnectionCenterPanel.Instance.ConnectPanelButton);
 		Harness.Frames (3);
 		Harness.Tap (Harness.Find<DetectedDevice> ().gameObject);
 		Harness.Frames (3);
-		DialogManager.Instance.BackgroundPressed ();
+		Harness.TapBeside ();
 		Harness.Frames (10);
 	}
 
@@ -106,7 +106,7 @@ public class ProgramTests
 		Assert.True (Harness.RunFor (4, () => DisplayPaneModel.Instance.Label == "3"));
 		Assert.Equal (80, Hub[0].Power);
 
-		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
+		Harness.Click (Harness.Find<StopExecutionButton> ().ButtonStop);
 		Assert.True (Harness.RunFor (4, () => Hub[0].Power == 0 && !strip[0].Instruction.IsStripExecuting ()));
 		Assert.True (Harness.RunFor (4, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
 		string rounds = DisplayPaneModel.Instance.Label;
@@ -134,8 +134,15 @@ public class ProgramTests
 		var receiver = Strip (new Vector2 (300, 500), "StartOnMessage", "Light");
 		receiver[1].Instruction.Parameter.Value = "7";
 		Harness.RunFor (1.2);
-		Harness.Tap (sender[0].gameObject);
-		Assert.True (Harness.RunFor (4, () => Hub[50].ColorIndex == 7));
+		using (var network = new System.Net.Sockets.UdpClient ()) {
+			network.Client.SetSocketOption (System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress, true);
+			network.Client.Bind (new System.Net.IPEndPoint (System.Net.IPAddress.Any, 61557));
+			network.Client.ReceiveTimeout = 4000;
+			Harness.Tap (sender[0].gameObject);
+			Assert.True (Harness.RunFor (4, () => Hub[50].ColorIndex == 7));
+			System.Net.IPEndPoint from = null;
+			Assert.Contains ("\"message\" : \"abc\"", System.Text.Encoding.UTF8.GetString (network.Receive (ref from)));
+		}
 		Assert.True (Harness.RunFor (3, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
 
 		receiver[1].Instruction.Parameter.Value = "6";
@@ -160,7 +167,7 @@ public class ProgramTests
 		Hub[1].Tilt (7);
 		Assert.True (Harness.RunFor (4, () => Hub[0].Power > 0));
 
-		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
+		Harness.Click (Harness.Find<StopExecutionButton> ().ButtonStop);
 		Hub.Attach (1, ZenvaRio.IOType.LEIOTypeMotionSensor);
 		Harness.RunFor (1.2);
 		var distanceStrip = Strip (new Vector2 (300, 500), "Start", "WaitFor", "MotorThatWay");
@@ -174,7 +181,7 @@ public class ProgramTests
 		Hub[1].SetDistance (3);
 		Assert.True (Harness.RunFor (4, () => Hub[0].Power > 0));
 
-		Harness.Find<StopExecutionButton> ().ButtonStop.onClick.Invoke ();
+		Harness.Click (Harness.Find<StopExecutionButton> ().ButtonStop);
 		Hub.Attach (1, ZenvaRio.IOType.LEIOTypeTiltSensor);
 		Harness.RunFor (1.2);
 		var untilStrip = Strip (new Vector2 (900, 700), "Start");
@@ -201,7 +208,7 @@ public class ProgramTests
 		System.Environment.SetEnvironmentVariable ("MICROPHONE_WAV", loud);
 		try {
 			Harness.Start ();
-			Harness.Find<StartupManager> ().OnSubmitButton ();
+			Harness.Click (Harness.Find<StartupManager> ().SubmitButton);
 			Harness.Frames (3);
 			LobbyTests.NewProject ();
 			var strip = Strip (new Vector2 (300, 800), "Start", "WaitFor", "DisplayBackground");

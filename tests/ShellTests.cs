@@ -32,7 +32,7 @@ public class ShellTests
 		StartupManager eula = Harness.Find<StartupManager> ();
 		Assert.Equal ("I accept the licence agreement", eula.SubmitButton.GetComponentInChildren<Text> ().text);
 
-		eula.OnSubmitButton ();
+		Harness.Click (eula.SubmitButton);
 		Harness.Frames (2);
 		Assert.Equal (ApplicationMode.Lobby, AppManager.Instance.ApplicationMode);
 		Assert.True (LobbyManager.Instance.gameObject.activeInHierarchy);
@@ -48,7 +48,7 @@ public class ShellTests
 	{
 		Harness.FreshUser ();
 		Harness.Start ();
-		Harness.Find<StartupManager> ().OnSubmitButton ();
+		Harness.Click (Harness.Find<StartupManager> ().SubmitButton);
 		Harness.Frames (1);
 		Assert.True (Harness.Logged ("Arrived at: Lobby"));
 		AnalyticsLogger.Instance.LogApplicationEvent ("Export", new[] { "Format", "Pages" }, new[] { "PDF", "3" });
@@ -60,7 +60,7 @@ public class ShellTests
 	{
 		Harness.FreshUser ();
 		Harness.Start ();
-		Harness.Find<StartupManager> ().OnSubmitButton ();
+		Harness.Click (Harness.Find<StartupManager> ().SubmitButton);
 		Harness.Frames (2);
 		GameObject german = Harness.Find<LobbyLanguageButtonManager> ().transform.Find ("Deutsch").gameObject;
 

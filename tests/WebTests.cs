@@ -29,20 +29,23 @@ public class WebTests
 		Assert.True (Page.Visible);
 		Assert.True (Ran ("window.goto('#/content-library')"));
 
-		TopBar.Instance.OnContentLibrary ();
+		Harness.Click (TopBar.Instance.ContentLibraryButtonImage);
 		Harness.Frames (60);
 		Assert.Equal (TopBar.TopBarGroups.None, TopBar.Instance.CurrentActiveSelection);
 		Assert.False (Page.Visible);
 
-		TopBar.Instance.OnHelp ();
+		Harness.Click (TopBar.Instance.HelpImage);
 		Harness.Frames (60);
 		Assert.True (Page.Visible);
 		Assert.True (Ran ("window.goto('#/help')"));
 		Send ("UpdateReturnURL?URL=" + System.Uri.EscapeDataString ("HELP:#/help/topic-2"));
-		TopBar.Instance.OnHelp ();
-		TopBar.Instance.OnContentModels ();
+		Harness.Click (TopBar.Instance.HelpImage);
+		Harness.Click (TopBar.Instance.ContentModelsImage);
 		Harness.Frames (60);
-		TopBar.Instance.OnHelp ();
+		Harness.Click (TopBar.Instance.ContentModelsSubButton2Image);
+		Harness.Frames (3);
+		Assert.True (Ran ("window.goto('#/models/programming')"));
+		Harness.Click (TopBar.Instance.HelpImage);
 		Harness.Frames (60);
 		foreach (var line in Page.EvaluatedScripts) System.Console.WriteLine ("JS " + line);
 		Assert.True (Ran ("window.goto('#/help/topic-2')"));
@@ -93,17 +96,19 @@ public class WebTests
 		LobbyTests.NewProject ();
 		Harness.Frames (60);
 		System.Guid id = AppManager.Instance.CurrentProjectID;
-		TopBar.Instance.OnStudentDocumentationTool ();
+		Harness.Click (TopBar.Instance.SDTImage);
 		Harness.Frames (60);
 		Assert.True (Ran ("window.goto('#/documentation')"));
-		TopBar.Instance.OnSDTAddPage (new GameObject ("addPage"));
-		var lockToggle = new GameObject ("Lock").AddComponent<UnityEngine.UI.Toggle> ();
-		lockToggle.isOn = true;
-		TopBar.Instance.OnSDTLock (lockToggle);
+		Send ("LoadProject?");
+		Assert.True (Ran ("window.loadProject()"));
+		Harness.Click (TopBar.Instance.SDTButtonImages[1]);
+		Send ("UpdateButtonState?DisableButton=addPage");
+		Assert.False (TopBar.Instance.SDTButtonImages[1].GetComponent<UnityEngine.UI.Button> ().interactable);
+		Harness.Click (TopBar.Instance.SDTLockToggle);
 		Harness.Frames (5);
 		Assert.True (Ran ("window.unityEmitMessage('addPage')"));
 		Assert.True (Ran ("window.unityEmitMessage('lock')"));
-		TopBar.Instance.OnStudentDocumentationTool ();
+		Harness.Click (TopBar.Instance.SDTImage);
 		Harness.Frames (120);
 		Assert.Contains (Page.EvaluatedScripts, s => s.Contains (id.ToString ()));
 		UWKWebView.ResultFromPage ("SAVEDATA_" + id + "@{pages:1}");
@@ -129,7 +134,7 @@ public class WebTests
 		LobbyTests.NewProject ();
 		Harness.Frames (60);
 		Assert.False (DisplayPaneModel.Instance.IsShown);
-		TopBar.Instance.OnDisplayPane ();
+		Harness.Click (TopBar.Instance.DisplayPaneImage);
 		Harness.Frames (60);
 		Assert.True (DisplayPaneModel.Instance.IsShown);
 		Assert.Equal (TopBar.TopBarGroups.DisplayPane, TopBar.Instance.CurrentActiveSelection);
@@ -156,7 +161,7 @@ public class WebTests
 		Pick (picked);
 		try {
 			Harness.Start ();
-			Harness.Find<StartupManager> ().OnSubmitButton ();
+			Harness.Click (Harness.Find<StartupManager> ().SubmitButton);
 			Harness.Frames (3);
 			LobbyTests.NewProject ();
 			Harness.Frames (60);

@@ -11,6 +11,8 @@ namespace Messaging
         private UdpClient SenderUdpClient;
         private Int32 receivePort;
         private IUDPMessengerDelegate messengerDelegate;
+        // Where broadcasts go: the setting LAN_BROADCAST_ADDRESS, else this machine's own broadcast address
+        private static readonly IPAddress BroadcastAddress = IPAddress.Parse(Environment.GetEnvironmentVariable("LAN_BROADCAST_ADDRESS") ?? "127.255.255.255");
 
         
         public void Initialize(Int32 receivePort, IUDPMessengerDelegate messengerDelegate)
@@ -46,7 +48,7 @@ namespace Messaging
         public void SendData(Byte[] data)
         {
             //Create the endpoint to receive the broadcast messages on
-            IPEndPoint RemoteEndPoint = new IPEndPoint(IPAddress.Broadcast, receivePort);
+            IPEndPoint RemoteEndPoint = new IPEndPoint(BroadcastAddress, receivePort);
             SenderUdpClient.BeginSend(data, data.Length, RemoteEndPoint, new AsyncCallback(this.SendDataCallback), null);
         }
 

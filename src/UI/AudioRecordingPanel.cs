@@ -138,6 +138,7 @@ namespace UI
             Record.image.color = pressedColor;
             Playback.image.color = disabledColor;
             Stop.image.color = activeColor;
+            Stop.interactable = true;
             MicrophoneController.Instance.RecordForSeconds (ResetButtonStates, false);   
         }
 
@@ -146,6 +147,7 @@ namespace UI
             Record.image.color = disabledColor;
             Playback.image.color = pressedColor;
             Stop.image.color = activeColor;
+            Stop.interactable = true;
             MicrophoneController.Instance.PlaybackSound (ResetButtonStates);
         }
 

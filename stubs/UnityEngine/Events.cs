@@ -132,12 +132,17 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<IDragHandler> dragHandler { get { return (h, d) => h.OnDrag ((PointerEventData)d); } }
 		public static EventFunction<IEndDragHandler> endDragHandler { get { return (h, d) => h.OnEndDrag ((PointerEventData)d); } }
 
-		/// <summary>Calls the handler on every active, enabled component of the object that implements it.</summary>
+		/// <summary>Calls the handler on every active, enabled component of the object that implements it; logs what one throws and goes on.</summary>
 		public static bool Execute<T> (GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
 			if (!target || !target.activeInHierarchy) return false;
 			var handlers = target.components.Where (c => !c.destroyed && c is T && (!(c is Behaviour b) || b.enabled)).Cast<T> ().ToList ();
-			foreach (T h in handlers) functor (h, eventData);
+			foreach (T h in handlers)
+				try {
+					functor (h, eventData);
+				} catch (Exception e) {
+					Debug.LogException (e is System.Reflection.TargetInvocationException t ? t.InnerException : e);
+				}
 			return handlers.Count > 0;
 		}
 

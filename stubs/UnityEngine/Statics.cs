@@ -98,7 +98,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 		public static bool isEditor { get { return false; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static int targetFrameRate { get; set; }
 
 		/// <summary>Registers the code that builds a scene, for LoadLevelAdditiveAsync.</summary>
@@ -360,7 +360,7 @@ namespace UnityEngine
 			}
 		}
 
-		public static string UnEscapeURL (string s) { return Uri.UnescapeDataString (s); }
+		public static string UnEscapeURL (string s) { return s == null ? null : Uri.UnescapeDataString (s); }
 	}
 
 	public class Camera : Behaviour

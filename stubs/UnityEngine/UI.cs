@@ -87,7 +87,8 @@ namespace UnityEngine.UI
 		bool IsActive () { return isActiveAndEnabled; }
 	}
 
-	public class Toggle : Selectable
+	/// <summary>A click flips it.</summary>
+	public class Toggle : Selectable, IPointerClickHandler
 	{
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool> { }
@@ -99,6 +100,11 @@ namespace UnityEngine.UI
 		{
 			get { return on; }
 			set { if (on == value) return; on = value; onValueChanged.Invoke (value); }
+		}
+
+		public void OnPointerClick (PointerEventData eventData)
+		{
+			if (isActiveAndEnabled && IsInteractable ()) isOn = !isOn;
 		}
 	}
 
