@@ -262,7 +262,7 @@ public static class Start
 		topBar.CaptureToolModeButtons = Children<Button> (Group (topBar.transform, "CaptureToolSubButtonGroup", out topBar.CaptureToolSubButtonGroup), "CaptureToolModeButton", 3);
 		UnityEngine.Events.UnityAction[] modes = { topBar.OnCaptureToolCamera, topBar.OnCaptureToolVideo, topBar.OnCaptureToolCanvas };
 		for (int i = 0; i < 3; i++) topBar.CaptureToolModeButtons[i].onClick.AddListener (modes[i]);
-		topBar.CaptureToolButtonImages = Children<Image> (topBar.transform, "CaptureToolButtonImage", 3);
+		topBar.CaptureToolButtonImages = topBar.CaptureToolModeButtons.Select (button => button.image).ToArray ();
 		topBar.CaptureToolButtonLayoutElements = Children<LayoutElement> (topBar.transform, "CaptureToolButtonLayout", 3);
 		// The documentation tool's lock and toolbar items; an item's name is the message its button sends to the page.
 		Transform sdt = Group (topBar.transform, "SDTSubButtonGroup", out topBar.SDTSubButtonGroup);
