@@ -183,10 +183,11 @@ public static class Start
 		return control;
 	}
 
-	/// <summary>A group of sub-buttons, shown while its tab is selected.</summary>
+	/// <summary>A group of sub-buttons, shown while its tab is selected: hidden at first, as in the scene.</summary>
 	static Transform Group (Transform parent, string name, out GameObject group)
 	{
 		group = Make<RectTransform> (name, parent).gameObject;
+		group.SetActive (false);
 		return group.transform;
 	}
 
@@ -295,6 +296,7 @@ public static class Start
 		lobby.ProjectPanelContent = Make<RectTransform> ("Content", lobby.ProjectPanel.transform).gameObject;
 		lobby.ProjectPanel.AddComponent<CustomScrollRect> ().content = (RectTransform)lobby.ProjectPanelContent.transform;
 		lobby.LobbyVideo = Make<LobbyVideo> ("LobbyVideo", lobby.transform);
+		lobby.VideoRectTransform = (RectTransform)lobby.LobbyVideo.transform;
 		Press (lobby.LobbyVideo.ButtonPlay = Make<Image> ("ButtonPlay", lobby.LobbyVideo.transform), lobby.LobbyVideo.ToggleVideo);
 		Press (lobby.ImageExitButton = Make<Image> ("ExitButton", lobby.transform), lobby.OnLobbyExitButtonPressed);
 		Press (lobby.ImageInfoButton = Make<Image> ("InfoButton", lobby.transform), lobby.OnShowInfo);

@@ -144,6 +144,18 @@ public class CanvasEditingTests
 		foreach (string key in new[] { "Keyboard2", "KeyboardAddSubtract" }) Harness.Click (keyboard.Content.Find (key));
 		Assert.Equal ("-2", add.Instruction.Parameter.Value);
 
+		var loose = CanvasTests.DragOut<ParameterBlockView> ("NumberInput", new Vector2 (1500, 400));
+		Harness.Tap (loose.gameObject);
+		keyboard = Assert.IsType<NumericalKeyboardPanel> (AdornerManager.Instance.CurrentlyShownPanel);
+		foreach (string key in new[] { "Keyboard4", "KeyboardDot", "Keyboard5", "KeyboardAddSubtract" }) Harness.Click (keyboard.Content.Find (key));
+		Assert.Equal ("-4.5", loose.Parameter.Value);
+
+		var display = CanvasTests.DragOut<InstructionBlockView> ("Display", new Vector2 (300, 400));
+		Harness.Tap (display.Instruction.Parameter.View.gameObject);
+		Harness.Type (display.Instruction.Parameter.View.InputField, "Hi");
+		Assert.Equal ("Hi", display.Instruction.Parameter.Value);
+		Assert.False (display.Instruction.Parameter.View.InputField.enabled);
+
 		var background = CanvasTests.DragOut<InstructionBlockView> ("DisplayBackground", new Vector2 (1200, 900));
 		Harness.Tap (background.Instruction.Parameter.View.gameObject);
 		var pictures = Assert.IsType<PictureAdornerPanel> (AdornerManager.Instance.CurrentlyShownPanel);
@@ -170,10 +182,9 @@ public class CanvasEditingTests
 		Harness.Tap (comment.gameObject);
 		Assert.True (comment.InputField.enabled);
 		float height = comment.InputField.GetComponent<RectTransform> ().sizeDelta.y;
-		comment.InputField.text = "turn the motor on then wait";
-		comment.InputField.onEndEdit.Invoke (comment.InputField.text);
-		Harness.Frames (1);
+		Harness.Type (comment.InputField, "turn the motor on then wait");
 		Assert.Equal ("turn the motor on then wait", comment.Text.text);
+		Assert.False (comment.InputField.enabled);
 		Assert.True (comment.InputField.GetComponent<RectTransform> ().sizeDelta.y > height);
 		Assert.Empty (ViewManager.CurrentlyDraggedViews);
 	}

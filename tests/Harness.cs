@@ -19,6 +19,7 @@ public static class Harness
 		Environment.SetEnvironmentVariable ("HOME", home);
 		Environment.SetEnvironmentVariable ("PERSISTENT_DATA_PATH", Path.Combine (home, "persistent"));
 		Environment.SetEnvironmentVariable ("WWW_HOST_MAP", null);
+		Environment.SetEnvironmentVariable ("LAN_BROADCAST_ADDRESS", "127.255.255.255");
 		return home;
 	}
 
@@ -54,6 +55,14 @@ public static class Harness
 	public static void Click (Component control)
 	{
 		Assert.True (ExecuteEvents.Execute (control.gameObject, new PointerEventData (EventSystem.current), ExecuteEvents.pointerClickHandler), control.name + " takes no click");
+	}
+
+	/// <summary>The user's text in the field being edited, ended with the return key.</summary>
+	public static void Type (UnityEngine.UI.InputField field, string text)
+	{
+		field.text = text;
+		Event.Enqueue (new Event { type = EventType.KeyDown, keyCode = KeyCode.Return });
+		Frames (1);
 	}
 
 	/// <summary>A tap on the dialog canvas's background, beside the dialog.</summary>

@@ -86,8 +86,7 @@ public class HubTests
 		Harness.Frames (70);
 		Assert.True (row.DeviceNameInput.isFocused);
 
-		row.DeviceNameInput.text = "Rover";
-		row.DeviceNameInput.DeactivateInputField ();
+		Harness.Type (row.DeviceNameInput, "Rover");
 		ExecuteEvents.Execute (row.gameObject, new PointerEventData (EventSystem.current), ExecuteEvents.pointerUpHandler);
 		Harness.Frames (40);
 		Assert.Equal ("Rover", Hub.Name);

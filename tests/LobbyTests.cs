@@ -68,9 +68,15 @@ public class LobbyTests
 		CanvasSnapTests.Move (inside, loop.InnerAttachPoint.position);
 		var comment = CanvasTests.DragOut<CommentBlockView> ("CommentBlock", new Vector2 (900, 400));
 		comment.InputField.text = "hello";
+		System.Guid id = AppManager.Instance.CurrentProjectID;
 		Harness.Click (TopBar.Instance.GotoLobbyImage);
 		Harness.Frames (10);
 		Assert.Empty (Object.FindObjectsOfType<InstructionBlockView> ());
+		// A sound recorded by an older version, its samples in that version's binary format.
+		float[] samples = Enumerable.Repeat (0.25f, 3000).ToArray ();
+		PersisterUtilities.WriteToJsonFile (PersisterUtilities.GetUserClipPathForProjectID (id), new SerializedUserClip { Frequency = 1000, Channels = 1, ClipEndTime = 3 });
+		using (var file = File.Create (PersisterUtilities.GetUserClipDataPathForProjectID (id)))
+			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ().Serialize (file, samples);
 
 		Harness.Tap (Object.FindObjectOfType<LobbyProjectButton> ().gameObject);
 		Harness.Frames (10);
@@ -83,6 +89,9 @@ public class LobbyTests
 		var repeat = (Model.LoopInstruction)motor.NextInstruction.NextInstruction;
 		Assert.Equal (Model.InstructionType.PlaySound, repeat.LeftMostInstructionInsideLoop.InstructionTypeDefinition.InstructionType);
 		Assert.Equal ("hello", Object.FindObjectOfType<CommentBlockView> ().Text.text);
+		var heard = new float[3000];
+		UI.MicrophoneController.Instance.recordingAudioSource.clip.GetData (heard, 0);
+		Assert.Equal (samples, heard);
 	}
 
 	[Fact]
@@ -110,8 +119,7 @@ public class LobbyTests
 		Assert.True (File.Exists (PersisterUtilities.GetProjectCanvasLobbyPreviewPath (copy.ProjectID)));
 
 		LongPress (copy.Title.gameObject);
-		copy.Title.TitleInput.text = "Rover";
-		copy.Title.TitleInput.DeactivateInputField ();
+		Harness.Type (copy.Title.TitleInput, "Rover");
 		Assert.Equal ("Rover", PersisterUtilities.LoadProjectFile (copy.ProjectID).Name);
 
 		LongPress (button.gameObject);
@@ -143,6 +151,7 @@ public class LobbyTests
 		Harness.Click (LobbyManager.Instance.ExpandButton);
 		Harness.Frames (40);
 		Assert.Equal (-90, LobbyManager.Instance.ProjectPanelRectTransform.sizeDelta.y);
+		Assert.Equal (-400, ((RectTransform)LobbyManager.Instance.LobbyVideo.transform).anchoredPosition.y);
 
 		Harness.Click (LobbyManager.Instance.LobbyVideo.ButtonPlay);
 		Assert.True (AppManager.Instance.PlayingMovieThroughPlugin ());

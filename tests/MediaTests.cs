@@ -25,12 +25,20 @@ public class MediaTests
 	{
 		string home = Harness.FreshUser ();
 		string voice = Path.Combine (home, "voice.wav");
-		ProgramTests.WriteTone (voice, 0.5f);
+		ProgramTests.WriteTone (voice, 0.5f, 6);
 		try {
 			OpenProjectHearing (voice);
 			Harness.Click (ConnectionCenterPanel.Instance.RecordPanelButton);
 			Harness.Frames (3);
 			var recorder = Harness.Find<AudioRecordingPanel> ();
+			Harness.Click (recorder.Record);
+			Harness.Frames (60 * 3);
+			Harness.Click (recorder.Stop);
+			var heard = new float[28000 * 6];
+			MicrophoneController.Instance.recordingAudioSource.clip.GetData (heard, 0);
+			Assert.True (heard.Skip (28000).Take (28000).Max () > 0.4f);
+			Assert.Equal (0, heard.Skip (28000 * 4).Max ());
+
 			Harness.Click (recorder.Record);
 			Harness.Frames (60 * 6 + 30);
 			Assert.False (MicrophoneController.Instance.IsRecording);

@@ -222,15 +222,15 @@ public class ProgramTests
 		}
 	}
 
-	/// <summary>One second of a tone at the amplitude, as 16-bit PCM: what a person says into the microphone.</summary>
-	public static void WriteTone (string path, float amplitude)
+	/// <summary>Seconds of a tone at the amplitude, as 16-bit PCM: what a person says into the microphone.</summary>
+	public static void WriteTone (string path, float amplitude, int seconds = 1)
 	{
 		const int rate = 28000;
 		using (var w = new System.IO.BinaryWriter (System.IO.File.Create (path))) {
-			w.Write (System.Text.Encoding.ASCII.GetBytes ("RIFF")); w.Write (36 + rate * 2); w.Write (System.Text.Encoding.ASCII.GetBytes ("WAVEfmt "));
+			w.Write (System.Text.Encoding.ASCII.GetBytes ("RIFF")); w.Write (36 + rate * 2 * seconds); w.Write (System.Text.Encoding.ASCII.GetBytes ("WAVEfmt "));
 			w.Write (16); w.Write ((short)1); w.Write ((short)1); w.Write (rate); w.Write (rate * 2); w.Write ((short)2); w.Write ((short)16);
-			w.Write (System.Text.Encoding.ASCII.GetBytes ("data")); w.Write (rate * 2);
-			for (int i = 0; i < rate; i++) w.Write ((short)(amplitude * 32767 * System.Math.Sin (i * 2 * System.Math.PI * 440 / rate)));
+			w.Write (System.Text.Encoding.ASCII.GetBytes ("data")); w.Write (rate * 2 * seconds);
+			for (int i = 0; i < rate * seconds; i++) w.Write ((short)(amplitude * 32767 * System.Math.Sin (i * 2 * System.Math.PI * 440 / rate)));
 		}
 	}
 }

@@ -40,6 +40,7 @@ public class WebTests
 		Assert.True (Ran ("window.goto('#/help')"));
 		Send ("UpdateReturnURL?URL=" + System.Uri.EscapeDataString ("HELP:#/help/topic-2"));
 		Harness.Click (TopBar.Instance.HelpImage);
+		Assert.False (TopBar.Instance.ContentModelsSubButton2Image.gameObject.activeInHierarchy);
 		Harness.Click (TopBar.Instance.ContentModelsImage);
 		Harness.Frames (60);
 		Harness.Click (TopBar.Instance.ContentModelsSubButton2Image);

@@ -11,8 +11,8 @@ namespace Messaging
         private UdpClient SenderUdpClient;
         private Int32 receivePort;
         private IUDPMessengerDelegate messengerDelegate;
-        // Where broadcasts go: the setting LAN_BROADCAST_ADDRESS, else this machine's own broadcast address
-        private static readonly IPAddress BroadcastAddress = IPAddress.Parse(Environment.GetEnvironmentVariable("LAN_BROADCAST_ADDRESS") ?? "127.255.255.255");
+        // Where broadcasts go: the local network, unless the setting LAN_BROADCAST_ADDRESS points them elsewhere (the tests: this machine)
+        private static readonly IPAddress BroadcastAddress = Environment.GetEnvironmentVariable("LAN_BROADCAST_ADDRESS") is string address ? IPAddress.Parse(address) : IPAddress.Broadcast;
 
         
         public void Initialize(Int32 receivePort, IUDPMessengerDelegate messengerDelegate)

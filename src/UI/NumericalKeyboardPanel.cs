@@ -30,7 +30,8 @@ namespace UI
 
         public void ButtonClicked(string buttonString)
         {
-            if (ActiveParameterView.Parameter.ParameterFormat == ParameterFormat.PositiveFloat ||
+            if (ActiveParameterView.Parameter.Instruction == null ||
+                ActiveParameterView.Parameter.ParameterFormat == ParameterFormat.PositiveFloat ||
                 ActiveParameterView.Parameter.ParameterFormat == ParameterFormat.Float)
             {
                 ButtonClickedFloat(buttonString);

@@ -225,7 +225,12 @@ namespace UnityEngine
 			return recording;
 		}
 
-		public static void End (string deviceName) { startedAt = -1; }
+		/// <summary>Stops the device: a recording keeps what was heard until now, and silence after it.</summary>
+		public static void End (string deviceName)
+		{
+			if (recording != null && !looping) recording.SetData (new float[(recording.samples - GetPosition (deviceName)) * recording.channels], GetPosition (deviceName));
+			startedAt = -1;
+		}
 
 		public static bool IsRecording (string deviceName) { return startedAt >= 0 && (looping || GetPosition (deviceName) < recording.samples); }
 

@@ -165,6 +165,15 @@ namespace UnityEngine.UI
 
 		public void ActivateInputField () { isFocused = true; }
 
+		/// <summary>A press starts the edit, as the engine's does.</summary>
+		public override void OnPointerDown (PointerEventData eventData) { if (IsInteractable ()) ActivateInputField (); }
+
+		/// <summary>The return key ends the edit.</summary>
+		void OnGUI ()
+		{
+			if (isFocused && Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.Return) DeactivateInputField ();
+		}
+
 		public void DeactivateInputField ()
 		{
 			if (!isFocused) return;
