@@ -75,11 +75,15 @@ public static class Start
 		}
 	}
 
+	/// <summary>A loop's width on the 2x sprites: its left bar, room for one block, its right bar and its right whitespace.</summary>
+	const int LoopWidth = 60 + 160 + 182 + 30;
+
 	static Sprite BlankSprite (string name)
 	{
 		// Blocks and parameters get room for their whitespace and colliders; every other picture is an icon.
 		int size = name.EndsWith ("Palette") || name.EndsWith ("Palette@2x") ? 64 : new[] { "Start", "Block", "Loop" }.Any (name.StartsWith) ? 160 : name.StartsWith ("Parameter") ? 96 : 64;
-		Sprite sprite = Sprite.Create (new Texture2D (size, size), new Rect (0, 0, size, size), new Vector2 (0.5f, 0.5f));
+		int width = System.Text.RegularExpressions.Regex.IsMatch (name, "^LoopWith(out)?Par(HighLight|Liftup|Ghost)?(@2x)?$") ? LoopWidth : size;
+		Sprite sprite = Sprite.Create (new Texture2D (width, size), new Rect (0, 0, width, size), new Vector2 (0.5f, 0.5f));
 		sprite.name = name;
 		return sprite;
 	}
@@ -133,6 +137,7 @@ public static class Start
 		return Prefab<T> (block => {
 			block.GhostPrefab = ghost;
 			((RectTransform)block.transform).pivot = Vector2.up;
+			foreach (Transform part in block.transform) Anchor (part, 0);
 			block.GetComponent<DragAndDrop> ().BlockView = block;
 			if (ghost) block.gameObject.AddComponent<Snap> ();
 			block.LeftCollider.enabled = block.RightCollider.enabled = block.TopCollider.enabled = false;
@@ -140,9 +145,20 @@ public static class Start
 		}, typeof (DragAndDrop), typeof (Rigidbody2D));
 	}
 
+	/// <summary>Anchors a block's part at its top edge, <paramref name="x"/> of the way from its left: the part keeps its place from there as the block changes size.</summary>
+	static T Anchor<T> (T part, float x) where T : Component
+	{
+		((RectTransform)part.transform).anchorMin = ((RectTransform)part.transform).anchorMax = new Vector2 (x, 1);
+		return part;
+	}
+
 	static void InstructionBlock (Views.InstructionBlockView block, GameObject addressing)
 	{
 		block.HardwareAddressingViewPrefab = addressing;
+		// The code places these from the block's right edge.
+		Anchor (block.RightAttachPoint, 1);
+		Anchor (block.BottomAttachPoint, 1);
+		Anchor (block.RightCollider, 1);
 		block.LeftCollider.gameObject.AddComponent<Views.LeftCollider> ().ParentBlockView = block;
 		block.RightCollider.gameObject.AddComponent<Views.RightCollider> ().ParentBlockView = block;
 		block.NormalBackgroundColor = Color.white;
@@ -154,7 +170,7 @@ public static class Start
 	/// <summary>The inside of a loop, right of its left bar (60 units wide on the 2x sprites).</summary>
 	static BoxCollider2D Inside (BoxCollider2D collider)
 	{
-		collider.transform.localPosition = new Vector3 (60, 0, 0);
+		Anchor (collider, 0).transform.localPosition = new Vector3 (60, 0, 0);
 		collider.offset = new Vector2 (35, -60);
 		collider.size = new Vector2 (70, 100);
 		return collider;
@@ -212,15 +228,18 @@ public static class Start
 		app.InstructionBlockViewFactoryPrefab = Prefab<Views.InstructionBlockViewFactory> (factory => {
 			factory.InstructionBlockViewPrefab = Block<Views.InstructionBlockView> (ghost, block => {
 				InstructionBlock (block, addressing);
-				block.StaticColliders2D = new Collider2D[] { StaticCollider (block, Make<BoxCollider2D> ("StaticCollider", block.transform), ColliderType.InstructionStatic) };
+				block.StaticColliders2D = new Collider2D[] { StaticCollider (block, Anchor (Make<BoxCollider2D> ("StaticCollider", block.transform), 0), ColliderType.InstructionStatic) };
 			});
 			factory.LoopInstructionBlockViewPrefab = Block<Views.LoopBlockView> (ghost, loop => {
 				InstructionBlock (loop, addressing);
 				loop.InnerCollider = Inside (Make<BoxCollider2D> ("InnerCollider", loop.transform));
 				loop.InnerCollider.gameObject.AddComponent<Views.LoopInnerCollider> ().ParentBlockView = loop;
 				loop.InnerCollider.enabled = false;
-				loop.TopStaticCollider.offset = new Vector2 (80, -62);
-				loop.TopStaticCollider.size = new Vector2 (160, 124);
+				// The loop is as wide as its sprite; its top collider spans that width as the loop grows around what it holds.
+				((RectTransform)loop.transform).sizeDelta = new Vector2 (LoopWidth - 0.5f, 160);
+				Anchor (loop.TopStaticCollider, 0.5f).transform.localPosition = new Vector3 ((LoopWidth - 0.5f) / 2, 0, 0);
+				loop.TopStaticCollider.offset = new Vector2 (0, -62);
+				loop.TopStaticCollider.size = new Vector2 (LoopWidth - 0.5f, 124);
 				loop.StaticColliders2D = new Collider2D[] { StaticCollider (loop, loop.TopStaticCollider, ColliderType.LoopRightStatic), StaticCollider (loop, Inside (Make<BoxCollider2D> ("InsideCollider", loop.transform)), ColliderType.LoopInsideStatic) };
 			});
 		});

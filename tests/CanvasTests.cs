@@ -95,6 +95,29 @@ public class CanvasSnapTests
 		Move (around, wait.Position () - new Vector3 (60, 0));
 		Assert.Same (wait.Instruction, ((LoopInstruction)around.Instruction).LeftMostInstructionInsideLoop);
 		Assert.Same (around.InnerAttachPoint, wait.Transform ().parent);
+
+		// Start > Repeat 2 [Light > MotorOnFor] > MotorOff, each dropped where it is drawn: after the loop's right end, in its slot, after the block inside.
+		var first = CanvasTests.DragOut<InstructionBlockView> ("Start", new Vector2 (100, 650));
+		var twice = CanvasTests.DragOut<LoopBlockView> ("Repeat", new Vector2 (1200, 650));
+		Move (twice, first.RightAttachPoint.position);
+		var rounds = CanvasTests.DragOut<ParameterBlockView> ("NumberInput", new Vector2 (1500, 300));
+		Move (rounds, twice.BottomAttachPoint.position);
+		var off = CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (1500, 650));
+		Move (off, twice.RightAttachPoint.position);
+		Assert.Same (off.Instruction, twice.Instruction.NextInstruction);
+		var inner = CanvasTests.DragOut<InstructionBlockView> ("Light", new Vector2 (1500, 650));
+		Move (inner, twice.InnerAttachPoint.position);
+		var second = CanvasTests.DragOut<InstructionBlockView> ("MotorOnFor", new Vector2 (1500, 650));
+		float end = twice.RightAttachPoint.position.x;
+		Move (second, inner.RightAttachPoint.position);
+		Assert.Same (twice.Instruction, first.Instruction.NextInstruction);
+		Assert.Same (inner.Instruction, ((LoopInstruction)twice.Instruction).LeftMostInstructionInsideLoop);
+		Assert.Same (second.Instruction, inner.Instruction.NextInstruction);
+		Assert.Same (off.Instruction, twice.Instruction.NextInstruction);
+		Assert.True (twice.RightAttachPoint.position.x > end);
+		Assert.InRange (second.RightAttachPoint.position.x, inner.RightAttachPoint.position.x, twice.RightAttachPoint.position.x - 150);
+		Assert.InRange (rounds.transform.position.x, second.RightAttachPoint.position.x, twice.RightAttachPoint.position.x);
+		Assert.True (off.Position ().x >= twice.RightAttachPoint.position.x);
 	}
 }
 

@@ -78,14 +78,17 @@ public class ProgramTests
 		CanvasSnapTests.Move (rounds, loop.BottomAttachPoint.position);
 		rounds.Parameter.Value = "4";
 		add.Instruction.Parameter.Value = "1";
-		var off = CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (1600, 900));
+		var off = CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (1600, 400));
 		CanvasSnapTests.Move (off, loop.RightAttachPoint.position);
+		Assert.Same (off.Instruction, loop.Instruction.NextInstruction);
 
 		Harness.Tap (strip[0].gameObject);
 		Assert.True (Harness.RunFor (4, () => Hub[0].Power == 80));
+		// The motor stops after the loop's last round.
+		Assert.True (Harness.RunFor (5, () => Hub[0].Power == 0));
+		Assert.Equal ("49", DisplayPaneModel.Instance.Label);
 		Assert.True (Harness.RunFor (5, () => !strip[0].Instruction.IsStripExecuting () && Harness.Logged ("Execution Started")));
 		Assert.Equal ("DisplayMultiplication", strip[3].Instruction.Mode);
-		Assert.Equal ("49", DisplayPaneModel.Instance.Label);
 		Assert.Equal ("10", DisplayPaneModel.Instance.ImageId);
 		Assert.Equal ("DisplayLarger", strip[4].Instruction.Mode);
 		Assert.True (DisplayPaneModel.Instance.IsFullscreen);

@@ -1,4 +1,5 @@
-// Stand-in for the engine's transform hierarchy and UI rectangles; no rotation, no layout pass.
+// Stand-in for the engine's transform hierarchy and UI rectangles; no rotation, no layout pass. A rectangle's children keep
+// their place from their anchors as its size changes.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,7 +103,7 @@ namespace UnityEngine
 	/// <summary>A rectangle: anchoredPosition is its local position, sizeDelta its size, pivot a fraction of it.</summary>
 	public class RectTransform : Transform
 	{
-		public Vector2 sizeDelta = new Vector2 (100, 100);
+		Vector2 size = new Vector2 (100, 100);
 		public Vector2 pivot = new Vector2 (0.5f, 0.5f);
 		public Vector2 anchorMin = new Vector2 (0.5f, 0.5f), anchorMax = new Vector2 (0.5f, 0.5f);
 
@@ -110,10 +111,25 @@ namespace UnityEngine
 		{
 			base.CopyFrom (t);
 			if (t is RectTransform r) {
-				sizeDelta = r.sizeDelta;
+				size = r.size;
 				pivot = r.pivot;
 				anchorMin = r.anchorMin;
 				anchorMax = r.anchorMax;
+			}
+		}
+
+		/// <summary>Its size: as it changes, a child moves with the point between its anchors, and grows as far apart as they are.</summary>
+		public Vector2 sizeDelta
+		{
+			get { return size; }
+			set {
+				Vector2 change = value - size;
+				size = value;
+				foreach (RectTransform child in children.OfType<RectTransform> ()) {
+					Vector2 anchor = new Vector2 (Mathf.Lerp (child.anchorMin.x, child.anchorMax.x, child.pivot.x), Mathf.Lerp (child.anchorMin.y, child.anchorMax.y, child.pivot.y));
+					child.localPosition += new Vector3 ((anchor.x - pivot.x) * change.x, (anchor.y - pivot.y) * change.y, 0);
+					child.sizeDelta += new Vector2 ((child.anchorMax.x - child.anchorMin.x) * change.x, (child.anchorMax.y - child.anchorMin.y) * change.y);
+				}
 			}
 		}
 
