@@ -235,11 +235,12 @@ public static class Start
 				loop.InnerCollider = Inside (Make<BoxCollider2D> ("InnerCollider", loop.transform));
 				loop.InnerCollider.gameObject.AddComponent<Views.LoopInnerCollider> ().ParentBlockView = loop;
 				loop.InnerCollider.enabled = false;
-				// The loop is as wide as its sprite; its top collider spans that width as the loop grows around what it holds.
-				((RectTransform)loop.transform).sizeDelta = new Vector2 (LoopWidth - 0.5f, 160);
-				Anchor (loop.TopStaticCollider, 0.5f).transform.localPosition = new Vector3 ((LoopWidth - 0.5f) / 2, 0, 0);
+				// The loop is as wide as its sprite (LoopBlockView.OwnBounderySizeX); its top collider spans that width as the loop grows around what it holds.
+				float width = LoopWidth - 0.5f;
+				((RectTransform)loop.transform).sizeDelta = new Vector2 (width, 160);
+				Anchor (loop.TopStaticCollider, 0.5f).transform.localPosition = new Vector3 (width / 2, 0, 0);
 				loop.TopStaticCollider.offset = new Vector2 (0, -62);
-				loop.TopStaticCollider.size = new Vector2 (LoopWidth - 0.5f, 124);
+				loop.TopStaticCollider.size = new Vector2 (width, 124);
 				loop.StaticColliders2D = new Collider2D[] { StaticCollider (loop, loop.TopStaticCollider, ColliderType.LoopRightStatic), StaticCollider (loop, Inside (Make<BoxCollider2D> ("InsideCollider", loop.transform)), ColliderType.LoopInsideStatic) };
 			});
 		});

@@ -228,7 +228,8 @@ namespace UnityEngine
 		/// <summary>Stops the device: a recording keeps what was heard until now, and silence after it.</summary>
 		public static void End (string deviceName)
 		{
-			if (recording != null && !looping) recording.SetData (new float[(recording.samples - GetPosition (deviceName)) * recording.channels], GetPosition (deviceName));
+			int heard = GetPosition (deviceName);
+			if (recording != null && !looping) recording.SetData (new float[(recording.samples - heard) * recording.channels], heard);
 			startedAt = -1;
 		}
 
