@@ -82,6 +82,7 @@ public class JSONSerializer
             if (json[index] == '[') // nested array
             {
                 tempNode = new JSONNode(JSONNodeType.Array, ParseArray(json, ref index));
+                ++index;
             }
             else if (json[index] == '{') // nested dictionary
             {
@@ -190,14 +191,18 @@ public class JSONSerializer
         ++index;
         while (index < json.Length)
         {
-            // dealing with a string
-            if (json[index] == '\"')
+            // dealing with a string; an escaped character is taken as it is
+            if (hasString && json[index] == '\\')
+            {
+                valueString.Append(json[index++]);
+            }
+            else if (json[index] == '\"')
             {
                 hasString = (hasString == true) ? false : true;
             }
 
             // nested array
-            if (json[index] == '[')
+            if (!hasString && json[index] == '[')
             {
                 int tempIndex = index + 1;
                 while(json[tempIndex] == ' ' || json[tempIndex] == '\n'  || json[tempIndex] == '\r')
@@ -208,6 +213,7 @@ public class JSONSerializer
                 if (json[tempIndex] == ']')
                 {
                     jsonNodeValue = new JSONNode(JSONNodeType.Array, new JSONNode[0]);
+                    index = tempIndex;
                 }
                 else
                 {
@@ -215,7 +221,7 @@ public class JSONSerializer
                 }
             }
             // nested dictionary
-            else if (json[index] == '{')
+            else if (!hasString && json[index] == '{')
             {
                 int tempIndex = index + 1;
                 while (json[tempIndex] == ' ' || json[tempIndex] == '\n' || json[tempIndex] == '\r')
@@ -226,6 +232,7 @@ public class JSONSerializer
                 if (json[tempIndex] == '}')
                 {
                     jsonNodeValue = new JSONNode(JSONNodeType.Dictionary, new Dictionary<string, JSONNode>());
+                    index = tempIndex;
                 }
                 else
                 {
@@ -240,7 +247,7 @@ public class JSONSerializer
                 // if string is a string, store it
                 if (jsonPrimitiveString.StartsWith("\"", StringComparison.Ordinal) && jsonPrimitiveString.EndsWith("\"", StringComparison.Ordinal))
                 {
-                    jsonNodeValue = new JSONNode(JSONNodeType.String, jsonPrimitiveString.Replace("\\", string.Empty).Replace("\"", string.Empty));
+                    jsonNodeValue = new JSONNode(JSONNodeType.String, System.Text.RegularExpressions.Regex.Unescape(jsonPrimitiveString.Substring(1, jsonPrimitiveString.Length - 2)));
                 }
                 else
                 {
@@ -289,12 +296,12 @@ public class JSONSerializer
 
         foreach (object value in list)
         {
-            if (value.GetType() == typeof(Dictionary<string, object>))
+            if (value?.GetType() == typeof(Dictionary<string, object>))
             {
                 JSONNode dictJsonNode = ConvertDictionaryToJSONNode(value as Dictionary<string, object>);
                 jsonNodeValues.Add(dictJsonNode);
             }
-            else if (value.GetType() == typeof(List<object>))
+            else if (value?.GetType() == typeof(List<object>))
             {
                 JSONNode listJsonValue = ConvertListToJSONNode(value as List<object>);
                 jsonNodeValues.Add(listJsonValue);
@@ -322,12 +329,12 @@ public class JSONSerializer
 
         foreach (KeyValuePair<string, object> kvp in dict)
         {
-            if (kvp.Value.GetType() == typeof(Dictionary<string, object>))
+            if (kvp.Value?.GetType() == typeof(Dictionary<string, object>))
             {
                 JSONNode dictJsonValue = ConvertDictionaryToJSONNode(kvp.Value as Dictionary<string, object>);
                 jsonNodeValues.Add(kvp.Key, dictJsonValue);
             }
-            else if (kvp.Value.GetType() == typeof(List<object>))
+            else if (kvp.Value?.GetType() == typeof(List<object>))
             {
                 JSONNode listJsonValue = ConvertListToJSONNode(kvp.Value as List<object>);
                 jsonNodeValues.Add(kvp.Key, listJsonValue);
@@ -352,7 +359,11 @@ public class JSONSerializer
     {
         JSONNode convertedNode = null;
 
-        if (valueObject.GetType() == typeof(string))
+        if (valueObject == null)
+        {
+            convertedNode = new JSONNode(JSONNodeType.String, string.Empty);
+        }
+        else if (valueObject.GetType() == typeof(string))
         {
             convertedNode = new JSONNode(JSONNodeType.String, valueObject);
         }
@@ -365,7 +376,7 @@ public class JSONSerializer
             {
                 convertedNode = new JSONNode(JSONNodeType.Int, intValue);
             }
-            else if (float.TryParse(valueObject.ToString(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out floatValue))
+            else if (float.TryParse(Convert.ToString(valueObject, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out floatValue))
             {
                 convertedNode = new JSONNode(JSONNodeType.Float, floatValue);
             }
@@ -386,7 +397,7 @@ public class JSONSerializer
         switch(jsonNode.Type)
         {
             case JSONNodeType.String:
-                jsonOutput.Append('\"' + jsonNode.GetString() + '\"');
+                jsonOutput.Append('\"' + jsonNode.GetString().Replace("\\", "\\\\").Replace("\"", "\\\"") + '\"');
                 jsonOutput.AppendLine(string.Empty);
             break;
             case JSONNodeType.Int:
@@ -394,7 +405,7 @@ public class JSONSerializer
                 jsonOutput.AppendLine(string.Empty);
             break;
             case JSONNodeType.Float:
-                jsonOutput.Append(jsonNode.GetFloat());
+                jsonOutput.Append(jsonNode.GetFloat().ToString(System.Globalization.CultureInfo.InvariantCulture));
                 jsonOutput.AppendLine(string.Empty);
                 break;
             case JSONNodeType.Array:
@@ -416,11 +427,11 @@ public class JSONSerializer
                 {
                     if(kvp.Value.Type == JSONNodeType.Array || kvp.Value.Type == JSONNodeType.Dictionary)
                     {
-                        jsonOutput.AppendLine(kvp.Key + " : ");
+                        jsonOutput.AppendLine('\"' + kvp.Key + "\" : ");
                     }
                     else
                     {
-                        jsonOutput.Append(kvp.Key + " : ");
+                        jsonOutput.Append('\"' + kvp.Key + "\" : ");
                     }
                     jsonOutput.Append(JSONNodeToString(kvp.Value, prettyPrint));
                     if(i < jsonNode.GetDictionary().Count - 1)
@@ -432,7 +443,7 @@ public class JSONSerializer
                 jsonOutput.AppendLine("}");
             break;
             case JSONNodeType.Bool:
-                jsonOutput.Append(jsonNode.GetBool());
+                jsonOutput.Append(jsonNode.GetBool() ? "true" : "false");
                 jsonOutput.AppendLine(string.Empty);
             break;
         }

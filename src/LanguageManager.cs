@@ -309,7 +309,7 @@ public class LanguageManager : MonoBehaviour {
 				{
 					foreach (XmlNode node2 in node)
 					{
-                        CurrentLocalizedTexts.Add(node2.Name, CompensateLeftToRight(node2.InnerText));
+                        CurrentLocalizedTexts[node2.Name] = CompensateLeftToRight(node2.InnerText);
 					}
 				}
 			}

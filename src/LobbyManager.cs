@@ -817,12 +817,12 @@ public class LobbyManager : MonoBehaviour
         string projectDataPath = PersisterUtilities.GetProjectDataDirectoryPath(project.Id, false);
         if (IOUtil.Directory.Exists(originalProjectDataPath))
         {
-            foreach (string dirPath in IOUtil.Directory.GetDirectories(originalProjectDataPath))
+            foreach (string dirPath in Directory.GetDirectories(originalProjectDataPath, "*", SearchOption.AllDirectories))
             {
                 IOUtil.Directory.CreateDirectory(dirPath.Replace(originalProjectDataPath, projectDataPath));
             }
 
-            foreach (string newPath in IOUtil.Directory.GetFiles(originalProjectDataPath, "*"))
+            foreach (string newPath in Directory.GetFiles(originalProjectDataPath, "*", SearchOption.AllDirectories))
             {
                 IOUtil.File.Copy(newPath, newPath.Replace(originalProjectDataPath, projectDataPath));
             }

@@ -103,13 +103,19 @@ public class LobbyTests
 		Harness.Frames (10);
 		string broken = Path.Combine (PersisterUtilities.ApplicationProjectSavePath (), "broken.proj");
 		File.WriteAllText (broken, "not a project");
+		string old = Path.Combine (Application.persistentDataPath, "old.proj");
+		File.WriteAllText (old, "not read by this version");
 		Harness.Start ();
 		Assert.Single (Object.FindObjectsOfType<LobbyProject> ());
 		Assert.False (File.Exists (broken));
+		Assert.True (File.Exists (old));
 
 		LobbyProject original = Tile (UI.Consts.DefaultProjectName + "1");
 		LobbyProjectButton button = original.GetComponentInChildren<LobbyProjectButton> ();
 		Assert.False (button.ButtonDuplicate.gameObject.activeSelf);
+		string media = Path.Combine (PersisterUtilities.GetProjectDataDirectoryPath (original.ProjectID), "media");
+		Directory.CreateDirectory (media);
+		File.WriteAllText (Path.Combine (media, "photo.png"), "png");
 		LongPress (button.gameObject);
 		Harness.Click (button.ButtonDuplicate);
 		Harness.Frames (2);
@@ -117,6 +123,7 @@ public class LobbyTests
 		Assert.Equal (new[] { LobbyManager.Instance.NewProject.gameObject, copy.gameObject, original.gameObject }, LobbyManager.Instance.ProjectPanelContent.transform.Cast<Transform> ().Select (t => t.gameObject));
 		Assert.True (File.Exists (PersisterUtilities.GetProjectFilePath (copy.ProjectID)));
 		Assert.True (File.Exists (PersisterUtilities.GetProjectCanvasLobbyPreviewPath (copy.ProjectID)));
+		Assert.Equal ("png", File.ReadAllText (Path.Combine (PersisterUtilities.GetProjectDataDirectoryPath (copy.ProjectID), "media", "photo.png")));
 
 		LongPress (copy.Title.gameObject);
 		Harness.Type (copy.Title.TitleInput, "Rover");

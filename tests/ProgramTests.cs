@@ -136,6 +136,7 @@ public class ProgramTests
 		var sender = Strip (new Vector2 (300, 900), "Start", "SendMessage");
 		var receiver = Strip (new Vector2 (300, 500), "StartOnMessage", "Light");
 		receiver[1].Instruction.Parameter.Value = "7";
+		sender[1].Instruction.Parameter.Value = receiver[0].Instruction.Parameter.Value = "say \"hi\" [1]";
 		Harness.RunFor (1.2);
 		using (var network = new System.Net.Sockets.UdpClient ()) {
 			network.Client.SetSocketOption (System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress, true);
@@ -144,13 +145,13 @@ public class ProgramTests
 			Harness.Tap (sender[0].gameObject);
 			Assert.True (Harness.RunFor (4, () => Hub[50].ColorIndex == 7));
 			System.Net.IPEndPoint from = null;
-			Assert.Contains ("\"message\" : \"abc\"", System.Text.Encoding.UTF8.GetString (network.Receive (ref from)));
+			Assert.Contains ("\"message\" : \"say \\\"hi\\\" [1]\"}", System.Text.Encoding.UTF8.GetString (network.Receive (ref from)));
 		}
 		Assert.True (Harness.RunFor (3, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
 
 		receiver[1].Instruction.Parameter.Value = "6";
 		using (var other = new System.Net.Sockets.UdpClient ()) {
-			byte[] package = System.Text.Encoding.UTF8.GetBytes ("{\"guid\": \"" + System.Guid.NewGuid () + "\", \"timestamp\": \"now\", \"message\": \"abc\"}");
+			byte[] package = System.Text.Encoding.UTF8.GetBytes ("{\"guid\": \"" + System.Guid.NewGuid () + "\", \"extra\": {}, \"timestamp\": \"{now}\", \"message\": \"say \\\"hi\\\" [1]\"}");
 			other.Send (package, package.Length, "127.0.0.1", 61557);
 		}
 		Assert.True (Harness.RunFor (3, () => Hub[50].ColorIndex == 6));

@@ -85,5 +85,16 @@ public class ShellTests
 		Harness.Frames (1);
 		Assert.Equal ("I accept the licence agreement", Harness.Find<StartupManager> ().SubmitButton.GetComponentInChildren<Text> ().text);
 		Assert.Equal ("LOCALIZATION_ID_NOT_FOUND_Svenska_NoSuchKey", LanguageManager.Instance.GetLocalizedText ("NoSuchKey").Value);
+
+		// A file with comments and an ID given twice: the later one holds.
+		string file = Path.Combine (Application.streamingAssetsPath, "Localization", "app", "da_dk.xml"), shipped = File.ReadAllText (file);
+		File.WriteAllText (file, "<strings><!-- a --><LobbyNewProject>Nyt</LobbyNewProject><!-- b --><LobbyNewProject>Nyt projekt</LobbyNewProject></strings>");
+		try {
+			LanguageManager.Instance.SetSelectedLanguage ("Dansk", "da_dk");
+			Harness.Frames (1);
+			Assert.Equal ("Nyt projekt", LanguageManager.Instance.GetLocalizedText ("LobbyNewProject").Value);
+		} finally {
+			File.WriteAllText (file, shipped);
+		}
 	}
 }

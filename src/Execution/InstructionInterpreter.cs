@@ -12,6 +12,7 @@ namespace Execution
 	public class InstructionInterpreter
 	{
 		private static InstructionInterpreter instance;
+		private static readonly System.Random rand = new System.Random();
 		public InstructionInterpreter() {
 		}
 
@@ -37,7 +38,6 @@ namespace Execution
 			{
 			case ParameterType.RandomInput:
 				{
-					System.Random rand = new System.Random();
 					return rand.Next(1, 10).ToString();
 				}
 			case ParameterType.TiltSensorNeutral:
@@ -157,7 +157,7 @@ namespace Execution
 						{
 							displayPaneModel.SetLabel ((currentLabelValue / parameterValue).ToString ("0.00"));
 						} else if (displayPaneModel.IsNumeric(param, out parameterValue)) {
-							displayPaneModel.SetLabel ((1 * parameterValue).ToString ("0.00"));
+							displayPaneModel.SetLabel ((1 / parameterValue).ToString ("0.00"));
 						}
 					}
 

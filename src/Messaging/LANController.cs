@@ -12,9 +12,9 @@ namespace Messaging
 	 */
 	public class LANController : IUDPMessengerDelegate
 	{
-		public const string UdpLanBroadcastMessageKey = "\"message\"";
-		public const string UdpLanBroadcastTimeStampKey = "\"timestamp\"";
-		public const string UdpLanBroadcastGuidKey = "\"guid\"";
+		public const string UdpLanBroadcastMessageKey = "message";
+		public const string UdpLanBroadcastTimeStampKey = "timestamp";
+		public const string UdpLanBroadcastGuidKey = "guid";
 		public const int UdpLanBroadcastStopMessageTimeThresholdSeconds = 1;
 
 		//Define a port on which to transmit and receive UDP messages

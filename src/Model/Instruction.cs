@@ -334,6 +334,9 @@ namespace Model {
                         NotificationCenter.Instance.OnPortChangeNotification(new NotificationCenter.PortChangeEventArgs(value));
                     }
                 } else {
+                    foreach (IInstructionListener listener in InstructionListeners) {
+                        listener.DidChangePort(value);
+                    }
                     NotificationCenter.Instance.OnPortChangeNotification(new NotificationCenter.PortChangeEventArgs(value));
                 }
                 port = value;

@@ -32,7 +32,7 @@ namespace Model
 		{
             float maxValue = float.MinValue;
             for (int i=0; i < samples.Length; i++){ 
-                float sampleValue = samples[i];
+                float sampleValue = System.Math.Abs(samples[i]);
                 if (sampleValue > maxValue)
                     maxValue = sampleValue;
             }

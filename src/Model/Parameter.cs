@@ -166,6 +166,16 @@ namespace Model
                 }
                 else
                 {
+                    if (this.ParameterListener != null)
+                    {
+                        this.ParameterListener.DidChangePort(value);
+                    }
+
+                    if (this.ParameterStateListener != null)
+                    {
+                        this.ParameterStateListener.DidChangePort(value);
+                    }
+
                     Messaging.NotificationCenter.Instance.OnPortChangeNotification(new Messaging.NotificationCenter.PortChangeEventArgs(value));
                 }
 

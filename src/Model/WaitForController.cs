@@ -331,6 +331,9 @@ namespace Model
 				if (Type == ParameterType.TiltSensorNeutral) {
 					Condition = ConditionBlockFromTiltSensorMode ();
 				}
+				if (Type == ParameterType.MotionSensor) {
+					Condition = ConditionBlockFromDistanceSensorMode ();
+				}
 
 				if (EvaluateCondition ()) {
 					FinalizeWaiter ();

@@ -62,14 +62,14 @@ namespace Model.Project
 
                             string oldFolder = fileLocation.Replace(ProjectExtension, "/");
                             string newFolder = ApplicationProjectSavePath() + p.Id + "/";
-                            if(!IOUtil.Directory.Exists(newFolder))
+                            if(!IOUtil.Directory.Exists(newFolder) && IOUtil.Directory.Exists(oldFolder))
                             {
                                 Debug.Log("Moving project folder from " + oldFolder + " to " + newFolder);
                                 IOUtil.Directory.Move(oldFolder, newFolder);
                             }
                         }
                     }
-                    else // delete the file extension if there is no file named as such, as we no longer need it
+                    else if (!IOUtil.File.Exists(fileLocation)) // a file that can't be read stays; a folder whose file is gone is no longer needed
                     {
                         if(IOUtil.File.Exists(fileLocation))
                         {
