@@ -10,12 +10,13 @@ using Managers;
 
 public class DoOnMainThread : MonoBehaviour
 {
-	public static readonly Queue<Action> ExecuteOnMainThread = new Queue<Action>();
+	public static readonly System.Collections.Concurrent.ConcurrentQueue<Action> ExecuteOnMainThread = new System.Collections.Concurrent.ConcurrentQueue<Action>();
 
 	public void Update()
 	{
-		while (ExecuteOnMainThread.Count > 0) {
-			ExecuteOnMainThread.Dequeue().Invoke();
+		Action action;
+		while (ExecuteOnMainThread.TryDequeue(out action)) {
+			action.Invoke();
 		}
 	}
 }

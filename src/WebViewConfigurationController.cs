@@ -59,7 +59,7 @@ public class WebViewConfigurationController
     /// <param name="url">URL.</param>
     public static void ChangeConfigurationAbsoluteProjectFolderURL(string url)
     {
-        currentConfiguration.PrefixedAbsoluteProjectsFolder = url;
+        CurrentConfiguration.PrefixedAbsoluteProjectsFolder = url;
     }
 
     

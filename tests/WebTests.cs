@@ -81,6 +81,13 @@ public class WebTests
 		Send ("GetPlatform?");
 		Assert.True (Ran ("unityEmitMessage('setPlatform', 'WIN_STANDALONE')"));
 		Assert.Contains ("requestNextUniWebViewMessage()", Page.EvaluatedScripts);
+		// A message with no arguments, and one repeated with the same timestamp: each still asks for the next.
+		Page.EvaluatedScripts.Clear ();
+		Send ("GetPlatform");
+		Assert.True (Ran ("unityEmitMessage('setPlatform', 'WIN_STANDALONE')"));
+		Send ("LockedStatus?timestamp=5");
+		Send ("LockedStatus?timestamp=5");
+		Assert.Equal (3, Page.EvaluatedScripts.Count (s => s == "requestNextUniWebViewMessage()"));
 		Send ("PlayVideo?Path=" + System.Uri.EscapeDataString (PrefixManager.GetCurrentFilePrefix () + Application.streamingAssetsPath + "/lobby_video.avi"));
 		Assert.True (AppManager.Instance.PlayingMovieThroughPlugin ());
 		Event.Enqueue (new Event { type = EventType.MouseDown, button = 0, mousePosition = new Vector2 (960, 540) });

@@ -179,7 +179,7 @@ namespace Content
 
         public void LoadURL(string url)
         {
-            if (!this.localUrl.Contains("http"))
+            if (!url.Contains("http"))
             {
                 this.WebView.AddUrlScheme("fake");
             }

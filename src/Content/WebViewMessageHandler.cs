@@ -32,6 +32,10 @@ namespace Content
                 {
                     if (this.lastTimestamp >= num && message.Type == this.lastMessageType)
                     {
+                        if (this.ActivelyRequestMessages)
+                        {
+                            this.webViewManager.EvaluatingJavaScript("requestNextUniWebViewMessage()", false);
+                        }
                         return;
                     }
                     this.lastMessageType = message.Type;

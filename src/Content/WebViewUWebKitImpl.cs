@@ -34,6 +34,7 @@ namespace Content
         void OnDestroy()
         {
             UWKPlugin.UWK_DestroyView(WebView.ID);
+            UWKWebView.AsyncJSEvaludateCallback -= new JSEvalDelegate(this.JSEvaluteFinished);
         }
 
         public bool Loaded()
@@ -105,15 +106,15 @@ namespace Content
                 {
 
                     Dictionary<string, string> args = new Dictionary<string, string>();
-                    string type = consoleMsg.Value.ToString().Substring(0, consoleMsg.Value.ToString().IndexOf("?"));
-                    if (consoleMsg.Value.ToString().IndexOf("?") + 1 < consoleMsg.Value.ToString().Length)
+                    string type = consoleMsg.Value.ToString().Split('?')[0];
+                    if (consoleMsg.Value.ToString().IndexOf("?") >= 0 && consoleMsg.Value.ToString().IndexOf("?") + 1 < consoleMsg.Value.ToString().Length)
                     {
                         string courseRaw = consoleMsg.Value.ToString().Substring(consoleMsg.Value.ToString().IndexOf("?") + 1, consoleMsg.Value.ToString().Length - consoleMsg.Value.ToString().IndexOf("?") - 1);
                         string[] pairs = courseRaw.Split('&');
                         foreach (string pair in pairs)
                         {
 
-                            string[] vars = pair.Split(new char[] { '=' });
+                            string[] vars = pair.Split(new char[] { '=' }, 2);
 
                             if (vars.Length < 2)
                             {
@@ -122,7 +123,7 @@ namespace Content
                             }
                             string value = WWW.UnEscapeURL((vars.Length > 1) ? vars[1] : string.Empty);
 
-                            args.Add(vars[0], value);
+                            args[vars[0]] = value;
                         }
 
                     }
@@ -194,6 +195,10 @@ namespace Content
         private void loadFinished(UWKWebView view)
         {
             pageLoadProgress = 100;
+            if (OnLoadComplete != null)
+            {
+                OnLoadComplete(this, true, null);
+            }
         }
 
         private void loadProgress(UWKWebView view, int progress)

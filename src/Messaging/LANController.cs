@@ -80,6 +80,7 @@ namespace Messaging
 
 		public void Tick ()
 		{
+			lock (receivedPackages)
 			if (receivedPackages.Count > 0) {
 				List<string> processedPackages = new List<string> ();
 				foreach (KeyValuePair<string,string> entry in receivedPackages) {
@@ -99,7 +100,8 @@ namespace Messaging
 		{
 			String message = Encoding.UTF8.GetString (data, 0, data.Length);
 			Dictionary<string, JSONNode> jsonNodeDictionary = UnmarshallUDPDataPackage (message);
-			if (jsonNodeDictionary != null) {
+			if (jsonNodeDictionary != null)
+			lock (receivedPackages) {
 				// Early broadcast messages might be received in the same or remote app before their sender is added to the tickable listeners.
 				//    For that we maintain a list of Guid's that were received 	before their addition
 				if (receivedPackages.ContainsKey (jsonNodeDictionary ["guid"].GetString ())) {
@@ -126,7 +128,7 @@ namespace Messaging
 		{
 			if (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork && initialized) {
 				Guid broadcastGuid = Guid.NewGuid ();
-				receivedPackages.Add (broadcastGuid.ToString (), String.Empty);
+				lock (receivedPackages) receivedPackages.Add (broadcastGuid.ToString (), String.Empty);
 				JSONNode rootNode = MarshallUDPDataPackageMessage (message, broadcastGuid);
 				byte[] sendBytes = Encoding.UTF8.GetBytes (JSONSerializer.JSONNodeToString (rootNode, false));
 				UDPMessenger.SendData (sendBytes);
@@ -174,7 +176,7 @@ namespace Messaging
 
 		private void NotifyDelegateOnMessage (String message)
 		{
-			//Assumption here is DidReceiveData is called from the same "thread"/execution context as Update, else better use locks
+			//DidReceiveData runs on the socket's thread: the received packages are locked, and messages are handed on from Tick and sends
 			if (DateTime.Now.Subtract (standStillUntilTimeStamp).TotalSeconds > UdpLanBroadcastStopMessageTimeThresholdSeconds
 				&& Listener != null) {
 				Listener.DidReceiveLANMessage (message);

@@ -67,9 +67,8 @@ namespace UI
 						{
 							if (kvp.Length > 0)
 							{
-								// Only the text between the first and second '=' is kept as the
-								// value. A repeated key makes Dictionary.Add throw.
-								string[] parsedKvp = kvp.Split('=');
+								// The value is all the text after the first '='. A repeated key keeps its last value.
+								string[] parsedKvp = kvp.Split(new char[] { '=' }, 2);
 								if (parsedKvp.Length < 2)
 								{
 									Debug.LogError("Mismatch in message KVP");
@@ -78,7 +77,7 @@ namespace UI
 								{
 									string value = WWW.UnEscapeURL(parsedKvp.Length > 1 ? parsedKvp[1] : string.Empty);
 									
-									param.Add(parsedKvp[0], value);
+									param[parsedKvp[0]] = value;
 								}
 							}
 						}

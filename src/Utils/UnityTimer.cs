@@ -46,7 +46,7 @@ namespace Utils
 			this.time = 0;
 		}
 
-		public void Start()
+		void ITimer.Start()
 		{
 			this.timerEnabled = true;
 		}

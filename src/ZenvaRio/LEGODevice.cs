@@ -155,6 +155,8 @@ namespace ZenvaRio
         public void RemoveService(string connectID)
         {
             var service = _services.Find(existing => existing.ConnectInfo.ConnectID == connectID);
+            if (service == null)
+                return;
             service.State = ServiceState.Disconnected;
             _services.Remove(service);
 

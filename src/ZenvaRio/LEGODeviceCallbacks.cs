@@ -20,21 +20,21 @@ namespace ZenvaRio
             var legoDevice = FindLegoDevice(json);
             var legoService = LEGOService.CreateLEGOService(json, legoDevice);
             Debug.Log("LEDeviceDidAddService with type: " + legoService.ConnectInfo.Type);
-            legoDevice.AddService(legoService);
+            legoDevice?.AddService(legoService);
         }
 
         public void LEDeviceDidChangeButtonState(string jsonData)
         {
             var json = JSONSerializer.ParseJSON(jsonData);
             var legoDevice = FindLegoDevice(json);
-            legoDevice.UpdateDeviceData(json);
+            legoDevice?.UpdateDeviceData(json);
         }
 
         public void LEDeviceDidChangeName(string jsonData)
         {
             var json = JSONSerializer.ParseJSON(jsonData);
             var legoDevice = FindLegoDevice(json);
-            legoDevice.UpdateDeviceData(json);
+            legoDevice?.UpdateDeviceData(json);
         }
 
         public void LEDeviceDidFailToAddServiceWithError(string jsonData)
@@ -46,28 +46,28 @@ namespace ZenvaRio
             var json = JSONSerializer.ParseJSON(jsonData);
             var dict = json.GetDictionary();
             var legoDevice = FindLegoDevice(json);
-            legoDevice.RemoveService(dict["ConnectID"].GetString());
+            legoDevice?.RemoveService(dict["ConnectID"].GetString());
         }
 
         public void LEDeviceDidUpdateBatteryLevel(string jsonData)
         {
             var json = JSONSerializer.ParseJSON(jsonData);
             var legoDevice = FindLegoDevice(json);
-            legoDevice.UpdateDeviceData(json);
+            legoDevice?.UpdateDeviceData(json);
         }
 
         public void LEDeviceDidUpdateLowVoltageState(string jsonData)
         {
             var json = JSONSerializer.ParseJSON(jsonData);
             var legoDevice = FindLegoDevice(json);
-            legoDevice.UpdateDeviceData(json);
+            legoDevice?.UpdateDeviceData(json);
         }
 
         public void LEDeviceDidUpdateDeviceInfo(string jsonData)
         {
             var json = JSONSerializer.ParseJSON(jsonData);
             var legoDevice = FindLegoDevice(json);
-            legoDevice.UpdateDeviceData(json);
+            legoDevice?.UpdateDeviceData(json);
         }
 
         private ILEGODevice FindLegoDevice(JSONNode jsonNode)

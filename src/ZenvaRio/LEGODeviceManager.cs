@@ -263,7 +263,8 @@ namespace ZenvaRio
 			Debug.Log("LEDeviceManagerDeviceDidDisappear");
 			JSONNode jsonNode = JSONSerializer.ParseJSON(jsonData);
 			ILEGODevice legoDevice = FindLegoDevice(jsonNode);
-			 
+			if (legoDevice == null)
+				return;
 			legoDevice.UpdateDeviceData(jsonNode);
 			_delegates.ForEach(legoDeviceManagerDelegate => legoDeviceManagerDelegate.DeviceDidDisappear(legoDevice));
 		}
@@ -274,6 +275,8 @@ namespace ZenvaRio
 			JSONNode jsonNode = JSONSerializer.ParseJSON(jsonData);
 
 			ILEGODevice legoDevice = FindLegoDevice(jsonNode);
+			if (legoDevice == null)
+				return;
 			legoDevice.UpdateDeviceData(jsonNode);
 
 			_delegates.ForEach(legoDeviceManagerDelegate => legoDeviceManagerDelegate.DidDisconnectFromDevice(legoDevice));
