@@ -163,6 +163,7 @@ public static class Start
 		block.RightCollider.gameObject.AddComponent<Views.RightCollider> ().ParentBlockView = block;
 		block.NormalBackgroundColor = Color.white;
 		block.ExecutionHighlightColor = new Color (1f, 0.9f, 0.5f, 1f);
+		block.TextInput.fontSize = 20; // the key's size when the block is not highlighted
 		block.InputField.onValueChange.AddListener (block.OnInputFieldChange);
 		block.InputField.onEndEdit.AddListener (block.OnInputFieldEnd);
 	}

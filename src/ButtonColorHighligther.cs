@@ -35,6 +35,7 @@ public class ButtonColorHighligther : MonoBehaviour, IPointerUpHandler, IPointer
             image.color = Consts.LightGrayColor;
         }
         text.fontSize -= sizeFactor;
+        selectedButton = null;
     }
 
     public void OnPointerUp(PointerEventData eventData)

@@ -49,6 +49,7 @@ public class ProgrammingCamera : MonoBehaviour
 					programmingCamera.targetTexture = null;
 					ProgrammingRenderTexture.DiscardContents ();
 					ProgrammingRenderTexture.Release ();
+					Destroy (ProgrammingRenderTexture);
 					ProgrammingRenderTexture = null;
 					ProgrammingRawImage.texture = null;
 				}

@@ -98,6 +98,7 @@ public class SelectionHighlighter : MonoBehaviour
             Center.sizeDelta = new Vector2(targetSize, heightSize < targetSize ? targetSize : heightSize);
 
             float centerHorizontalRadius = Center.sizeDelta.x * 0.5f;
+            float centerVerticalRadius = Center.sizeDelta.y * 0.5f;
 
             float canvasHorzRadius = Canvas.sizeDelta.x / 2;
             float canvaVertRadius = Canvas.sizeDelta.y / 2;
@@ -105,9 +106,9 @@ public class SelectionHighlighter : MonoBehaviour
             Left.sizeDelta = new Vector2(Mathf.Clamp((canvasHorzRadius + Center.anchoredPosition3D.x) - centerHorizontalRadius, 0, float.MaxValue), Left.sizeDelta.y);
             Right.sizeDelta = new Vector2(Mathf.Clamp((canvasHorzRadius - Center.anchoredPosition3D.x) - centerHorizontalRadius, 0, float.MaxValue), Left.sizeDelta.y);
             Top.anchoredPosition3D = new Vector3(Center.anchoredPosition3D.x, 0, 0);
-            Top.sizeDelta = new Vector2(Center.sizeDelta.x, Mathf.Clamp((canvaVertRadius - Center.anchoredPosition3D.y) - centerHorizontalRadius, 0, float.MaxValue));
+            Top.sizeDelta = new Vector2(Center.sizeDelta.x, Mathf.Clamp((canvaVertRadius - Center.anchoredPosition3D.y) - centerVerticalRadius, 0, float.MaxValue));
             Bottom.anchoredPosition3D = new Vector3(Center.anchoredPosition3D.x, 0, 0);
-            Bottom.sizeDelta = new Vector2(Center.sizeDelta.x, Mathf.Clamp((canvaVertRadius + Center.anchoredPosition3D.y) - centerHorizontalRadius, 0, float.MaxValue));
+            Bottom.sizeDelta = new Vector2(Center.sizeDelta.x, Mathf.Clamp((canvaVertRadius + Center.anchoredPosition3D.y) - centerVerticalRadius, 0, float.MaxValue));
 
         }
 

@@ -269,7 +269,7 @@ public class TopBar : MonoBehaviour
         }
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         NotificationCenter.Instance.DisplayPaneViewChangeNotification -= OnDisplayPaneViewChange;
     }
@@ -726,7 +726,7 @@ public class TopBar : MonoBehaviour
                             SDTLayoutGroup.preferredWidth = Mathf.Lerp(initialWidth, targetWidth, progress);
                             SDTLayoutGroup.preferredHeight = SDTLayoutGroup.preferredWidth;
                             byte alphaChannel = (byte)(255f * (sdtLocked == false ? progress : 1f - progress));
-                            DisplayPaneGroupBackgroundImage.color = new Color32(255, 255, 255, alphaChannel);
+                            SDTGroupBackgroundImage.color = new Color32(255, 255, 255, alphaChannel);
 
                             for (int i = 1; i < 4; i++)
                             {

@@ -205,10 +205,15 @@ public class CanvasEditingTests
 		Harness.Tap (comment.gameObject);
 		Assert.True (comment.InputField.enabled);
 		float height = comment.InputField.GetComponent<RectTransform> ().sizeDelta.y;
-		Harness.Type (comment.InputField, "turn the motor on then wait");
-		Assert.Equal ("turn the motor on then wait", comment.Text.text);
+		Harness.Type (comment.InputField, "turn the motor on\nthen wait");
+		Assert.Equal ("turn the motor on\nthen wait", comment.Text.text);
 		Assert.False (comment.InputField.enabled);
-		Assert.True (comment.InputField.GetComponent<RectTransform> ().sizeDelta.y > height);
+		float twoLines = comment.InputField.GetComponent<RectTransform> ().sizeDelta.y;
+		Assert.True (twoLines > height);
+		// Words on one line take one line's height.
+		Harness.Tap (comment.gameObject);
+		Harness.Type (comment.InputField, "turn the motor on then wait");
+		Assert.Equal (twoLines / 2, comment.InputField.GetComponent<RectTransform> ().sizeDelta.y);
 		Assert.Empty (ViewManager.CurrentlyDraggedViews);
 	}
 

@@ -232,12 +232,9 @@ namespace UI
         {
             activeHardwareAddressingViews = e.IsEnabled ? activeHardwareAddressingViews + 1 : activeHardwareAddressingViews - 1;
             
-            if(activeHardwareAddressingViews == 0)
+            foreach(var hubPanel in connectedHubs)
             {
-                foreach(var hubPanel in connectedHubs)
-                {
-                    hubPanel.EnableHubIndexImages(false);
-                }
+                hubPanel.EnableHubIndexImages(activeHardwareAddressingViews > 0);
             }
         }
     }

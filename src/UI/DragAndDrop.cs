@@ -137,9 +137,11 @@ namespace UI
             if(this.BlockView.Snap != null)
                 this.BlockView.Snap.DisconnectFromPrevious();
             this.SetColliderToDragState(true);
-            // Measured once per drag so OnDrag keeps the same relative grip. ScreenToWorldPoint
-            // with the main camera gives the pointer's world position.
-            this.selectedOffset = transform.position - Camera.main.ScreenToWorldPoint(eventData.position);
+            // Measured once per drag so OnDrag keeps the same relative grip, with the pointer
+            // projected onto the block's plane as OnDrag projects it.
+            Vector3 pointerWorldPoint;
+            RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), eventData.position, Camera.main, out pointerWorldPoint);
+            this.selectedOffset = transform.position - pointerWorldPoint;
             
             // Moving the block to the end of its parent's children draws it over its siblings.
             this.BlockView.Transform().SetAsLastSibling();

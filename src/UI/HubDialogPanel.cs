@@ -261,7 +261,7 @@ namespace UI
                     // if the content had to become larger than the scrollrect contains, change the content size
                     if (contentHeight > initialContentHeight)
                     {
-                        ScrollRect.content.sizeDelta = new Vector2(ScrollRect.content.sizeDelta.x, initialContentHeight + (initialContentHeight - contentHeight));
+                        ScrollRect.content.sizeDelta = new Vector2(ScrollRect.content.sizeDelta.x, initialContentHeight + (contentHeight - initialContentHeight));
                     }
                 }
             }

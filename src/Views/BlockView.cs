@@ -332,7 +332,7 @@ namespace Views
       RectTransform rectTransform = this.GetComponent<RectTransform>();
       if (this.LeftCollider)
       {
-        this.LeftCollider.transform.position = rectTransform.anchoredPosition3D;
+        this.LeftCollider.transform.position = this.transform.position;
         // Centres the side collider on the visual height, correcting for the vertical pivot. With
         // pivot y 1 the offset is minus half the visual height.
         this.LeftCollider.offset = -Vector2.up * OwnVisualSizeY * 0.5f + (1f - rectTransform.pivot.y) * OwnBounderySizeY * Vector2.up;
@@ -350,7 +350,7 @@ namespace Views
 
       if (this.TopCollider)
       {
-        this.TopCollider.offset = this.transform.position;
+        this.TopCollider.offset = this.TopCollider.transform.InverseTransformPoint(this.transform.position);
         // A square whose side is half the visual width.
         this.TopCollider.size = Vector2.one * OwnVisualSizeX * 0.5f;
       }

@@ -120,16 +120,15 @@ namespace Views
         };
       RectTransform inputRT = InputField.GetComponent<RectTransform>();
 
-      // The height is estimated per space-separated piece: each piece's label height plus the line
-      // spacing, all summed. For example, "hi there" gives two pieces, so twice the height plus
-      // spacing. The rect width is left unchanged.
-      string[] _OriginalTexts = fullText.Split(' ');
+      // The height is estimated per line: each line's label height plus the line spacing, all
+      // summed. For example, "hi there" is one line, "hi\nthere" two. The rect width is left
+      // unchanged.
+      string[] _OriginalTexts = fullText.Split('\n');
 
       float _TotalHeight = 0;
       foreach (string _OldText in _OriginalTexts)
       {
-        // Appending "A" gives empty pieces, such as those from double spaces, a non-zero width to
-        // measure against.
+        // Appending "A" gives empty lines a non-zero width to measure against.
         Vector2 newSize = labelStyle.CalcSize(new GUIContent(_OldText + "A"));
 
         // This is to calculate the height of all '\n'

@@ -217,7 +217,7 @@ namespace Views
         {
             base.SetHighlight(highlight);
 
-            if (Instruction.InstructionTypeDefinition.InstructionType == InstructionType.StartOnKeyPress)
+            if (Instruction.InstructionTypeDefinition.InstructionType == InstructionType.StartOnKeyPress && TextInput.fontSize != (highlight ? 16 : 20))
             {
                 TextInput.fontSize = highlight ? 16 : 20;
                 TextInput.transform.position = highlight ? TextInput.transform.position + Vector3.down * 0.35f : TextInput.transform.position + Vector3.up * 0.35f;

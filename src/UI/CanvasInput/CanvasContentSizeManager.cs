@@ -283,7 +283,7 @@ namespace UI.CanvasInput
 
 		private Bounds GetContentBoundsInLocalSpace(RectTransform rectTransform)
 		{
-			Bounds bounds = new Bounds(rectTransform.position, Vector3.zero);
+			Bounds bounds = new Bounds(Vector3.zero, Vector3.zero);
 			Vector3[] corners = new Vector3[4];
 			//NOTE: This might require optimization
 			foreach (var view in Managers.AppManager.Instance.ViewManager.ViewOnCanvas) {
