@@ -88,9 +88,13 @@ public class WebTests
 		Send ("LockedStatus?timestamp=5");
 		Send ("LockedStatus?timestamp=5");
 		Assert.Equal (3, Page.EvaluatedScripts.Count (s => s == "requestNextUniWebViewMessage()"));
+		// A video that can't be loaded leaves the next one free to play (once two seconds have passed since the last one ended).
+		Harness.Frames (130);
+		Send ("PlayVideo?Path=" + System.Uri.EscapeDataString (PrefixManager.GetCurrentFilePrefix () + Application.streamingAssetsPath + "/no_such_video.avi"));
 		Send ("PlayVideo?Path=" + System.Uri.EscapeDataString (PrefixManager.GetCurrentFilePrefix () + Application.streamingAssetsPath + "/lobby_video.avi"));
 		Assert.True (AppManager.Instance.PlayingMovieThroughPlugin ());
-		Event.Enqueue (new Event { type = EventType.MouseDown, button = 0, mousePosition = new Vector2 (960, 540) });
+		Assert.NotNull (AppManager.Instance.GetComponent<AVProWindowsMediaGUIDisplayExtension> ());
+		Event.Enqueue (new Event { type = EventType.MouseDown, button = 0, mousePosition = new Vector2 (700, 200) }); // on the video, in the half-size page area
 		Harness.Frames (2);
 		Assert.Null (AppManager.Instance.GetComponent<AVProWindowsMediaMovie> ());
 		Assert.True (Page.Visible);

@@ -138,6 +138,10 @@ namespace Managers
                     }
                     movie.MovieInstance.Play();
                 }
+                else
+                {
+                    Destroy(movie);
+                }
             }
         }
         public bool PlayingMovieThroughPlugin()

@@ -41,7 +41,7 @@ namespace Managers
             AudioSource[] sources = UnityEngine.Object.FindObjectsOfType<AudioSource>();
             foreach (AudioSource source in sources)
             {
-                if (source.isPlaying && source.clip == clip)
+                if (source.isPlaying && source.clip == clip && source.GetComponent<AudioSourceListener>() == null)
                 {
                     source.gameObject.AddComponent<AudioSourceListener>();
                     return source;

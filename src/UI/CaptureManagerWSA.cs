@@ -15,12 +15,16 @@ namespace UI
         {
             while (busy) { }
             busy = true;
+            // no session work runs on this platform, so the session is free again
+            busy = false;
         }
 
         public void StopCaptureSession()
         {
             while (busy) { }
             busy = true;
+            // no session work runs on this platform, so the session is free again
+            busy = false;
         }
 
         public void ToggleFrontBackCamera()

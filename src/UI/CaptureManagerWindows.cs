@@ -192,6 +192,7 @@ namespace UI
 			texture.Apply();
 
 			SaveTexture2D(texture, path);
+			UnityEngine.Object.Destroy(texture);
 		}
 
 		private void SaveTexture2D(Texture2D tex, string path)
@@ -240,7 +241,7 @@ namespace UI
 			if(!string.IsNullOrEmpty(path))
 			{
 				// move the media to the Page media location
-				string newPath = projectDirectory+System.Guid.NewGuid()+System.IO.Path.GetExtension(path);
+				string newPath = path.StartsWith(projectDirectory) ? path : projectDirectory+System.Guid.NewGuid()+System.IO.Path.GetExtension(path);
 				// don't copy if a user chooses a video from the picker that is already in the project.
 				if(path != newPath)
 				{
@@ -261,7 +262,7 @@ namespace UI
 			if(!string.IsNullOrEmpty(path))
 			{
 				//move the media to the Page media location
-				string newPath = projectDirectory+System.Guid.NewGuid()+System.IO.Path.GetExtension(path);
+				string newPath = path.StartsWith(projectDirectory) ? path : projectDirectory+System.Guid.NewGuid()+System.IO.Path.GetExtension(path);
                 if (PrefixManager.IsNetworkPath(newPath))
                 {
                     if (IOUtil.File.Exists(path))

@@ -397,6 +397,7 @@ namespace UI
                 }
 
                 texture = file.textureNonReadable;
+                file.Dispose();
             }
 
             bool shouldRotateCapture = false;
@@ -444,8 +445,8 @@ namespace UI
                 float timeInSeconds = (float)DateTime.Now.Subtract(time).TotalSeconds;
                 int seconds = Mathf.FloorToInt(timeInSeconds);
                 int miliSeconds = Mathf.FloorToInt(Mathf.FloorToInt(timeInSeconds % 1f * 100f) * 0.6f);
-                VideoRecordingText.text = "00 : " + 
-                    seconds.ToString("00") + " : " + 
+                VideoRecordingText.text = (seconds / 60).ToString("00") + " : " + 
+                    (seconds % 60).ToString("00") + " : " + 
                     miliSeconds.ToString("00");
                 yield return null;
             }

@@ -11,7 +11,7 @@ namespace UI
 {
 	public class MicrophoneController : MonoBehaviour
 	{
-		private const string BuiltInMicrophoneName = "Built-in Microphone";
+		private const string BuiltInMicrophoneName = null; // null: the device's default microphone, whatever its name
         private static MicrophoneController instance;
         public bool IsRecording;
         public Text VolumeText;
@@ -165,7 +165,7 @@ namespace UI
 
 
                 AudioClip clipCropped = AudioClip.Create ("21", 
-                    croppedSamples.Length, 
+                    croppedSamples.Length / recordingAudioSource.clip.channels, 
                     recordingAudioSource.clip.channels,
                     recordingAudioSource.clip.frequency, 
                     false);

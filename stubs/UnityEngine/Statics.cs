@@ -309,6 +309,9 @@ namespace UnityEngine
 
 		internal static bool Pending { get { return pending > 0; } }
 
+		/// <summary>Releases the request; this stand-in holds nothing native, so the response is simply dropped.</summary>
+		public void Dispose () { bytes = null; }
+
 		public WWW (string url)
 		{
 			this.url = url;
