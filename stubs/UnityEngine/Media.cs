@@ -210,8 +210,13 @@ namespace UnityEngine
 
 		public static string[] devices { get { return new[] { "Microphone" }; } }
 
+		/// <summary>Starts the device named, or the default one for null; a name the machine doesn't have starts nothing.</summary>
 		public static AudioClip Start (string deviceName, bool loop, int lengthSec, int frequency)
 		{
+			if (deviceName != null && !devices.Contains (deviceName)) {
+				Debug.LogError ("Microphone: no device named " + deviceName);
+				return null;
+			}
 			recording = AudioClip.Create ("Microphone", lengthSec * frequency, 1, frequency, false);
 			string wav = Environment.GetEnvironmentVariable ("MICROPHONE_WAV");
 			if (!string.IsNullOrEmpty (wav) && File.Exists (wav)) {
