@@ -105,11 +105,18 @@ public class ProgramTests
 		CanvasSnapTests.Move (forever, strip[2].RightAttachPoint.position);
 		var count = CanvasTests.DragOut<InstructionBlockView> ("DisplayAdd", new Vector2 (1600, 900));
 		CanvasSnapTests.Move (count, forever.InnerAttachPoint.position);
+		// Two strips on one key play the same sound at once.
+		Strip (new Vector2 (300, 550), "StartOnKeyPress", "PlaySound");
+		Strip (new Vector2 (300, 350), "StartOnKeyPress", "PlaySound");
 		Harness.Tap (strip[0].gameObject);
 		Assert.True (Harness.RunFor (4, () => DisplayPaneModel.Instance.Label == "3"));
 		Assert.Equal (80, Hub[0].Power);
+		Event.Enqueue (new Event { type = EventType.KeyDown, character = 'A' });
+		Assert.True (Harness.RunFor (4, () => Object.FindObjectsOfType<AudioSource> ().Count (s => s.isPlaying && s.name == "One shot audio") == 2));
 
 		Harness.Click (Harness.Find<StopExecutionButton> ().ButtonStop);
+		Harness.Frames (2);
+		Assert.DoesNotContain (Object.FindObjectsOfType<AudioSource> (), s => s.isPlaying && s.name == "One shot audio");
 		Assert.True (Harness.RunFor (4, () => Hub[0].Power == 0 && !strip[0].Instruction.IsStripExecuting ()));
 		Assert.True (Harness.RunFor (4, () => Hub[50].ColorIndex == SimulatedPort.DefaultColorIndex));
 		string rounds = DisplayPaneModel.Instance.Label;
