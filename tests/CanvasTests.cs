@@ -220,8 +220,10 @@ public class CanvasEditingTests
 	[Fact]
 	public void ALongPressShowsTheBlocksPortsAndATapMovesToTheNextPort ()
 	{
-		Open ();
+		ProgramTests.StartWithHub ();
 		var motor = CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (600, 600));
+		var other = CanvasTests.DragOut<InstructionBlockView> ("MotorOff", new Vector2 (1000, 600));
+		other.Instruction.Port = new Hardware.HardwarePort (Hardware.HardwarePort.HardwarePortHub.One, Hardware.HardwarePort.HardwarePortHubConnectorSide.Left);
 		LongPress (motor.gameObject);
 		Assert.True (motor.HardwareAddressingView.gameObject.activeSelf);
 		Assert.Equal (Hardware.HardwarePort.HardwarePortHubConnectorSide.Left, motor.Instruction.Port.ConnectorSide);
@@ -229,6 +231,13 @@ public class CanvasEditingTests
 		Harness.Tap (motor.HardwareAddressingView.gameObject);
 		Assert.Equal (Hardware.HardwarePort.HardwarePortHubConnectorSide.Right, motor.Instruction.Port.ConnectorSide);
 		Assert.Equal ("hw_adr_12@2x", motor.HardwareAddressingView.IndexImage.sprite.name);
+
+		// Past the last port the view closes and the hub hides its port numbers; a block that has a port shows them again.
+		for (int i = 0; i < 10 && motor.HardwareAddressingView.gameObject.activeSelf; i++) Harness.Tap (motor.HardwareAddressingView.gameObject);
+		var hub = Harness.Find<ConnectedHubPanel> ();
+		Assert.Null (hub.PortTwoHubIndexImage.sprite);
+		LongPress (other.gameObject);
+		Assert.NotNull (hub.PortTwoHubIndexImage.sprite);
 	}
 
 	[Fact]
