@@ -86,12 +86,12 @@ public class HubTests
 		Harness.Frames (70);
 		Assert.True (row.DeviceNameInput.isFocused);
 
-		Harness.Type (row.DeviceNameInput, "Rover");
+		Harness.Type (row.DeviceNameInput, "Rover \"2\" [a]");
 		ExecuteEvents.Execute (row.gameObject, new PointerEventData (EventSystem.current), ExecuteEvents.pointerUpHandler);
 		Harness.Frames (40);
-		Assert.Equal ("Rover", Hub.Name);
-		Assert.Equal ("Rover", row.Device.DeviceName);
-		Assert.Equal ("Rover", row.DeviceName.text);
+		Assert.Equal ("Rover \"2\" [a]", Hub.Name);
+		Assert.Equal ("Rover \"2\" [a]", row.Device.DeviceName);
+		Assert.Equal ("Rover \"2\" [a]", row.DeviceName.text);
 		Assert.Equal (4, Hub.State);
 	}
 
