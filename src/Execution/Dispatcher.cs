@@ -31,9 +31,8 @@ namespace Execution
         {
             if (this.ExecuteOnMainThread.Count > 0)
             {
-                for (int i = this.ExecuteOnMainThread.Count - 1; i > -1; i--)
+                foreach (var dispAction in this.ExecuteOnMainThread.ToArray())
                 {
-                    var dispAction = this.ExecuteOnMainThread[i];
                     if (DateTime.Now.Subtract(dispAction.TimeStamp).TotalMilliseconds > MinimalBlockExecutionTime)
                     {
                         dispAction.Action.Invoke();
