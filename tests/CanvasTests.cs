@@ -227,6 +227,8 @@ public class CanvasEditingTests
 		LongPress (motor.gameObject);
 		Assert.True (motor.HardwareAddressingView.gameObject.activeSelf);
 		Assert.Equal (Hardware.HardwarePort.HardwarePortHubConnectorSide.Left, motor.Instruction.Port.ConnectorSide);
+		var hub = Harness.Find<ConnectedHubPanel> ();
+		Assert.Contains ("highlight", hub.PortOneHubIndexImage.sprite.name);
 
 		Harness.Tap (motor.HardwareAddressingView.gameObject);
 		Assert.Equal (Hardware.HardwarePort.HardwarePortHubConnectorSide.Right, motor.Instruction.Port.ConnectorSide);
@@ -234,7 +236,6 @@ public class CanvasEditingTests
 
 		// Past the last port the view closes and the hub hides its port numbers; a block that has a port shows them again.
 		for (int i = 0; i < 10 && motor.HardwareAddressingView.gameObject.activeSelf; i++) Harness.Tap (motor.HardwareAddressingView.gameObject);
-		var hub = Harness.Find<ConnectedHubPanel> ();
 		Assert.Null (hub.PortTwoHubIndexImage.sprite);
 		LongPress (other.gameObject);
 		Assert.NotNull (hub.PortTwoHubIndexImage.sprite);

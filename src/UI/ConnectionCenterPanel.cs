@@ -232,9 +232,23 @@ namespace UI
         {
             activeHardwareAddressingViews = e.IsEnabled ? activeHardwareAddressingViews + 1 : activeHardwareAddressingViews - 1;
             
-            foreach(var hubPanel in connectedHubs)
+            if(activeHardwareAddressingViews == 0)
             {
-                hubPanel.EnableHubIndexImages(activeHardwareAddressingViews > 0);
+                foreach(var hubPanel in connectedHubs)
+                {
+                    hubPanel.EnableHubIndexImages(false);
+                }
+            }
+            else
+            {
+                foreach(var hubPanel in connectedHubs)
+                {
+                    // images already shown keep the port highlight that a port change may have just set
+                    if(hubPanel.PortOneHubIndexImage.sprite == null)
+                    {
+                        hubPanel.EnableHubIndexImages(true);
+                    }
+                }
             }
         }
     }
