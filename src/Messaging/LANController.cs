@@ -104,10 +104,10 @@ namespace Messaging
 			lock (receivedPackages) {
 				// Early broadcast messages might be received in the same or remote app before their sender is added to the tickable listeners.
 				//    For that we maintain a list of Guid's that were received 	before their addition
-				if (receivedPackages.ContainsKey (jsonNodeDictionary ["guid"].GetString ())) {
-					receivedPackages.Remove (jsonNodeDictionary ["guid"].GetString ());
+				if (receivedPackages.ContainsKey (jsonNodeDictionary [UdpLanBroadcastGuidKey].GetString ())) {
+					receivedPackages.Remove (jsonNodeDictionary [UdpLanBroadcastGuidKey].GetString ());
 				} else {
-					receivedPackages.Add (jsonNodeDictionary ["guid"].GetString (), jsonNodeDictionary ["message"].GetString ());
+					receivedPackages.Add (jsonNodeDictionary [UdpLanBroadcastGuidKey].GetString (), jsonNodeDictionary [UdpLanBroadcastMessageKey].GetString ());
 				}
 			}
 		}
@@ -145,7 +145,7 @@ namespace Messaging
 			JSONNode jsonNode = JSONSerializer.ParseJSON (data);
 			if (jsonNode != null) {
 				Dictionary<string, JSONNode> jsonNodeDictionary = jsonNode.GetDictionary ();
-				if (jsonNodeDictionary.ContainsKey ("guid") && jsonNodeDictionary.ContainsKey ("timestamp") && jsonNodeDictionary.ContainsKey ("message")) {
+				if (jsonNodeDictionary.ContainsKey (UdpLanBroadcastGuidKey) && jsonNodeDictionary.ContainsKey (UdpLanBroadcastTimeStampKey) && jsonNodeDictionary.ContainsKey (UdpLanBroadcastMessageKey)) {
 					return jsonNodeDictionary;
 				} else {
 					Debug.LogWarning ("Throws away received UDP package while it is malformed - missing expected keys");
