@@ -411,6 +411,7 @@ public static class Start
 			row.ConnectedCheckButton.onClick.AddListener (row.ConnectedCheckButtonPressed);
 			Trigger (row.gameObject, EventTriggerType.PointerDown, (UnityEngine.Events.UnityAction<BaseEventData>)row.PointerDown);
 			Trigger (row.gameObject, EventTriggerType.PointerUp, (UnityEngine.Events.UnityAction<BaseEventData>)row.PointerUp);
+			row.GetComponent<LayoutElement> ().preferredHeight = 68;
 		}, typeof (LayoutElement));
 		GameObject hubList = Prefab<HubDialogPanel> (list => {
 			list.DetectedDevicePrefab = detectedDevice;
@@ -419,6 +420,7 @@ public static class Start
 			UnityEngine.Object.DestroyImmediate (list.ScrollRect);
 			list.ScrollRect = rows.AddComponent<CustomScrollRect> ();
 			list.ScrollRect.content = Make<RectTransform> ("Content", list.ScrollRect.transform);
+			list.ScrollRect.content.sizeDelta = new Vector2 (100, 210); // three rows of 70 fill the list
 		});
 		var panels = Make<PanelContainer> ("PanelContainer", canvas.transform);
 		panels.transform.localPosition = new Vector3 (0, 100 - Screen.height / 2, 0);

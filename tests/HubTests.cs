@@ -56,6 +56,19 @@ public class HubTests
 	}
 
 	[Fact]
+	public void TheHubListGrowsToHoldMoreHubsThanFitInIt ()
+	{
+		Harness.FreshUser ();
+		Harness.Start ();
+		var sdk = LegoDeviceSDK.Wrapper.LegoDeviceSDK.Instance;
+		for (int i = 2; i <= 4; i++) sdk.Hubs.Add (new SimulatedHub (sdk, i.ToString (), "Hub " + i));
+		Harness.Click (ConnectionCenterPanel.Instance.ConnectPanelButton);
+		Harness.Frames (3);
+		Assert.Equal (4, Object.FindObjectsOfType<DetectedDevice> ().Length);
+		Assert.Equal (4 * 70, Harness.Find<HubDialogPanel> ().ScrollRect.content.sizeDelta.y);
+	}
+
+	[Fact]
 	public void TappingAHubConnectsItShowsItsPortsAndBatteryAndTheDisconnectButtonDropsIt ()
 	{
 		DetectedDevice row = OpenConnectionDialog ();

@@ -85,6 +85,7 @@ namespace UI
 
             Debug.Log("HubDialogPanel.Start() - Register delegate and start scan");
             RegisterDelegateAndStartScan();
+            initialContentHeight = ScrollRect.content.sizeDelta.y;
             UpdateScrollRectUI(false);
         }
 
