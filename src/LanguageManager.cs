@@ -113,8 +113,7 @@ public class LanguageManager : MonoBehaviour {
 	{
 		var defaultLanguageName = selectedLanguageName;
 
-		XmlDocument xmlDocument = null;
-		xmlDocument = LoadXMLDocument(selectedLanguageFilePath);
+		XmlDocument xmlDocument = LoadXMLDocument(selectedLanguageFilePath);
 
 		if (xmlDocument == null)
 		{
@@ -307,9 +306,9 @@ public class LanguageManager : MonoBehaviour {
 			{
 				if (node.Name == "strings")
 				{
-					foreach (XmlNode node2 in node)
+					foreach (XmlNode stringNode in node)
 					{
-                        CurrentLocalizedTexts[node2.Name] = CompensateLeftToRight(node2.InnerText);
+                        CurrentLocalizedTexts[stringNode.Name] = CompensateLeftToRight(stringNode.InnerText);
 					}
 				}
 			}

@@ -34,8 +34,7 @@ public class TextLocalizer : MonoBehaviour {
 	{
 		if(Text)
 		{
-            string key = LocalizerKey;
-            var result = LanguageManager.Instance.GetLocalizedText(key);
+            var result = LanguageManager.Instance.GetLocalizedText(LocalizerKey);
 
             LanguageManager.ConfigureTextAlignment(Text, result);
             Text.text = result.Value;

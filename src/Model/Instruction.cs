@@ -204,12 +204,12 @@ namespace Model {
         }
 
         public LoopInstruction GetFirstRightAdjacentLoop() {
-            Instruction initY = this;
-            while (initY != null) {
-                if (initY.IsLoop()) {
-                    return initY as LoopInstruction;
+            Instruction current = this;
+            while (current != null) {
+                if (current.IsLoop()) {
+                    return current as LoopInstruction;
                 } else {
-                    initY = initY.NextInstruction as Instruction;
+                    current = current.NextInstruction as Instruction;
                 }
             }
             return null;

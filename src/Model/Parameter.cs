@@ -64,7 +64,7 @@ namespace Model
                 rawValue = value;
                 privateValue = CorrectValueAccordingToParameterFormat(rawValue);
 
-                if ((oldRawValue != rawValue) && (oldRawValue != rawValue))
+                if (oldRawValue != rawValue)
                 {
                     if (this.ParameterListener != null)
                     {

@@ -335,8 +335,8 @@ namespace Model.Persistence
                 {
                     if (reader.Read())
                     {
-                        var instructionTypeInt = Int32.Parse(reader.Value.ToString());
-                        var parameterType = (ParameterType)instructionTypeInt;
+                        var parameterTypeInt = Int32.Parse(reader.Value.ToString());
+                        var parameterType = (ParameterType)parameterTypeInt;
 
                         parameter = ParameterFactory.Instance.CreateParameter(parameterType);
                         parameterBlockView = AppManager.Instance.ParameterBlockViewFactory.CreateParameterBlockView(parameter);
@@ -402,7 +402,7 @@ namespace Model.Persistence
                     writer.WritePropertyName("Strip Instructions");
                     writer.WriteStartArray();
 
-                    Instruction instruction = (Instruction)strip;
+                    Instruction instruction = strip;
 
                     while (instruction != null)
                     {
@@ -430,13 +430,13 @@ namespace Model.Persistence
                 writer.WritePropertyName("DetachedParameter");
                 {
                     writer.WriteStartObject();
-                    Vector3 func = p.View.transform.position - corners[0];
+                    Vector3 position = p.View.transform.position - corners[0];
 
                     writer.WritePropertyName("Strip Position X");
-                    writer.WriteValue(func.x);
+                    writer.WriteValue(position.x);
 
                     writer.WritePropertyName("Strip Position Y");
-                    writer.WriteValue(func.y);
+                    writer.WriteValue(position.y);
 
                     p.ToJson(writer);
                     writer.WriteEndObject();
@@ -455,13 +455,13 @@ namespace Model.Persistence
                 writer.WriteStartObject();
                 writer.WritePropertyName("Comment");
                 writer.WriteStartObject();
-                Vector3 func = comment.transform.position - corners[0];
+                Vector3 position = comment.transform.position - corners[0];
 
                 writer.WritePropertyName("Strip Position X");
-                writer.WriteValue(func.x);
+                writer.WriteValue(position.x);
 
                 writer.WritePropertyName("Strip Position Y");
-                writer.WriteValue(func.y);
+                writer.WriteValue(position.y);
 
                 writer.WritePropertyName("CommentValue");
                 writer.WriteValue(comment.Text.text);
