@@ -185,7 +185,7 @@ namespace Execution
 			if (instruction.InstructionTypeDefinition.InstructionType == InstructionType.MotorOnFor)
 			{
 				return (param) => {
-					float seconds =- 0;
+					float seconds = 0;
 					if(float.TryParse(param, out seconds))
 					{
 						MotorOptions options = new MotorOptions();
@@ -319,7 +319,7 @@ namespace Execution
 						{
 							int soundLevel = 0;
 							Int32.TryParse (param, out soundLevel);
-							didStopLooping = soundLevel >= 8;
+							didStopLooping = soundLevel >= UI.Consts.VolumeTriggerThreshold;
 						}else if(instruction.Parameter.Type == ParameterType.TiltSensorNeutral){
 							
 							if(instruction.Parameter.Mode == "TiltSensorChange")

@@ -106,7 +106,7 @@ namespace Model
 					case ParameterType.SoundSensorInput:
 						{
 							waiter.Condition = (string updatedParameterValue) => {
-								bool shouldFinish = MicrophoneController.Instance.MicrophoneModel.Volume >= 8;
+								bool shouldFinish = MicrophoneController.Instance.MicrophoneModel.Volume >= Consts.VolumeTriggerThreshold;
 								return shouldFinish;
 							};							
 							TimedWaitActions.Add (waiter);
@@ -244,7 +244,7 @@ namespace Model
 					return (string updatedParameterValue) => {
 						int value = 0;
 						Int32.TryParse(updatedParameterValue, out value);
-						bool shouldFinish = 8 > value;
+						bool shouldFinish = Consts.DistanceSensorTriggerThreshold > value;
 						return shouldFinish;
 					};
 				}
