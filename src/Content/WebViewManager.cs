@@ -69,7 +69,7 @@ namespace Content
                 }
                 if (this.RightAlignWebview())
                 {
-                    int width = Mathf.RoundToInt(768f / (float)Screen.height * (float)Screen.width);
+                    int width = Mathf.RoundToInt(768f / Screen.height * Screen.width);
                     webViewInsets = new WebViewInsets(webViewInsets.Top, width - webViewInsets.Width - webViewInsets.Right, webViewInsets.Bottom, webViewInsets.Right, webViewInsets.Width, webViewInsets.Height);
                 }
                 return webViewInsets;
@@ -94,15 +94,15 @@ namespace Content
                 {
                     webViewInsets = this.threeQuatersInsetsInPixelsFor1024ResolutionLeftAligned;
                 }
-                int top = Mathf.CeilToInt((float)webViewInsets.Top / 768f * (float)Screen.height);
-                int height = Mathf.FloorToInt((float)(768 - webViewInsets.Top - webViewInsets.Bottom) / 768f * (float)Screen.height);
-                int width = Mathf.FloorToInt((float)(1024 - webViewInsets.Left - webViewInsets.Right) / (768f - (float)webViewInsets.Top - (float)webViewInsets.Bottom) * (float)height);
+                int top = Mathf.CeilToInt(webViewInsets.Top / 768f * Screen.height);
+                int height = Mathf.FloorToInt((768 - webViewInsets.Top - webViewInsets.Bottom) / 768f * Screen.height);
+                int width = Mathf.FloorToInt((1024 - webViewInsets.Left - webViewInsets.Right) / (768f - webViewInsets.Top - webViewInsets.Bottom) * height);
                 int bottom = Screen.height - top - height;
-                int left = Mathf.CeilToInt((float)webViewInsets.Left / (float)webViewInsets.Top * (float)top);
+                int left = Mathf.CeilToInt((float)webViewInsets.Left / webViewInsets.Top * top);
                 int right = Screen.width - left - width;
                 if (this.RightAlignWebview())
                 {
-                    right = Mathf.CeilToInt((float)webViewInsets.Right / (float)webViewInsets.Top * (float)top);
+                    right = Mathf.CeilToInt((float)webViewInsets.Right / webViewInsets.Top * top);
                     left = Screen.width - right - width;
                 }
                 return new WebViewInsets(top, left, bottom, right, width, height);
@@ -128,14 +128,14 @@ namespace Content
             this.WebView.OnLoadComplete += new LoadCompleteDelegate(this.OnLoadComplete);
             this.WebView.OnWebViewShouldClose += new WebViewShouldCloseDelegate(this.OnWebViewShouldClose);
             this.WebView.OnEvalJavaScriptFinished += new EvalJavaScriptFinishedDelegate(this.OnEvalJavaScriptFinished);
-            int num = 61;
-            int num2 = 47;
-            int num3 = 50;
-            int num4 = 447;
-            int num5 = 280;
-            this.fullInsetsInPixelsFor1024ResolutionLeftAligned = new WebViewInsets(num, num2, 47, num3, 1024 - num2 - num3, 768 - num - 47);
-            this.halfInsetsInPixelsFor1024ResolutionLeftAligned = new WebViewInsets(num, num2, num4, num3, 1024 - num2 - num3, 768 - num - num4);
-            this.threeQuatersInsetsInPixelsFor1024ResolutionLeftAligned = new WebViewInsets(num, num2, num5, num3, 1024 - num2 - num3, 768 - num - num5);
+            int top = 61;
+            int left = 47;
+            int right = 50;
+            int halfBottom = 447;
+            int threeQuartersBottom = 280;
+            this.fullInsetsInPixelsFor1024ResolutionLeftAligned = new WebViewInsets(top, left, 47, right, 1024 - left - right, 768 - top - 47);
+            this.halfInsetsInPixelsFor1024ResolutionLeftAligned = new WebViewInsets(top, left, halfBottom, right, 1024 - left - right, 768 - top - halfBottom);
+            this.threeQuatersInsetsInPixelsFor1024ResolutionLeftAligned = new WebViewInsets(top, left, threeQuartersBottom, right, 1024 - left - right, 768 - top - threeQuartersBottom);
             this.WebView.SetTransparentBackground(true);
             this.WebView.SetInsets(this.CurrentResolutionInsets);
             LanguageManager.Instance.OnLanguageChanged += new LanguageManager.OnLanguageChangedDelegate(this.SetWebContentLanguage);
@@ -239,17 +239,17 @@ namespace Content
             if (result.StartsWith("SAVEDATA_"))
             {
                 UnityEngine.Debug.Log("Saving SDT Project from DataLength" + result.Length);
-                string text = result.Replace("SAVEDATA_", string.Empty);
-                int num = text.IndexOf("@");
-                string g = text.Substring(0, num);
-                string data = text.Replace(g + "@", string.Empty);
-                AppManager.Instance.ReceiveSaveDataforProjectID(new Guid(g), data);
+                string saveData = result.Replace("SAVEDATA_", string.Empty);
+                int separatorIndex = saveData.IndexOf("@");
+                string projectId = saveData.Substring(0, separatorIndex);
+                string data = saveData.Replace(projectId + "@", string.Empty);
+                AppManager.Instance.ReceiveSaveDataforProjectID(new Guid(projectId), data);
             }
             else if (result.StartsWith("PREVIEW_@data:image/jpeg;base64,"))
             {
                 UnityEngine.Debug.Log("Saving SDT Preview from DataLength: " + result.Length);
-                string s = result.Replace("PREVIEW_@data:image/jpeg;base64,", string.Empty);
-                byte[] bytes = Convert.FromBase64String(s);
+                string base64Image = result.Replace("PREVIEW_@data:image/jpeg;base64,", string.Empty);
+                byte[] bytes = Convert.FromBase64String(base64Image);
                 string path = AppManager.Instance.CurrentProjectSavePath + "SDTPreview.jpg";
                 string directoryName = System.IO.Path.GetDirectoryName(path);
                 IOUtil.Directory.CreateDirectory(directoryName);
@@ -259,26 +259,26 @@ namespace Content
             else if (result.StartsWith("data:image/jpeg;base64,"))
             {
                 UnityEngine.Debug.Log("Saving SDT Image from DataLength" + result.Length);
-                string s2 = result.Replace("data:image/jpeg;base64,", string.Empty);
-                byte[] bytes2 = Convert.FromBase64String(s2);
-                string text2 = Model.Project.PersisterUtilities.GetMediaStorageLocation() + DateTime.Now.ToFileTime() + ".jpg";
-                string directoryName2 = System.IO.Path.GetDirectoryName(text2);
-                IOUtil.Directory.CreateDirectory(directoryName2);
-                IOUtil.File.WriteAllBytes(text2, bytes2);
+                string base64Image = result.Replace("data:image/jpeg;base64,", string.Empty);
+                byte[] bytes = Convert.FromBase64String(base64Image);
+                string path = Model.Project.PersisterUtilities.GetMediaStorageLocation() + DateTime.Now.ToFileTime() + ".jpg";
+                string directoryName = System.IO.Path.GetDirectoryName(path);
+                IOUtil.Directory.CreateDirectory(directoryName);
+                IOUtil.File.WriteAllBytes(path, bytes);
                 this.EvaluatingJavaScript("window.ExportDone()", false);
-                UI.CaptureToolPane.Instance.CurrentCaptureManager.PresentImageToExternalApp(text2);
+                UI.CaptureToolPane.Instance.CurrentCaptureManager.PresentImageToExternalApp(path);
             }
             else if (result.StartsWith("data:application/pdf;base64,"))
             {
                 UnityEngine.Debug.Log("Saving SDT PDF from DataLength" + result.Length);
-                string s3 = result.Replace("data:application/pdf;base64,", string.Empty);
-                byte[] bytes3 = Convert.FromBase64String(s3);
-                string text3 = Model.Project.PersisterUtilities.GetDocumentStorageLocation() + DateTime.Now.ToFileTime() + ".pdf";
-                string directoryName3 = System.IO.Path.GetDirectoryName(text3);
-                IOUtil.Directory.CreateDirectory(directoryName3);
-                IOUtil.File.WriteAllBytes(text3, bytes3);
+                string base64Pdf = result.Replace("data:application/pdf;base64,", string.Empty);
+                byte[] bytes = Convert.FromBase64String(base64Pdf);
+                string path = Model.Project.PersisterUtilities.GetDocumentStorageLocation() + DateTime.Now.ToFileTime() + ".pdf";
+                string directoryName = System.IO.Path.GetDirectoryName(path);
+                IOUtil.Directory.CreateDirectory(directoryName);
+                IOUtil.File.WriteAllBytes(path, bytes);
                 this.EvaluatingJavaScript("window.ExportDone()", false);
-                UI.CaptureToolPane.Instance.CurrentCaptureManager.PresentPDFToExternalApp(text3);
+                UI.CaptureToolPane.Instance.CurrentCaptureManager.PresentPDFToExternalApp(path);
             }
             else if (!string.IsNullOrEmpty(result))
             {

@@ -27,10 +27,10 @@ namespace Content
         {
             if (message.Args.ContainsKey("timestamp"))
             {
-                long num = 0L;
-                if (long.TryParse(message.Args["timestamp"], out num))
+                long timestamp = 0L;
+                if (long.TryParse(message.Args["timestamp"], out timestamp))
                 {
-                    if (this.lastTimestamp >= num && message.Type == this.lastMessageType)
+                    if (this.lastTimestamp >= timestamp && message.Type == this.lastMessageType)
                     {
                         if (this.ActivelyRequestMessages)
                         {
@@ -39,7 +39,7 @@ namespace Content
                         return;
                     }
                     this.lastMessageType = message.Type;
-                    this.lastTimestamp = num;
+                    this.lastTimestamp = timestamp;
                 }
             }
             switch (message.Type)
@@ -167,21 +167,11 @@ namespace Content
                     {
                         string path = WebViewConfigurationController.CurrentConfiguration.PrefixedAbsoluteSDTFolder;
                         path = PrefixManager.NormalizeFileURI(path);
-                        this.webViewManager.EvaluatingJavaScript("window.setSDTPath(" + string.Concat(new object[]
-                        {
-                        "'",
-                        EscapeJavaScriptString(path),
-                        "'"
-                        }) + ")", false);
+                        this.webViewManager.EvaluatingJavaScript("window.setSDTPath('" + EscapeJavaScriptString(path) + "')", false);
                         break;
                     }
                 case "ProjectDataPath":
-                    this.webViewManager.EvaluatingJavaScript("window.setProjectPath(" + string.Concat(new string[]
-                    {
-                    "'",
-                    EscapeJavaScriptString(WebViewConfigurationController.CurrentConfiguration.PrefixedAbsoluteProjectsFolder),
-                    "'"
-                    }) + ")", false);
+                    this.webViewManager.EvaluatingJavaScript("window.setProjectPath('" + EscapeJavaScriptString(WebViewConfigurationController.CurrentConfiguration.PrefixedAbsoluteProjectsFolder) + "')", false);
                     break;
                 case "LockedStatus":
                     this.webViewManager.EvaluatingJavaScript("window.setLockedStatus(" + TopBar.Instance.GetSDTLockStatus().ToString().ToLower() + ")", false);
@@ -236,8 +226,8 @@ namespace Content
                     }
                     else
                     {
-                        string path2 = message.Args["Path"];
-                        AppManager.Instance.PlayVideoInFullscreen(path2, true);
+                        string path = message.Args["Path"];
+                        AppManager.Instance.PlayVideoInFullscreen(path, true);
                     }
                     break;
                 case "AudioVolume":
@@ -280,13 +270,7 @@ namespace Content
             UnityEngine.Debug.LogError("Logging ErrorInformation for Message " + message.Type);
             foreach (KeyValuePair<string, string> keyValuePair in message.Args)
             {
-                UnityEngine.Debug.Log(string.Concat(new string[]
-                {
-                "Key: ",
-                keyValuePair.Key,
-                " with value ",
-                keyValuePair.Value
-                }));
+                UnityEngine.Debug.Log("Key: " + keyValuePair.Key + " with value " + keyValuePair.Value);
             }
         }
 

@@ -128,11 +128,11 @@ namespace Content
 
                     }
 
-                    WebViewMessage message2 = new WebViewMessage(type, args);
+                    WebViewMessage webViewMessage = new WebViewMessage(type, args);
 
                     if (OnReceivedMessage != null)
                     {
-                        OnReceivedMessage(this, message2);
+                        OnReceivedMessage(this, webViewMessage);
                     }
                 }
             }
