@@ -257,29 +257,29 @@ namespace Managers
 
         private void SaveCanvas()
         {
-            List<Model.Instruction> xmlinstructions = new List<Model.Instruction>();
+            List<Model.Instruction> strips = new List<Model.Instruction>();
             foreach (InstructionBlockView view in FindObjectsOfType<InstructionBlockView>())
             {
                 if (view.Instruction.PreviousInstruction == null && view.Instruction.ContainingLoopInstruction == null)
                 {
-                    xmlinstructions.Add(view.Instruction);
+                    strips.Add(view.Instruction);
                 }
             }
-            List<Model.Parameter> xmlparameters = new List<Model.Parameter>();
+            List<Model.Parameter> detachedParameters = new List<Model.Parameter>();
             foreach (ParameterBlockView view in FindObjectsOfType<ParameterBlockView>())
             {
                 if (view.Parameter.Instruction == null)
                 {
-                    xmlparameters.Add(view.Parameter);
+                    detachedParameters.Add(view.Parameter);
                 }
             }
-            List<CommentBlockView> commentviews = new List<CommentBlockView>();
+            List<CommentBlockView> comments = new List<CommentBlockView>();
             foreach (CommentBlockView commentBlock in FindObjectsOfType<CommentBlockView>())
             {
-                commentviews.Add(commentBlock);
+                comments.Add(commentBlock);
             }
             Model.Project.Project project = Model.Project.PersisterUtilities.LoadProjectFile(CurrentProjectID);
-            project.CanvasJson = Model.Persistence.Persister.WriteViewsToJson(xmlinstructions, xmlparameters, commentviews);
+            project.CanvasJson = Model.Persistence.Persister.WriteViewsToJson(strips, detachedParameters, comments);
             Model.Project.PersisterUtilities.SaveProjectFile(project);
         }
 
@@ -465,8 +465,7 @@ namespace Managers
 
         private void Initialize()
         {
-            WeDoPlatform platform = WeDoPlatform.Unknown;
-            platform = WeDoPlatform.Windows7Desktop;
+            WeDoPlatform platform = WeDoPlatform.Windows7Desktop;
 
             foreach (var platformPrefab in PrefabPlatformSettings)
             {
@@ -479,7 +478,7 @@ namespace Managers
 
             SpawnPrefabs();
 
-            ITimer timerForCurrentPlatform = new MonoTimer(1);
+            ITimer timerForCurrentPlatform = new MonoTimer(Execution.ExecutionEngine.TimeIntervalToWaitBeforeSignallingExecutionStopped);
             ExecutionEngine = new Execution.ExecutionEngine(Instance.Dispatcher, timerForCurrentPlatform);
 
             LEGODeviceManager = FindObjectOfType<ZenvaRio.LEGODeviceManager>();
