@@ -89,16 +89,16 @@ namespace Hardware
 		}
 		public ILEGODevice AttachedHub()
 		{
-			int result = 100;
+			int hubIndex = 100;
 			switch (this.Hub) {
 				case HardwarePort.HardwarePortHub.One:
-					result = 0;
+					hubIndex = 0;
 					break;
 				case HardwarePort.HardwarePortHub.Two:
-					result = 1;
+					hubIndex = 1;
 					break;
 				case HardwarePort.HardwarePortHub.Three:
-					result = 2;
+					hubIndex = 2;
 					break;
 			}
 			
@@ -106,7 +106,7 @@ namespace Hardware
 			if (center == null) {
 				return null;
 			}
-			return center.GetDeviceAtHubIndex(result);
+			return center.GetDeviceAtHubIndex(hubIndex);
 		}
 		
 		public override int GetHashCode() 
@@ -159,16 +159,16 @@ namespace Hardware
 			while (reader.Read()) {			
 				if (reader.TokenType == JsonToken.PropertyName && (string) reader.Value == "PortNumber") {
 					if (reader.Read()) {
-						int port_num = 0;
-						if (int.TryParse(reader.Value.ToString(), out port_num)) {
-							port.Hub = (HardwarePortHub)port_num;
+						int portNumber = 0;
+						if (int.TryParse(reader.Value.ToString(), out portNumber)) {
+							port.Hub = (HardwarePortHub)portNumber;
 						}
 					}
 				} else if (reader.TokenType == JsonToken.PropertyName && (string) reader.Value == "ConnectorSide") {
 					if (reader.Read()) {
-						int connector_side = 0;
-						if (int.TryParse(reader.Value.ToString(), out connector_side)) {
-							port.ConnectorSide = (HardwarePortHubConnectorSide)connector_side;
+						int connectorSide = 0;
+						if (int.TryParse(reader.Value.ToString(), out connectorSide)) {
+							port.ConnectorSide = (HardwarePortHubConnectorSide)connectorSide;
 						}
 					}
 				}

@@ -200,9 +200,9 @@ namespace ZenvaRio
 			JSONNode jsonNodeArray = JSONSerializer.ParseJSON(aJSONString);
 			
 			List<string> anActiveDeviceList = new List<string>();
-			foreach (JSONNode uNode in jsonNodeArray.GetArray())
+			foreach (JSONNode deviceNode in jsonNodeArray.GetArray())
 			{
-				LEGODevice legoDevice = new LEGODevice(uNode.GetDictionary()["DeviceID"].GetString());
+				LEGODevice legoDevice = new LEGODevice(deviceNode.GetDictionary()["DeviceID"].GetString());
 				anActiveDeviceList.Add(legoDevice.DeviceID);
 
 				if (!_legoDevicesDict.ContainsKey(legoDevice.DeviceID))
@@ -214,7 +214,7 @@ namespace ZenvaRio
 					legoDevice = _legoDevicesDict[legoDevice.DeviceID];
 				}
 
-				legoDevice.UpdateDeviceData(uNode);
+				legoDevice.UpdateDeviceData(deviceNode);
 			}
 
 			// Removals are collected first because removing from the dictionary while enumerating

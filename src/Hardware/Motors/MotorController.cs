@@ -67,7 +67,7 @@ namespace Hardware.Motors
 				}
 				
 
-				if (mergedOptions.Time != -1f)
+				if (mergedOptions.Time != MotorOptions.MotorTimeNotSpecified)
 				{
 					WaitForController.Instance.InitWithInstruction(instruction, mergedOptions.Time.ToString(), () =>
                                                                    {                                                                       
@@ -134,7 +134,7 @@ namespace Hardware.Motors
 		{
 			MotorOptions newOptions = MotorOptions.OptionsFromOptions(options);
 			newOptions.Port = hardwarePort;
-			newOptions.Time = -1f;
+			newOptions.Time = MotorOptions.MotorTimeNotSpecified;
 			
 			this.sharedMotorOptionsDictionary[hardwarePort] = newOptions;
 		}

@@ -51,7 +51,7 @@ namespace Hardware.Motors
 		public static MotorOptions DefaultOptions()
 		{
 			MotorOptions options    = new MotorOptions();
-			options.Direction       = MotorOptionsDirection.MotorOptionsDirectionLeft;	            
+			options.Direction       = DefaultMotorDirection;	            
 			options.Speed           = DefaultMotorSpeed;
 			return options;
 		}
