@@ -345,12 +345,12 @@ public class LobbyManager : MonoBehaviour
 
         try
         {
-            string[] projectStorageFolderPath = IOUtil.Directory.GetFiles(PersisterUtilities.ApplicationProjectSavePath(), "*.proj");
+            string[] projectFilePaths = IOUtil.Directory.GetFiles(PersisterUtilities.ApplicationProjectSavePath(), "*.proj");
             List<Model.Project.Project> loadedProjectFiles = new List<Model.Project.Project>();
 
-            foreach (string projectStorageData in projectStorageFolderPath)
+            foreach (string projectFilePath in projectFilePaths)
             {
-                Model.Project.Project projectToAdd = PersisterUtilities.LoadProjectFile(projectStorageData);
+                Model.Project.Project projectToAdd = PersisterUtilities.LoadProjectFile(projectFilePath);
                 
                 if (projectToAdd != null)
                 {
@@ -360,12 +360,12 @@ public class LobbyManager : MonoBehaviour
                 }
 
                 // This is a corrupted project, so remove it
-                if (IOUtil.File.Exists(projectStorageData))
+                if (IOUtil.File.Exists(projectFilePath))
                 {
-                    IOUtil.File.Delete(projectStorageData);
+                    IOUtil.File.Delete(projectFilePath);
                 }
 
-                string projectFolderPath = projectStorageData.Replace(".proj", "/");
+                string projectFolderPath = projectFilePath.Replace(".proj", "/");
                 if (IOUtil.Directory.Exists(projectFolderPath))
                 {
                     IOUtil.Directory.DirectoryDelete(projectFolderPath);
@@ -822,9 +822,9 @@ public class LobbyManager : MonoBehaviour
                 IOUtil.Directory.CreateDirectory(dirPath.Replace(originalProjectDataPath, projectDataPath));
             }
 
-            foreach (string newPath in Directory.GetFiles(originalProjectDataPath, "*", SearchOption.AllDirectories))
+            foreach (string filePath in Directory.GetFiles(originalProjectDataPath, "*", SearchOption.AllDirectories))
             {
-                IOUtil.File.Copy(newPath, newPath.Replace(originalProjectDataPath, projectDataPath));
+                IOUtil.File.Copy(filePath, filePath.Replace(originalProjectDataPath, projectDataPath));
             }
         }
 

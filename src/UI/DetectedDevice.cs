@@ -446,9 +446,9 @@ namespace UI
         {
             if(service.ConnectInfo.Type == IOType.LEIOTypeRGBLight)
             {
-                LEGORGBLight lego_RGB = service as LEGORGBLight;
-                if(lego_RGB != null)
-                    lego_RGB.RGBMode = LEGORGBLight.LERGBLightMode.LERGBLightModeDiscrete;
+                LEGORGBLight rgbLight = service as LEGORGBLight;
+                if(rgbLight != null)
+                    rgbLight.RGBMode = LEGORGBLight.LERGBLightMode.LERGBLightModeDiscrete;
             }
         }
 

@@ -34,14 +34,14 @@ namespace UI
 
         private void AddClickListener(GameObject child)
         {
-            var tr = child.AddComponent<EventTrigger>();
+            var eventTrigger = child.AddComponent<EventTrigger>();
 
-            var test = new EventTrigger.TriggerEvent();
-            test.AddListener(ButtonClicked);
+            var clickEvent = new EventTrigger.TriggerEvent();
+            clickEvent.AddListener(ButtonClicked);
 
-            var entry = new EventTrigger.Entry {callback = test, eventID = EventTriggerType.PointerClick};
-            tr.triggers = new List<EventTrigger.Entry>();
-            tr.triggers.Add(entry);
+            var entry = new EventTrigger.Entry {callback = clickEvent, eventID = EventTriggerType.PointerClick};
+            eventTrigger.triggers = new List<EventTrigger.Entry>();
+            eventTrigger.triggers.Add(entry);
 
             var b = child.GetComponent<Image>();
             b.color = Consts.LightGrayColor;

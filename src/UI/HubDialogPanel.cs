@@ -241,9 +241,9 @@ namespace UI
                     {
                         // A known ID is matched against every DetectedDevice child of this panel,
                         // and the matching row receives the current device object.
-                        DetectedDevice[] TEMPDevices = this.GetComponentsInChildren<DetectedDevice>();
+                        DetectedDevice[] childDevices = this.GetComponentsInChildren<DetectedDevice>();
 
-                        foreach (DetectedDevice d in TEMPDevices)
+                        foreach (DetectedDevice d in childDevices)
                         {
                             if (d.Device != null && d.Device.DeviceID == legoDevice.DeviceID)
                             {
@@ -256,8 +256,8 @@ namespace UI
                 if (allDevices.Length > 0 && this.initialContentHeight > 0)
                 {
                     // Set Content size according to number of detected devices
-                    DetectedDevice unknown_device = ScrollRect.content.GetComponentInChildren<DetectedDevice>();
-                    float contentHeight = (float)allDevices.Length * (unknown_device.GetComponent<LayoutElement>().preferredHeight + 2);
+                    DetectedDevice firstDevice = ScrollRect.content.GetComponentInChildren<DetectedDevice>();
+                    float contentHeight = allDevices.Length * (firstDevice.GetComponent<LayoutElement>().preferredHeight + 2);
 
                     // if the content had to become larger than the scrollrect contains, change the content size
                     if (contentHeight > initialContentHeight)

@@ -303,8 +303,8 @@ namespace Views
             // start to replace key
             else if (value.Length < 3 && value.Length > 0)
             {
-                var new_char = value.Substring(value.Length - 1, 1);
-                InputField.text = Instruction.OnKeyCharacter = new_char;
+                var newCharacter = value.Substring(value.Length - 1, 1);
+                InputField.text = Instruction.OnKeyCharacter = newCharacter;
             }
 
             // clip text after more than 2 characters
