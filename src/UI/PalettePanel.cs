@@ -92,7 +92,7 @@ namespace UI
 
             foreach (var paletteView in paletteViews)
             {
-                paletteView.Show(0.5f);
+                paletteView.Show(Consts.PaletteViewSmoothTime);
             }
 
 

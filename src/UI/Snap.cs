@@ -105,7 +105,7 @@ namespace UI
 
                 if (CurrentlyValidatedSnapRule == SnapRule.Below && currentlyValidatedCandidate != null && currentlyValidatedCandidate.Parameter != null)
                 {
-                    float distance = currentlyValidatedCandidate.View.OwnVisualSizeY + currentlyValidatedCandidate.View.InstructionView.ParameterBlockView.OwnVisualSizeY * 1.15f;
+                    float distance = currentlyValidatedCandidate.View.OwnVisualSizeY + currentlyValidatedCandidate.View.InstructionView.ParameterBlockView.OwnVisualSizeY * Consts.ParameterBlockPushOffsetMultiplier;
                     currentlyValidatedCandidate.View.InstructionView.ParameterBlockView.SetPositionAndAnimate(currentlyValidatedCandidate.View.BottomAttachPoint.position + ViewManager.TranslateVectorToCanvasVector(Vector3.up * distance));
                 }
             }

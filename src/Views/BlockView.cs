@@ -504,7 +504,7 @@ namespace Views
       SetPositionAndAnimate(positionToSet);
     }
 
-    public void SetPositionAndAnimate(Vector3 positionToSet, int frameDelay = 3)
+    public void SetPositionAndAnimate(Vector3 positionToSet, int frameDelay = Consts.SnapFrameWaitDelay)
     {
       // If the target equals the current position nothing moves. Only the flag is set, so
       // LateUpdate still runs and calls AnimationCompletion.

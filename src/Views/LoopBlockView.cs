@@ -87,7 +87,7 @@ namespace Views {
 		//--------------------------------------------------
 		
 		private void SetBackgroundSizeAnimated(Vector2 currentSize, Vector2 sizeToSet) {
-			BlockView.frameToWaitFor = Time.frameCount + 3;
+			BlockView.frameToWaitFor = Time.frameCount + Consts.SnapFrameWaitDelay;
 
 			initialBackgroundSize = currentSize;
 			targetBackgroundSize = sizeToSet;
