@@ -63,7 +63,7 @@ namespace Managers
         AudioClip GetAudioClipFromString(string sound)
         {
             // Special case: Recorded Audio
-            if (sound == "21")
+            if (sound == UI.Consts.UserRecordedSoundName)
             {
                 return UI.MicrophoneController.Instance.GetUserRecordedClipCroppedForPlayback();
             }

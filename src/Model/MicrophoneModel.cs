@@ -14,14 +14,14 @@ namespace Model
         {
             get 
             {
-                return 6;
+                return Consts.UserRecordingLength;
             }
             set {}
         }
 
         float IMicrophoneModel.RecordedClipBeginTime { get; set; }
 
-        private float recordedClipEndTime = 6;
+        private float recordedClipEndTime = Consts.UserRecordingLength;
         float IMicrophoneModel.RecordedClipEndTime
         {
             get { return recordedClipEndTime; }

@@ -30,7 +30,7 @@ namespace UI
 			//add the audio preview item to the list
 			Vector2 originalContentDelta = Content.sizeDelta;
 
-			string spriteNameSoundEmpty = "21";
+			string spriteNameSoundEmpty = Consts.UserRecordedSoundName;
 
 			RectTransform picture = Instantiate(DisplayPicture);
 			picture.SetParent(Content);

@@ -274,24 +274,24 @@ namespace UI
             SelectionHighlighter.Instance.HideInstantly();
             ProgrammingCamera.Instance.GetComponent<Camera>().Render();
 
-            int renderWidth = Mathf.FloorToInt((float)ProgrammingCamera.Instance.ProgrammingRenderTexture.width);
-            int renderHeight = Mathf.FloorToInt((float)ProgrammingCamera.Instance.ProgrammingRenderTexture.height);
+            int renderWidth = Mathf.FloorToInt(ProgrammingCamera.Instance.ProgrammingRenderTexture.width);
+            int renderHeight = Mathf.FloorToInt(ProgrammingCamera.Instance.ProgrammingRenderTexture.height);
             Texture2D fullscreenTexture = new Texture2D(renderWidth, renderHeight, TextureFormat.RGB24, true);
             fullscreenTexture.ReadPixels(new Rect(0.0f, 0.0f, renderWidth, renderHeight), 0, 0, true);
 
             int mipLevelWidth = Mathf.FloorToInt(renderWidth / 4f);
-            int mipLevelHeight = Mathf.FloorToInt( Mathf.FloorToInt(renderHeight * 0.765625f) / 4f);
-            int captureRectYBegin = Mathf.FloorToInt(renderHeight * 0.15625f / 4f);
+            int mipLevelHeight = Mathf.FloorToInt( Mathf.FloorToInt(renderHeight * Consts.CanvasCaptureYHeight) / 4f);
+            int captureRectYBegin = Mathf.FloorToInt(renderHeight * Consts.CanvasCaptureY / 4f);
 
-            Texture2D myTexture2D = new Texture2D(mipLevelWidth, mipLevelHeight, TextureFormat.RGB24, false);
-            myTexture2D.SetPixels(fullscreenTexture.GetPixels(0, captureRectYBegin, mipLevelWidth, mipLevelHeight, 2));
-            myTexture2D.Apply();
+            Texture2D capturedTexture = new Texture2D(mipLevelWidth, mipLevelHeight, TextureFormat.RGB24, false);
+            capturedTexture.SetPixels(fullscreenTexture.GetPixels(0, captureRectYBegin, mipLevelWidth, mipLevelHeight, 2));
+            capturedTexture.Apply();
 
             Destroy(fullscreenTexture);
             RenderTexture.active = null;
             SelectionHighlighter.Instance.RestoreCurrentAlpha();
 
-            SaveTexture2D(myTexture2D, true);
+            SaveTexture2D(capturedTexture, true);
 
             Camera.main.Render();
         }
@@ -307,25 +307,25 @@ namespace UI
 
             int textureWidth = renderWidth;
 
-            int textureHeight = Mathf.FloorToInt(renderHeight * 0.765625f);
-            int captureRectYBegin = Mathf.FloorToInt(renderHeight * 0.15625f);
+            int textureHeight = Mathf.FloorToInt(renderHeight * Consts.CanvasCaptureYHeight);
+            int captureRectYBegin = Mathf.FloorToInt(renderHeight * Consts.CanvasCaptureY);
             int captureRectHeight = textureHeight;
 
             Texture2D fullscreenTexture = new Texture2D(renderWidth, renderHeight, TextureFormat.RGB24, false);
             fullscreenTexture.ReadPixels(new Rect(0.0f, 0.0f, renderWidth, renderHeight), 0, 0, false);
 
-            Texture2D myTexture2D = new Texture2D(textureWidth, textureHeight, TextureFormat.RGB24, false);
-            myTexture2D.SetPixels(fullscreenTexture.GetPixels(0, captureRectYBegin, textureWidth, captureRectHeight));
-            myTexture2D.Apply();
+            Texture2D capturedTexture = new Texture2D(textureWidth, textureHeight, TextureFormat.RGB24, false);
+            capturedTexture.SetPixels(fullscreenTexture.GetPixels(0, captureRectYBegin, textureWidth, captureRectHeight));
+            capturedTexture.Apply();
 
             RenderTexture.active = null;
 
             Destroy(fullscreenTexture);
 
             CapturingImage = false;
-            yield return StartCoroutine(AnimatePictureCapture(myTexture2D, CaptureMode.Canvas));
+            yield return StartCoroutine(AnimatePictureCapture(capturedTexture, CaptureMode.Canvas));
 
-            SaveTexture2D(myTexture2D, false);
+            SaveTexture2D(capturedTexture, false);
         }
 
         private void CalculateLivePreviewPosition()

@@ -164,7 +164,7 @@ namespace UI
 
 
 
-                AudioClip clipCropped = AudioClip.Create ("21", 
+                AudioClip clipCropped = AudioClip.Create (Consts.UserRecordedSoundName, 
                     croppedSamples.Length / recordingAudioSource.clip.channels, 
                     recordingAudioSource.clip.channels,
                     recordingAudioSource.clip.frequency, 
@@ -218,10 +218,10 @@ namespace UI
 		void Update () 
 		{
             if ((Managers.AppManager.Instance.ApplicationMode == ApplicationMode.Programming && !Managers.AppManager.Instance.PlayingMovieThroughPlugin())
-                && ClipToUse () != null && Microphone.IsRecording (BuiltInMicrophoneName) && (lastVolumeTime + 0.1f) < Time.timeSinceLevelLoad) {
+                && ClipToUse () != null && Microphone.IsRecording (BuiltInMicrophoneName) && (lastVolumeTime + Consts.VolumeIntervalInSeconds) < Time.timeSinceLevelLoad) {
 				lastVolumeTime = Time.timeSinceLevelLoad;
 				//get the peak volume of last 100msec (1/10th of a second)
-				float[] data = new float[Mathf.RoundToInt(ClipToUse().frequency * 0.1f)];
+				float[] data = new float[Mathf.RoundToInt(ClipToUse().frequency * Consts.VolumeIntervalInSeconds)];
 				ClipToUse().GetData (data, Mathf.Max(0, Microphone.GetPosition (BuiltInMicrophoneName) - data.Length));
 				MicrophoneModel.CalculateVolumeFromSamples (data);
                 UpdateDisplayedVolume();
