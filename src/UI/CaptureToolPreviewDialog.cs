@@ -73,8 +73,8 @@ namespace UI {
 
 			if (fullscreen) {
 				// Full screen & fixed margin
-				RectTransform ccm = GetComponent<RectTransform>();
-				insets = new WebViewInsets(80, 30, 80, 30, (int) ccm.sizeDelta.x - 30 - 30, (int) ccm.sizeDelta.y - 30 -30);
+				RectTransform dialogRectTransform = GetComponent<RectTransform>();
+				insets = new WebViewInsets(80, 30, 80, 30, (int) dialogRectTransform.sizeDelta.x - 30 - 30, (int) dialogRectTransform.sizeDelta.y - 30 -30);
 			} else {
 				// Keep size/aspect ration, replace BIG preview
 				insets = new WebViewInsets(180, 150, 150, 150, 724, 468);

@@ -110,9 +110,9 @@ namespace UI
                     offset = elementSpacing * 2;
                 }
               
-                var autoScroll2 = (index - minAutoScrollElementCount) * (elementSize + elementSpacing) + offset;
+                var scrollOffset = (index - minAutoScrollElementCount) * (elementSize + elementSpacing) + offset;
 
-                ScrollRect.content.offsetMin = new Vector2(-autoScroll2, ScrollRect.content.offsetMin.y);
+                ScrollRect.content.offsetMin = new Vector2(-scrollOffset, ScrollRect.content.offsetMin.y);
             }
         }
 
